@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class ShowUnicode : MonoBehaviour 
+{
+	UIInput input;
+	public UILabel UnicodeLable;
+
+	// Use this for initialization
+	void Start()
+	{
+		input = GetComponent<UIInput> ();
+	}
+	
+	// Update is called once per frame
+	void Update() 
+	{
+		UnicodeLable.text = string.Empty;
+
+		if (input.value.Length > 0)
+		{
+			char tempChar;
+			string tempString = input.value;
+
+			for (int i = 0; i < tempString.Length; i++)
+			{
+				tempChar = tempString.ToCharArray () [i];
+				// Each UTF-16 unit as four hex digits, e.g. "A" gives "0041 "; a surrogate pair
+				// shows two units.
+				UnicodeLable.text += string.Format ("{0:X4} ", (int)tempChar);
+			}
+		}
+		else
+		{
+			UnicodeLable.text = "Please Enter";
+		}
+	}
+}
