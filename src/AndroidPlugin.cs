@@ -85,7 +85,7 @@ public class AndroidPlugin : MonoBehaviour
 
     public static void RateUs()
     {
-        if (GameDic.CurEnumLang == ZenrilorLanguage.Fa)
+        if (GameDic.CurEnumLang == EnumLangs.Fa)
             CallPluginFunc("rateUsOnBazaar", CommonDB.BundleID);
         else
             ShowApp(CommonDB.BundleID);

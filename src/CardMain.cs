@@ -27,6 +27,7 @@ public class CardMain : MonoBehaviour
         Rare = 2,
         Epic = 4,
         Legendary = 8,
+        NotUsed = 16,
     }
 
     public UIButton btnMain;
@@ -107,7 +108,7 @@ public class CardMain : MonoBehaviour
     /// exist in both CommonDB.AllUnits and the client's units_data. The card starts at scale zero
     /// and grows in through ShowCard.
     /// </summary>
-    public void Initailize(int uid, Type myType, int slot)
+    public void Initailize(int uid, Type myType, int slot = -1)
     {
         MyType = myType;
         UID = uid;

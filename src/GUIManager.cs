@@ -115,7 +115,7 @@ public class GUIManager : MonoBehaviour
 	#region "Screens & Popups"
 	//=============================================================================
 
-	public static void GoToSection(SECTION section, string additionalData)
+	public static void GoToSection(SECTION section, string additionalData = "")
 	{
         // Asking for the section already shown does nothing, so the widget does not animate again.
         if (CurrentSection != null && section == CurrentSection.Section)
@@ -204,11 +204,11 @@ public class GUIManager : MonoBehaviour
         ShowPopupMessage(POPUP.Sure, string.Empty);
     }
 
-    public static void ShowPopupMessage(POPUP popupMessage, string serializedData)
+    public static void ShowPopupMessage(POPUP popupMessage, string serializedData = "")
     {
         // Outside the FA language, requests for the Shop popup are redirected to the English shop
         // variant.
-        if (popupMessage == POPUP.Shop && GameDic.CurEnumLang != Lang.FA)
+        if (popupMessage == POPUP.Shop && GameDic.CurEnumLang != EnumLangs.Fa)
             popupMessage = POPUP.ShopEn;
 
         POPUP lastPopup = POPUP.None;
@@ -500,7 +500,7 @@ public class GUIManager : MonoBehaviour
 
     public static string LangFix(string str)
     {
-        if (GameDic.CurEnumLang == Lang.FA)
+        if (GameDic.CurEnumLang == EnumLangs.Fa)
         {
             //Fix diffrence
             for (int i = 0; i < str.Length; i++)
@@ -554,17 +554,17 @@ public class GUIManager : MonoBehaviour
     /// TimeToString and TimeToString2 differ only for non-FA languages: clock style versus unit
     /// style.
     /// </summary>
-    public static string TimeToString(int t, string zeroString)
+    public static string TimeToString(int t, string zeroString = "")
     {
-        if (GameDic.CurEnumLang == Lang.FA)
+        if (GameDic.CurEnumLang == EnumLangs.Fa)
             return TimeToStringFa(t, zeroString);
         else
             return TimeToStringEn(t, zeroString);
     }
 
-    public static string TimeToString2(int t, string zeroString)
+    public static string TimeToString2(int t, string zeroString = "")
     {
-        if (GameDic.CurEnumLang == Lang.FA)
+        if (GameDic.CurEnumLang == EnumLangs.Fa)
             return TimeToStringFa(t, zeroString);
         else
             return TimeToStringEn2(t, zeroString);
@@ -625,7 +625,7 @@ public class GUIManager : MonoBehaviour
         return LangFix(str);
     }
 
-    public static string TimeToStringEn(int t, string zeroString)
+    public static string TimeToStringEn(int t, string zeroString = "")
     {
         if (t <= 0)
             return zeroString;

@@ -45,7 +45,7 @@ public class GUIOpeningChest : MonoBehaviour
         audCard.playOnAwake = false;                
     }
 
-    public void StartOpening(int chestUID, int clientChestSlot, bool buyChest)
+    public void StartOpening(int chestUID, int clientChestSlot = -1, bool buyChest = false)
     {
         // The pool of 5 cards is built once, so a chest can show at most 5 card entries.
         if (Cards == null)

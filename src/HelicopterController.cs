@@ -85,7 +85,7 @@ public class HelicopterController : GameUnit
 	
 	protected override void DoAI ()
 	{
-		if (GameManager.GameMode != GameManager.Game_MODE.MissionAction) return ;
+		if (GameManager.GameMode != Game_MODE.MissionAction) return ;
 		
 		// While EMP frozen the unit neither moves nor fires, and only its rank icon changes.
 		if (EMPLastFrame > MissionManager.TotFrames)

@@ -44,7 +44,7 @@ public class IAPManager : MonoBehaviour
         allSKUs += "patchItem";
 
         // The store is initialized only for the FA language.
-        if (GameDic.CurEnumLang == Lang.FA)
+        if (GameDic.CurEnumLang == EnumLangs.Fa)
             AndroidPlugin.InitIAP(RSAKey, CommonDB.BundleID, allSKUs);
     }
 

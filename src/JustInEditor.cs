@@ -1,5 +1,4 @@
 using UnityEngine;
-using GuerrillaHero;
 
 /// <summary>
 /// Removes its object at play start, so the object only shows while editing.

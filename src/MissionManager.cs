@@ -382,7 +382,7 @@ public class MissionManager : MonoBehaviour {
     public enum Team { Player = 0, Opponent = 1 };
 
     public enum UnitType { None = -2, All = -1, Soldier = 0, Vehicle, Helicopter, Building, Bomb };
-    public enum WeaponType { None, Rifle, Rocket, Cannon, Fire, Artillery, MiniCannon };
+    public enum WeaponType { None, Rifle, Rocket, Cannon, Fire, Artillery, MiniCannon, Repair };
     public enum UnitMedia { Ground, Air, GrAndAir };
 
     public enum AIType {

@@ -127,7 +127,7 @@ public class SingleSoldier : MonoBehaviour {
 						Vector3 shieldPos = shield.position ;
 						// Which side of the shield triggers a jump depends on team and host; the
 						// zone is 15 units wide and 30 deep either way.
-						if (MissionManager.Host && MySoldierController.MyTeam == MissionManager.Team.Right)
+						if (MissionManager.Host && MySoldierController.MyTeam == MissionManager.Team.Player)
 						{
 							if (shieldPos.x - 15 < transform.position.x && transform.position.x < shieldPos.x)
 							{

@@ -133,7 +133,7 @@ public class SoldierController : GameUnit
 	#region DO AI
 	protected override void DoAI ()
 	{
-		if (GameManager.GameMode != GameManager.Game_MODE.MissionAction)
+		if (GameManager.GameMode != Game_MODE.MissionAction)
 		{
 			AudEngine.volume = 0 ;
 			

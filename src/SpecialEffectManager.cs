@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ZenrilorLibrary;
 
 /// <summary>
 /// Holds one disabled sample per effect and spawns copies of it; muzzle flashes reuse their sample
@@ -71,7 +70,7 @@ public class SpecialEffectManager : MonoBehaviour
     /// Muzzle cases move the single shared sample, so two flashes of the same weapon in one frame
     /// share one object. FireTruck has no case and does nothing.
     /// </summary>
-    public static void ShowEffect(SPEffects effect, Vector3 position, Quaternion rotation, float dist)
+    public static void ShowEffect(SPEffects effect, Vector3 position, Quaternion rotation = default(Quaternion), float dist = 0)
     {
         GameObject obj = null;
         switch (effect)

@@ -1,5 +1,4 @@
 using UnityEngine;
-using ZenrilorLibrary;
 
 /// <summary>
 /// Maps each startup state to a native Android dialog with localized text.

@@ -241,7 +241,7 @@ public class VehicleController : GameUnit {
 				case MissionManager.SpecAbilType.Health:
 					foreach (GameUnit gu in OurTeamUnits)
 					{
-						if (gu.MyDbUnitData.UnitType == MissionManager.UnitType.Infantry)
+						if (gu.MyDbUnitData.UnitType == MissionManager.UnitType.Soldier)
 						{
 							if (Mathf.Abs(this.transform.position.x - gu.transform.position.x) < MyDbUnitData.Radius)
 							{

@@ -6,7 +6,6 @@ using raykaadplugin;
 using TapsellSDK;
 using Tapligh;
 using Newtonsoft;
-using ZenrilorLibrary;
 
 /// <summary>
 /// One instance, set in Awake, manages rewarded video from several networks; the Available flags
@@ -79,7 +78,7 @@ public class VideoADManager : MonoBehaviour
         // A new ad is requested as soon as one closes so the next request has one ready.
         LoadAdMobAd();
     }
-    public void HandleRewardBasedVideoRewarded(object sender, Reward args)
+    public void HandleRewardBasedVideoRewarded(object sender, GoogleMobileAds.Api.Reward args)
     {
         string type = args.Type;
         double amount = args.Amount;
@@ -325,7 +324,7 @@ public class VideoADManager : MonoBehaviour
     /// </summary>
     void Start()
     {
-        if (GameDic.CurEnumLang == GameLang.Persian) //only persian people
+        if (GameDic.CurEnumLang == EnumLangs.Fa) //only persian people
         {
             InitTapsell();
             InitTapligh();
@@ -369,7 +368,7 @@ public class VideoADManager : MonoBehaviour
     static public void ReloadALLSystems()
     {
         ZenrilorDebug.Log(string.Format("ReloadALLSystems... Tapsell:{0};Tapligh{1};Deema:{2};Rayka:{3}", TapsellAvailable, TaplighAvailable, DeemaAvailable, RaykaAvailable));
-        if (GameDic.CurEnumLang == GameLang.Persian) //only persian people
+        if (GameDic.CurEnumLang == EnumLangs.Fa) //only persian people
         {
             if (!TapsellAvailable)
                 Me.LoadTapsellAd();

@@ -1,6 +1,5 @@
 #region Using
 
-using GameClient;
 using UnityEngine;
 
 #endregion
@@ -177,7 +176,7 @@ public class WidgetHome : MenuWidget
         GUIFiller.UpdateClientLevel();
         GUIFiller.UpdateClientName();
 
-        GameClient.GameClient cl = GameManager.Client;
+        GameClient cl = GameManager.Client;
 
         var remainTime = cl.chest_end_time - GameManager.CurrentTimeRough;
         var chestId = 2;

@@ -32,7 +32,7 @@ public class WidgetInviteCode : MenuWidget
         base.SetData(serializedData);
 
         // The code shown is derived from the client number by ClientNoToInvID.
-        lblMyCode.text = GameClient.GameClient.ClientNoToInvID(GameClient.GameClient.MainNo);
+        lblMyCode.text = GameClient.ClientNoToInvID(GameClient.MainNo);
         lblMainContent.text = string.Format(GameDic.tr(Dic.inv_main_content), CommonDB.InviteRedeemGold);
     }
 

@@ -1,7 +1,6 @@
 #region Using
 
 using System.Collections.Generic;
-using GameRequest;
 using Newtonsoft.Json;
 using UnityEngine;
 

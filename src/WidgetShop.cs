@@ -76,7 +76,7 @@ public class WidgetShop : MenuWidget
 
         // Gold items are only built for Persian; GoldItems stays null otherwise, so every use must
         // repeat this language check.
-        if(GameDic.CurEnumLang == EnumLanguage.Persian)
+        if(GameDic.CurEnumLang == EnumLangs.Fa)
         {
             var moneyitems = CommonDB.BuyGoldItems;
             GoldItems = new GUIShopItemContainer[moneyitems.Length];
@@ -168,7 +168,7 @@ public class WidgetShop : MenuWidget
             CardItems[i].Initialize(i, GUIShopItemContainer.Type.BuyCard);
         }
 
-        if (GameDic.CurEnumLang == EnumLanguage.Persian)
+        if (GameDic.CurEnumLang == EnumLangs.Fa)
         {
             for (int i = 0; i < GoldItems.Length; i++)
             {
