@@ -44,7 +44,11 @@ namespace UnityEngine
             return null;
         }
 
-        // The scene's serialized values: Unity never leaves these null.
+        // The scene's serialized values: Unity never leaves these null. A reference the host left
+        // empty gets a placeholder child named after the field: a blank object for engine and UI
+        // parts; for the project's own scripts an inactive working one, as a scene's templates are
+        // (blank past a few levels).
+        static int placeholderDepth;
         internal static void FillSerialized(Component c)
         {
             if (c.GetType().Assembly == typeof(Engine).Assembly) return;
@@ -55,8 +59,15 @@ namespace UnityEngine
                 object v = null;
                 if (t == typeof(string)) v = "";
                 else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
-                else if (t == typeof(GameObject)) v = GameObject.Blank(f.Name);
-                else if (typeof(Component).IsAssignableFrom(t)) { if (!t.IsAbstract) v = GameObject.Blank(f.Name).GetComponent(t); }
+                else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract)
+                {
+                    bool blank = t.Assembly == typeof(Engine).Assembly || t == typeof(GameObject) || placeholderDepth >= 3;
+                    var go = blank ? GameObject.Blank(f.Name) : new GameObject(f.Name) { activeSelfValue = false };
+                    go.transform.SetParent(c.transform, false);
+                    placeholderDepth++;
+                    try { v = t == typeof(GameObject) ? go : blank ? go.GetComponent(t) : go.AddComponent(t); }
+                    finally { placeholderDepth--; }
+                }
                 else if (!t.IsAbstract && !t.IsInterface && t.GetConstructor(Type.EmptyTypes) != null
                     && (typeof(Object).IsAssignableFrom(t) || t.IsSerializable || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)))
                     v = Activator.CreateInstance(t);

@@ -95,7 +95,12 @@ namespace UnityEngine
                 foreach (var e in l) nl.Add(CopyValue(e, map));
                 return nl;
             }
-            return v;
+            var t = v?.GetType();
+            if (t == null || t.IsPrimitive || t.IsEnum || v is string || !t.IsSerializable || t.IsValueType && t.Assembly != typeof(Object).Assembly) return v;
+            var copy = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(t);
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                f.SetValue(copy, CopyValue(f.GetValue(v), map));
+            return copy;
         }
 
         public static T FindObjectOfType<T>() where T : Object =>
