@@ -18,6 +18,8 @@ public static class Scene
     {
         Engine.RegisterScene("GUI", BuildGUI);
         Engine.RegisterScene("MainBase", () => { });
+        // One level scene an arena (src/Data/CommonDB.info has five).
+        for (int n = 0; n < 5; n++) Engine.RegisterScene("Level " + n, BuildLevel);
         Engine.LoadScene(() => new GameObject("Loading").AddComponent<Loading>());
     }
 
@@ -37,6 +39,7 @@ public static class Scene
     {
         var go = Child(parent, typeof(T).Name);
         go.AddComponent<UIPanel>();
+        go.AddComponent<AudioSource>();
         foreach (var side in new[] { "Left", "Right", "Top", "Bottom", "Main", "Center" })
             Add<UIWidget>(go.transform, side + " Container");
         var w = go.AddComponent<T>();
@@ -181,6 +184,12 @@ public static class Scene
 
         new GameObject("AndroidPlugin").AddComponent<AndroidPlugin>();
         new GameObject("FireBaseManager").AddComponent<FireBaseManager>();
+    }
+
+    /// <summary>A level scene: what it holds for the mission (the lanes and poses sit on MissionManager).</summary>
+    static void BuildLevel()
+    {
+        new GameObject("MissionAssets").AddComponent<MissionAssets>();
     }
 
     /// <summary>What the screen shows: section, popup, the texts of the active labels, the toast.</summary>
