@@ -16,7 +16,6 @@ namespace UnityEngine
         public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = Engine.FrameStep;
         public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; internal set; }
     }
 
     public static class Debug

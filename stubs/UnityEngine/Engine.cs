@@ -22,7 +22,7 @@ namespace UnityEngine
         static float fixedTime;
         public static Action<Exception> OnException = e => Console.Error.WriteLine(e);
 
-        class Invocation { public MonoBehaviour target; public string method; public float time, repeat; }
+        class Invocation { public MonoBehaviour target; public string method; public float time; }
 
         internal static void Register(GameObject go) => objects.Add(go);
         internal static IEnumerable<GameObject> AllObjects() => objects.Where(g => !g.destroyed).ToList();
@@ -110,11 +110,8 @@ namespace UnityEngine
 
         internal static void Delay(float seconds, Action action) => delayed.Add((Time.time + seconds, action));
 
-        internal static void AddInvoke(MonoBehaviour target, string method, float time, float repeat) =>
-            invokes.Add(new Invocation { target = target, method = method, time = Time.time + time, repeat = repeat });
-        internal static void CancelInvoke(MonoBehaviour target, string method) =>
-            invokes.RemoveAll(i => i.target == target && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour target, string method) => invokes.Any(i => i.target == target && i.method == method);
+        internal static void AddInvoke(MonoBehaviour target, string method, float time) =>
+            invokes.Add(new Invocation { target = target, method = method, time = Time.time + time });
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -135,10 +132,8 @@ namespace UnityEngine
             switch (w)
             {
                 case WaitForSeconds s: return Time.time < s.until;
-                case WaitForSecondsRealtime s: return Time.unscaledTime < s.until;
                 case AsyncOperation op: return !op.isDone;
                 case Coroutine c: return !c.done;
-                case CustomYieldInstruction y: return y.keepWaiting;
                 default: return false;
             }
         }
@@ -157,7 +152,6 @@ namespace UnityEngine
                 var y = top.Current;
                 if (y is IEnumerator inner) { co.stack.Push(inner); continue; }
                 if (y is WaitForSeconds s) s.until = Time.time + s.seconds;
-                if (y is WaitForSecondsRealtime r) r.until = Time.unscaledTime + r.seconds;
                 co.waitingFor = y;
                 if (y == null || !Waiting(y)) return;
             }
@@ -171,7 +165,6 @@ namespace UnityEngine
             Time.unscaledTime += FrameStep;
             Time.deltaTime = FrameStep * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.frameCount++;
 
             RunSceneLoads();
             var live = objects.Where(g => !g.destroyed && !g.blank && g.activeInHierarchy)
@@ -187,8 +180,8 @@ namespace UnityEngine
 
             foreach (var i in invokes.Where(i => i.time <= Time.time).ToList())
             {
-                if (i.repeat >= 0) i.time += Math.Max(i.repeat, FrameStep); else invokes.Remove(i);
-                if (i.target.destroyed) { invokes.Remove(i); continue; }
+                invokes.Remove(i);
+                if (i.target.destroyed) continue;
                 Call(i.target, i.method);
             }
             foreach (var co in coroutines.ToList())
@@ -310,20 +303,6 @@ namespace UnityEngine
     {
         internal float seconds, until;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public class WaitForSecondsRealtime : YieldInstruction
-    {
-        internal float seconds, until;
-        public WaitForSecondsRealtime(float seconds) { this.seconds = seconds; }
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 
     public class AsyncOperation : YieldInstruction
