@@ -10,11 +10,7 @@ public class BootTests
     [Fact]
     public void NewPlayerBootsToHomeWithTheDefaultClientInTheTopBar()
     {
-        string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
-        Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1");
-        Scene.Start();
-        Engine.Run(5f);
+        Game.Boot();
 
         Assert.Equal(SECTION.Home, GUIManager.CurrentSection.Section);
         var top = GUIManager.Me.TopWidget;
@@ -22,6 +18,6 @@ public class BootTests
         Assert.Equal("1", top.lblClientLevel.text);
         Assert.Equal("50", top.lblGold.text);
         Assert.Equal("500", top.lblMoney.text);
-        Assert.True(File.Exists(Path.Combine(data, "playerprefs.txt")));
+        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "playerprefs.txt")));
     }
 }

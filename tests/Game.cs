@@ -1,0 +1,36 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>The game, booted once a test run through the example's scene code, on a fresh data folder.</summary>
+static class Game
+{
+    static bool booted;
+
+    public static void Boot()
+    {
+        if (booted) return;
+        booted = true;
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N")));
+        Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1");
+        Scene.Start();
+        Engine.Run(5f);
+    }
+
+    /// <summary>Starts the server stand-in on port 80 and waits until it listens.</summary>
+    public static Process StartServer()
+    {
+        string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GameServer.exe");
+        var server = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 80 \"" + Scene.DataFolder + "\"") { UseShellExecute = false, RedirectStandardOutput = true });
+        for (int i = 0; i < 100; i++)
+        {
+            try { using (new TcpClient("127.0.0.1", 80)) return server; }
+            catch (SocketException) { Thread.Sleep(100); }
+        }
+        server.Kill();
+        throw new Exception("the server stand-in did not start");
+    }
+}
