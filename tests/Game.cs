@@ -20,6 +20,12 @@ static class Game
         Engine.Run(5f);
     }
 
+    /// <summary>Runs typed commands through the example's input, as a player types them.</summary>
+    public static void Type(params string[] lines)
+    {
+        foreach (var line in lines) Program.Run(line);
+    }
+
     /// <summary>Starts the server stand-in on port 80 and waits until it listens.</summary>
     public static Process StartServer()
     {

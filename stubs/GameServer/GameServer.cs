@@ -11,7 +11,7 @@ using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-public static class Program
+public static class GameServer
 {
     class Client
     {
