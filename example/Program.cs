@@ -21,7 +21,7 @@ public static class Program
         {
             if (line.Trim() == "quit") break;
             try { Run(line.Trim()); }
-            catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+            catch (Exception e) { Console.WriteLine("error: " + (e.InnerException ?? e).Message); Console.Error.WriteLine(e); }
             if (!quit) Console.Write(Scene.Describe());
         }
         return 0;
@@ -64,26 +64,54 @@ public static class Program
             ?? throw new ArgumentException(className + " is not on the screen");
     }
 
+    /// <summary>The object a path names: the shown widget of a class, then fields, each maybe indexed
+    /// (e.g. WidgetCards.DeckCards[2]), as a touch reaches one of several cards or slots.</summary>
+    static object Target(string path)
+    {
+        var steps = path.Split('.');
+        object target = Find(steps[0]);
+        foreach (var step in steps.Skip(1))
+        {
+            var name = step.Split('[')[0];
+            target = target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(target)
+                ?? throw new ArgumentException("no field " + name);
+            if (name != step) target = ((System.Collections.IList)target)[int.Parse(step.Substring(name.Length + 1).TrimEnd(']'))];
+        }
+        if (target is Component c && !c.gameObject.activeInHierarchy) throw new ArgumentException(path + " is not on the screen");
+        if (target is Component t && t.GetComponent<Collider>() is Collider col && !col.enabled) throw new ArgumentException(path + " takes no touch");
+        return target;
+    }
+
     static void Tap(string handler, string[] args)
     {
         int dot = handler.LastIndexOf('.');
-        var target = Find(handler.Substring(0, dot));
+        var target = Target(handler.Substring(0, dot));
         var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
             .FirstOrDefault(m => m.Name == handler.Substring(dot + 1) && m.GetParameters().Length == args.Length)
             ?? throw new ArgumentException("no handler " + handler + " with " + args.Length + " arguments");
+        // A handler the scene puts on a button of its own (Scene.Buttons) is reached only while that button shows.
+        if (Scene.Buttons.TryGetValue(target.GetType().Name + "." + method.Name, out var shown) && !shown.activeInHierarchy) throw new ArgumentException(handler + ": its button is not on the screen");
+        // NGUI sends no click to a disabled button (a handler btnX_Clicked is the button btnX's).
+        if (target.GetType().GetField(method.Name.Split('_')[0], BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(target) is UIButton button && !button.isEnabled)
+            throw new ArgumentException(handler.Substring(0, handler.LastIndexOf('_')) + " is disabled");
+        // A tile that is itself the button (e.g. a shop item) takes no tap while disabled either.
+        if ((target as Component)?.GetComponent<UIButton>() is UIButton own && !own.isEnabled) throw new ArgumentException(handler + ": the button is disabled");
         var values = method.GetParameters().Select((p, i) => p.ParameterType.IsEnum
             ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         method.Invoke(target, values);
+        Scene.Wired(target, method.Name);
     }
 
     static void Type(string field, string text)
     {
         int dot = field.LastIndexOf('.');
-        var target = Find(field.Substring(0, dot));
+        var target = Target(field.Substring(0, dot));
         var value = target.GetType().GetField(field.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)?.GetValue(target)
             ?? throw new ArgumentException("no field " + field);
         if (value is UIInput input) input.value = text;
         else if (value is UILabel label) label.text = text;
+        else if (value is UIProgressBar slider) slider.value = float.Parse(text, CultureInfo.InvariantCulture);
         else throw new ArgumentException(field + " takes no text");
+        Scene.Wired(target, field.Substring(dot + 1));
     }
 }

@@ -72,8 +72,14 @@ public static class Scene
         go.AddComponent<BoxCollider>();
         go.AddComponent<UIDragScrollView>();
         go.AddComponent<AudioSource>();
+        go.AddComponent<UIPanel>();
         go.SetActive(false);
-        return go.AddComponent<CardMain>();
+        var card = go.AddComponent<CardMain>();
+        // Grows in (and shrinks out) over a quarter second.
+        card.ScaleAdjust = new Vector2(4, 1);
+        card.curvShowScale = Linear();
+        card.curvHideScale = new AnimationCurve(new Keyframe(0, 1), new Keyframe(1, 0));
+        return card;
     }
 
     /// <summary>The graphics switch: an indicator moved over one of three state buttons.</summary>
@@ -133,7 +139,7 @@ public static class Scene
             Section<WidgetPause>(ui, SECTION.Pause, SECTION.MissionAction),
             Section<WidgetMissionEnding>(ui, SECTION.MissionEnding, SECTION.None),
         };
-        gui.SectionStructs.First(s => s.Section == SECTION.Guilds).SectionWidget.gameObject.AddComponent<SocketIO.SocketIOComponent>();
+        gui.SectionStructs.First(s => s.Section == SECTION.Guilds).SectionWidget.gameObject.AddComponent<SocketIO.SocketIOComponent>().url = "http://" + ServerAddress + ":80/socket";
         gui.SubSectionStructs = new SubSectionStruct[0];
         gui.PopupStructs = new[]
         {
@@ -172,13 +178,20 @@ public static class Scene
         gui.TopWidget = Add<GUITopContainer>(ui);
         gui.FreeTouch = Add<GUIFreeTouch>(ui);
         gui.ToastScreen = Widget<WidgetToast>(ui);
+        gui.ToastScreen.lblMainText = Add<UILabel>(gui.ToastScreen.transform, "lblMainText");
+        gui.ToastScreen.gameObject.SetActive(false);
         gui.LoadingAd = Add<GUILoadingAd>(ui);
+        Account(gui, dic);
+        HomeChestsCards(gui, dic);
+        Shop(gui, dic);
+        Options(gui, gm, dic, serverGO.GetComponent<PacketManager>());
 
         var missionGO = new GameObject("Mission");
         var mission = missionGO.AddComponent<MissionManager>();
         mission.AIPlayer = missionGO.AddComponent<AIManager>();
         gm._MissionManager = mission;
         Add<MissionCamera>(missionGO.transform).Cam = Add<Camera>(missionGO.transform, "MissionCam");
+        Mission(mission, gui, gmGO.GetComponentInChildren<SpecialEffectManager>(), dic);
 
         gm.AllGameObjects = new[] { serverGO, gmGO, guiGO, missionGO };
 
@@ -186,10 +199,352 @@ public static class Scene
         new GameObject("FireBaseManager").AddComponent<FireBaseManager>();
     }
 
+    /// <summary>The account popups' parts: the avatar grid's sample and marker, and the texts they show.</summary>
+    static void Account(GUIManager gui, GameDic dic)
+    {
+        var avatars = (WidgetSelectAvatar)gui.PopupStructs.First(p => p.Popup == POPUP.SelectAvatar).PopupWidget;
+        var sample = Child(avatars.transform, "SampleAvatar");
+        sample.AddComponent<UISprite>();
+        sample.AddComponent<GUIAvatar>();
+        avatars.SampleAvatar = sample;
+        avatars.AvatarIndicator = Add<GUIAvatarIndic>(avatars.transform);
+        foreach (var text in new[] {
+            "commander_av=avatar_{0}", "my_level=Level {0}", "my_trophy_2=Trophies: {0}",
+            "restore_incorrect_id=Incorrect restore code", "restart_to_take_effect=Restart the game to take effect",
+            "account_locked=This account is locked", "inv_main_content=Redeem a friend's invite code and get {0} gold",
+            "inv_my_code=This is your own code", "inv_success=Invite code redeemed: {0} gold", "inv_incorrect_id=Incorrect code",
+            "inv_used_before=You have redeemed an invite code before" })
+        {
+            var pair = text.Split(new[] { '=' }, 2);
+            dic.LangEn.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
+        }
+    }
+
+    /// <summary>The option screens' parts: the start popup's tab buttons, the no-connection sign, the
+    /// handlers wired beside the settings controls' own, and the texts these screens show.</summary>
+    static void Options(GUIManager gui, GameManager gm, GameDic dic, PacketManager packets)
+    {
+        var start = (WidgetStartPopup)gui.PopupStructs.First(p => p.Popup == POPUP.StartPopup).PopupWidget;
+        foreach (var button in start.EventButtons) button.gameObject.AddComponent<UIButton>();
+        start.lblOneButton.transform.SetParent(start.ObjOneButton.transform, false);
+        // Both install buttons call btnInstall_Clicked: the store one is not the handler's only button.
+        ((WidgetOurGames)gui.PopupStructs.First(p => p.Popup == POPUP.OurGames).PopupWidget).btnInstall.name = "btnStore";
+        NoConnection = packets.NoConnection = Add<GUINoConnection>(gui._UIRoot);
+        NoConnection.gameObject.SetActive(false);
+        foreach (var state in new[] { "One", "Two", "Three" })
+            Wiring["GUISettingState.btnState" + state + "_Clicked"] = c => gm.RefreshGraphicsQuality();
+        Wiring["GUISettingSlider.Slider"] = c => { ((GUISettingSlider)c).Slider_Changed(); AudioManager.Me.RefreshAudio(); };
+        foreach (var text in new[] {
+            "gift_success=Gift code redeemed: {0} gold", "gift_incorrect=Incorrect gift code", "gift_used=You have used this gift code",
+            "app_upgrade_title=New version", "app_upgrade_content=A new version of the game is out", "sys_ok=OK",
+            "sys_upgrade=Upgrade", "sys_continue=Continue", "get_prize=Get the prize", "install_get_prize=Install and get the prize" })
+        {
+            var pair = text.Split(new[] { '=' }, 2);
+            dic.LangEn.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
+        }
+    }
+
+    static GUINoConnection NoConnection;
+
+    /// <summary>Handlers the scene wires to a control beside the one a command names ("Class.member"); NGUI calls each in turn.</summary>
+    static readonly System.Collections.Generic.Dictionary<string, Action<Component>> Wiring = new System.Collections.Generic.Dictionary<string, Action<Component>>();
+
+    public static void Wired(object target, string member)
+    {
+        if (target is Component c && Wiring.TryGetValue(c.GetType().Name + "." + member, out var also)) also(c);
+    }
+
+    /// <summary>The shops' parts: the tile sample (a button), the four tabs, the scroll stops; the ad overlay starts hidden; the texts.</summary>
+    static void Shop(GUIManager gui, GameDic dic)
+    {
+        foreach (var shop in gui.PopupStructs.Select(p => p.PopupWidget).OfType<WidgetShop>())
+        {
+            shop.SampleShopItem.gameObject.AddComponent<UIButton>();
+            Add<UILabel>(shop.SampleShopItem.iconSoldOut.transform, "SoldOut").text = "Sold out";
+            shop.SampleShopItem.iconSoldOut.gameObject.SetActive(false);
+            shop.VIPItem.gameObject.SetActive(true);
+            shop.VIPItem.lblBeVIP.text = "Become VIP";
+            shop.buttons = Enumerable.Range(0, 4).Select(i => Add<UIButton>(shop.transform, "Tab " + i)).ToArray();
+            shop.DailyScrollPos = 0f; shop.VideoScrollPos = 0.25f; shop.GoldScrollPos = 0.5f; shop.MoneyScrollPos = 0.75f; shop.ChestScrollPos = 1f;
+        }
+        gui.LoadingAd.gameObject.SetActive(false);
+        foreach (var text in new[] {
+            "not_enough_gold=Not enough gold", "not_enogh_money=Not enough money", "price={0} Toman", "ready=Ready",
+            "vid_description=Watch a video", "vid_chest_desc=Free chest", "vid_gold_desc={0} gold", "vid_money_desc={0} money",
+            "sure_ex_header=Exchange", "sure_ex_content=Get {0} money for gold?", "ad_not_available=No video is available now" })
+        {
+            var pair = text.Split(new[] { '=' }, 2);
+            dic.LangEn.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
+        }
+    }
+
+    /// <summary>Handlers ("Class.method") whose button the scene holds: a tap reaches them only while it shows.</summary>
+    public static readonly System.Collections.Generic.Dictionary<string, GameObject> Buttons = new System.Collections.Generic.Dictionary<string, GameObject>();
+
+    /// <summary>A state object of a widget, with a label telling the state when it has a text.</summary>
+    static GameObject State(Transform parent, string name, string text = null)
+    {
+        var go = Child(parent, name);
+        if (text != null) Add<UILabel>(go.transform, name).text = text;
+        return go;
+    }
+
+    /// <summary>Home's chest slot sample, daily and victory chest states, the chest popup's states, the
+    /// upgrade popup's buttons with their labels, the opening chest's curve, and the texts they show.</summary>
+    static void HomeChestsCards(GUIManager gui, GameDic dic)
+    {
+        var home = (WidgetHome)gui.SectionStructs.First(s => s.Section == SECTION.Home).SectionWidget;
+        var slot = home.SampleChestSlot;
+        slot.StartUnlock = State(slot.transform, "StartUnlock", "Start unlock");
+        slot.OpenSooner = State(slot.transform, "OpenSooner");
+        slot.lblRemainingTime = Add<UILabel>(slot.OpenSooner.transform, "lblRemainingTime");
+        slot.lblGoldAmount = Add<UILabel>(slot.OpenSooner.transform, "lblGoldAmount");
+        slot.OpenNow = State(slot.transform, "OpenNow", "Open now");
+        home.objDailyChestRemain = State(home.transform, "objDailyChestRemain");
+        home.lblDailyChestTimer = Add<UILabel>(home.objDailyChestRemain.transform, "lblDailyChestTimer");
+        home.objDailyChestReady = State(home.transform, "objDailyChestReady", "Daily chest ready");
+        home.objVictoryChestRemain = State(home.transform, "objVictoryChestRemain");
+        home.lblVictoryChestTimer = Add<UILabel>(home.objVictoryChestRemain.transform, "lblVictoryChestTimer");
+        home.objVictoryChestReady = State(home.transform, "objVictoryChestReady", "Victory chest ready");
+
+        var chest = (WidgetChest)gui.PopupStructs.First(p => p.Popup == POPUP.OpenChest).PopupWidget;
+        chest.objStart = State(chest.transform, "objStart", "Start unlock");
+        chest.lblChestTime = Add<UILabel>(chest.objStart.transform, "lblChestTime");
+        chest.objOpenNow = State(chest.transform, "objOpenNow", "Open now");
+        chest.lblHurryGold = Add<UILabel>(chest.objOpenNow.transform, "lblHurryGold");
+        chest.objOpen = State(chest.transform, "objOpen", "Open");
+        chest.objOK = State(chest.transform, "objOK", "OK");
+
+        var upgrade = (WidgetCardUpgrade)gui.PopupStructs.First(p => p.Popup == POPUP.CardUpgrade).PopupWidget;
+        upgrade.btnUpgrade = Add<UIButton>(upgrade.transform, "btnUpgrade");
+        upgrade.lblUpgradeCost = Add<UILabel>(upgrade.btnUpgrade.transform, "lblUpgradeCost");
+        upgrade.lblUpgradeXP = Add<UILabel>(upgrade.btnUpgrade.transform, "lblUpgradeXP");
+        upgrade.btnUpgradeSooner = Add<UIButton>(upgrade.transform, "btnUpgradeSooner");
+        upgrade.lblUpgradeSoonerCost = Add<UILabel>(upgrade.btnUpgradeSooner.transform, "lblUpgradeSoonerCost");
+        upgrade.lblUpgradeXP2 = Add<UILabel>(upgrade.btnUpgradeSooner.transform, "lblUpgradeXP2");
+        Buttons["WidgetHome.btnDailyChest_Clicked"] = home.objDailyChestReady;
+        Buttons["WidgetHome.btnVictoryChest_Clicked"] = home.objVictoryChestReady;
+        Buttons["WidgetCardUpgrade.btnUpgrade_Clicked"] = upgrade.btnUpgrade.gameObject;
+        Buttons["WidgetCardUpgrade.btnUpgradeSooner_Clicked"] = upgrade.btnUpgradeSooner.gameObject;
+
+        gui.OpeningChestEffect.curvChest = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.1f, 1), new Keyframe(0.2f, -1), new Keyframe(0.3f, 0));
+
+        foreach (var text in new[] {
+            "another_chest_running=Another chest is unlocking", "not_enough_gold=Not enough gold", "not_enogh_money=Not enough money",
+            "max_upgrade=This card is at its highest level", "already_in_deck=This card is already in the deck", "rank_icon=Rank {0}",
+            "txt_power={0}: {1:0.#}", "txt_plus= (+{0:0.#})", "txt_health=Health: {0:0.#}", "txt_target=Target: {0}", "txt_path=Moves on: {0}",
+            "txt_speed=Speed: {0}", "txt_range=Range: {0}", "txt_count=Count: {0}", "txt_damage_rad=Damage radius: {0}",
+            "single_target=Single target", "txt_rof=Fires every {0:0.##} s", "ground=Ground", "air=Air", "ground_and_air=Ground and air" })
+        {
+            var pair = text.Split(new[] { '=' }, 2);
+            dic.LangEn.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
+        }
+    }
+
     /// <summary>A level scene: what it holds for the mission (the lanes and poses sit on MissionManager).</summary>
     static void BuildLevel()
     {
-        new GameObject("MissionAssets").AddComponent<MissionAssets>();
+        Level(new GameObject("MissionAssets").AddComponent<MissionAssets>());
+    }
+
+    // The battlefield (x left to right, lanes along x at z = -63, 0, 63, the ground y = 0): the
+    // player comes in at ArrowLTR (x -250) and must cross LineRight (x 150); the AI the other way.
+    static readonly float[] LaneZ = { -63f, 0f, 63f };
+
+    static Transform Pose(Transform parent, string name, float x, float y, float z, float yaw = 0f)
+    {
+        var t = Child(parent, name).transform;
+        t.position = new Vector3(x, y, z);
+        t.rotation = Quaternion.Euler(0, yaw, 0);
+        return t;
+    }
+
+    static Transform[] Poses(Transform parent, string name, float x, params float[] zs) =>
+        zs.Select((z, i) => Pose(parent, name + " " + i, x, 0, z)).ToArray();
+
+    /// <summary>What the mission holds in the GUI scene: the helpers on MissionManager, the unit and
+    /// effect samples, the action widget's parts and the loading screen's splash.</summary>
+    static void Mission(MissionManager mission, GUIManager gui, SpecialEffectManager effects, GameDic dic)
+    {
+        dic.LangEn.DyTexts.Add(new GameLang.LangText("%slot_is_full%") { Value = "All chest slots are full" });
+        var root = mission.transform;
+        var cam = root.GetComponentInChildren<MissionCamera>();
+        cam.Cam.transform.SetParent(cam.transform, false);
+        mission.ArrowLTR = Pose(root, "ArrowLTR", -250, 0, 0, 90);
+        mission.ArrowRTL = Pose(root, "ArrowRTL", 250, 0, 0, -90);
+        foreach (var arrow in new[] { mission.ArrowLTR, mission.ArrowRTL }) arrow.gameObject.AddComponent<MeshRenderer>();
+        mission.LineLeft = Pose(root, "LineLeft", -150, 0, 0);
+        mission.LineRight = Pose(root, "LineRight", 150, 0, 0);
+        mission.WayLines = LaneZ.Select((z, i) => Pose(root, "WayLine " + i, 0, 0, z)).ToArray();
+        foreach (var line in mission.WayLines) line.gameObject.AddComponent<MeshRenderer>();
+        // A shield on each side lane at mid field: soldiers jump it, vehicles change lane.
+        mission.Shields = new[] { LaneZ[0], LaneZ[2] }.Select((z, i) =>
+        {
+            var shield = Add<MissionShield>(root, "Shield " + i);
+            shield.transform.position = new Vector3(0, 0, z);
+            return shield.transform;
+        }).ToArray();
+        mission.BonusPosesLeft = Poses(root, "BonusLeft", -75, LaneZ);
+        mission.BonusPosesRight = Poses(root, "BonusRight", 75, LaneZ);
+        // Buildings stand between the lanes (over 30 from a lane's z), so they block no lane.
+        mission.BuildPosesLeft = Poses(root, "BuildLeft", -110, -94.5f, -31.5f, 31.5f, 94.5f);
+        mission.BuildPosesRight = Poses(root, "BuildRight", 110, -94.5f, -31.5f, 31.5f, 94.5f);
+        mission.CameraBounds = new Vector3(150, 0, -400);
+        mission.CamSensitivity = 1;
+        var bonus = Child(root, "SampleBonusObject");
+        bonus.SetActive(false);
+        mission.SampleBonusObject = bonus.AddComponent<BonusObject>();
+        mission.SampleGameUnits = new[] { SoldierSample(root), VehicleSample(root), HelicopterSample(root), BuildingSample(root), BombSample(root) };
+
+        // The muzzle flashes pick one of their clips to play.
+        WeaponMuzzle Muzzle(string name)
+        {
+            var go = Child(effects.transform, name);
+            go.AddComponent<AudioSource>();
+            var muzzle = go.AddComponent<WeaponMuzzle>();
+            muzzle.clips = new[] { new AudioClip() };
+            return muzzle;
+        }
+        effects.SampleRifleMuzzleEffect = Muzzle("RifleMuzzle");
+        effects.SampleShotgunMuzzleEffect = Muzzle("ShotgunMuzzle");
+        effects.SamplePistolMuzzleEffect = Muzzle("PistolMuzzle");
+        effects.SampleSniperMuzzleEffect = Muzzle("SniperMuzzle");
+        effects.SampleMachineMuzzleEffect = Muzzle("MachinegunMuzzle");
+        effects.SampleRPGMuzzleEffect = Muzzle("RPGMuzzle");
+        effects.SampleTankShotMuzzle = Muzzle("TankShotMuzzle");
+        effects.SampleACPMuzzleEffect = Muzzle("ACPMuzzle");
+        var finish = Child(effects.transform, "FinishEffect");
+        finish.AddComponent<ParticleSystem>();
+        effects.SampleFinishEffect = finish.AddComponent<UnitFinishEffect>();
+
+        // The numbers floating over units: a widget each, hidden templates.
+        GUIShowScore Score(string name)
+        {
+            var go = Child(gui._UIRoot, name);
+            go.SetActive(false);
+            go.AddComponent<UIWidget>();
+            return go.AddComponent<GUIShowScore>();
+        }
+        gui.SampleGainUI = Score("SampleGainUI");
+        gui.SampleHealthReduce = Score("SampleHealthReduce");
+
+        var action = (WidgetMissionAction)gui.SectionStructs.First(s => s.Section == SECTION.MissionAction).SectionWidget;
+        var moving = Child(action.transform, "MovingCard");
+        moving.AddComponent<UIWidget>();
+        action.MovingCard = moving.AddComponent<GUIMovingCard>();
+        action.HealthColors = new[] { Color.red, Color.red, Color.yellow, Color.yellow, Color.green };
+        GUIKills Kills(string name)
+        {
+            var go = Child(action.transform, name);
+            go.AddComponent<UIWidget>();
+            return go.AddComponent<GUIKills>();
+        }
+        mission.PlayerMultipleKills = Kills("PlayerKills");
+        mission.OppMultipleKills = Kills("OppKills");
+
+        var ending = (WidgetMissionEnding)gui.SectionStructs.First(s => s.Section == SECTION.MissionEnding).SectionWidget;
+        ending.Stars = Enumerable.Range(0, 3).Select(i => Child(ending.transform, "Star " + i).transform).ToArray();
+        ending.Fireworks = Enumerable.Range(0, 3).Select(i => Add<ParticleSystem>(ending.transform, "Firework " + i)).ToArray();
+        var loading = (WidgetLoadMission)gui.SectionStructs.First(s => s.Section == SECTION.LoadMission).SectionWidget;
+        loading.RaceTextures = new[] { new Texture() };
+    }
+
+    /// <summary>A hidden unit template under the mission root, with its rank and middle points.</summary>
+    static T Unit<T>(Transform root, string name, float middle, float rank) where T : GameUnit
+    {
+        var go = Child(root, name);
+        go.SetActive(false);
+        var unit = go.AddComponent<T>();
+        unit.tranMiddle = Pose(go.transform, "Middle", 0, middle, 0);
+        unit.tranRank = Pose(go.transform, "Rank", 0, rank, 0);
+        return unit;
+    }
+
+    static T[] Parts<T>(Transform parent, string name, int count) where T : Component =>
+        Enumerable.Range(0, count).Select(i => Add<T>(parent, name + " " + i)).ToArray();
+
+    static Transform[] Points(Transform parent, string name, int count) =>
+        Enumerable.Range(0, count).Select(i => Child(parent, name + " " + i).transform).ToArray();
+
+    /// <summary>A squad of three soldiers; each carries the weapons (2 is the riot shield's) and skins
+    /// that CommonDB's Weapon and SkinNo pick.</summary>
+    static GameObject SoldierSample(Transform root)
+    {
+        var unit = Unit<SoldierController>(root, "Soldier", 5, 20);
+        unit.RocketPos = Pose(unit.transform, "RocketPos", 0, 8, 5);
+        unit.Parachutes = Parts<ParachuteControl>(unit.transform, "Parachute", 1);
+        unit.Soldiers = new[] { -6f, 0f, 6f }.Select((x, i) =>
+        {
+            var soldier = Child(unit.transform, "SingleSoldier " + i);
+            soldier.transform.localPosition = new Vector3(x, 0, 0);
+            soldier.AddComponent<Animator>();
+            var single = soldier.AddComponent<SingleSoldier>();
+            single.MainSpine = Pose(soldier.transform, "Spine", 0, 4, 0);
+            single.tranMiddle = Pose(soldier.transform, "Middle", 0, 5, 0);
+            single.Weapons = Parts<SoldierWeapon>(soldier.transform, "Weapon", 3);
+            single.Skins = Enumerable.Range(0, 4).Select(s => Child(soldier.transform, "Skin " + s)).ToArray();
+            return single;
+        }).ToArray();
+        return unit.gameObject;
+    }
+
+    static GameObject VehicleSample(Transform root)
+    {
+        var unit = Unit<VehicleController>(root, "Vehicle", 10, 70);
+        unit.Skins = Parts<SingleVehicle>(unit.transform, "Skin", 6);
+        foreach (var skin in unit.Skins)
+        {
+            skin.TurretPoses = Points(skin.transform, "TurretPos", 1);
+            skin.RocketPoses = Points(skin.transform, "RocketPos", 2);
+        }
+        return unit.gameObject;
+    }
+
+    static GameObject HelicopterSample(Transform root)
+    {
+        var unit = Unit<HelicopterController>(root, "Helicopter", 0, 20);
+        unit.GroundPosY = 40;
+        unit.StartUnitHeight = 90;
+        unit.Skins = Parts<SingleHelicopter>(unit.transform, "Skin", 2);
+        foreach (var skin in unit.Skins)
+        {
+            skin.TurretPoses = Points(skin.transform, "TurretPos", 1);
+            skin.RocketPoses = Points(skin.transform, "RocketPos", 2);
+            skin.Blades = Points(skin.transform, "Blade", 1);
+        }
+        return unit.gameObject;
+    }
+
+    static GameObject BuildingSample(Transform root)
+    {
+        var unit = Unit<BuildingController>(root, "Building", 10, 30);
+        unit.Skins = Parts<SingleBuilding>(unit.transform, "Skin", 2);
+        return unit.gameObject;
+    }
+
+    /// <summary>A bomb: its sound and drop animation on the root, a skin for each bomb (the air
+    /// strike's blast, the EMP's flash).</summary>
+    static GameObject BombSample(Transform root)
+    {
+        var go = Child(root, "Bomb");
+        go.SetActive(false);
+        go.AddComponent<AudioSource>();
+        go.AddComponent<Animation>();
+        var bomb = go.AddComponent<BombController>();
+        bomb.Skins = Parts<SingleBomb>(go.transform, "Skin", 2);
+        bomb.Skins[0].BombEffect = SpecialEffectManager.SPEffects.BigExplosion;
+        bomb.Skins[1].BombEffect = SpecialEffectManager.SPEffects.EMPBomb;
+        return go;
+    }
+
+    /// <summary>A level scene: the camera's place over the field and the ground on the level layer.</summary>
+    static void Level(MissionAssets assets)
+    {
+        assets.tranCamPos.position = new Vector3(0, 200, -260);
+        assets.tranCamPos.rotation = Quaternion.Euler(40, 0, 0);
+        var ground = Child(assets.transform, "Ground");
+        ground.layer = 8;
+        ground.AddComponent<BoxCollider>();
     }
 
     /// <summary>What the screen shows: section, popup, the texts of the active labels, the toast.</summary>
@@ -204,7 +559,9 @@ public static class Scene
         Labels(sb, GUIManager.Me.TopWidget);
         if (section != null) Labels(sb, section.SectionWidget);
         if (popupOpen) Labels(sb, popup.PopupWidget);
+        Labels(sb, GUIManager.Me.OpeningChestEffect);
         if (GUIManager.Me.ToastScreen.gameObject.activeInHierarchy) Labels(sb, GUIManager.Me.ToastScreen);
+        if (NoConnection.gameObject.activeInHierarchy) sb.AppendLine("  [GUINoConnection] no connection");
         return sb.ToString();
     }
 

@@ -63,11 +63,8 @@ public class AIManager : MonoBehaviour
 
 		//new level
 		MyAIType = (AIType)UnityEngine.Random.Range (0, 4);	
-		if (PlayerPrefs.HasKey ("AIDiff")) {
-			AIDiff = PlayerPrefs.GetFloat ("AIDiff");
-		} else {
-			AIDiff = 0.75f;
-		}
+		// The difficulty MissionOnlineFinished adjusts after each match.
+		AIDiff = GameManager.Client.ai_diff;
 		// Slow types spawn only when the rounded score hits a multiple of 200, fast ones at
 		// multiples of 50.
 		if (MyAIType == AIType.AggresiveSlow || MyAIType == AIType.DefensiveSlow) {

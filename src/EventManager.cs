@@ -72,9 +72,8 @@ public class EventManager : MonoBehaviour
                 
                 ZenrilorDebug.Log("Event Added : " + ev.Type +" "+ev.Title);
 
-                // Counted before the coroutine starts. A cached image loads without yielding, so
-                // TexrureLoaded runs inside StartCoroutine and must already see this event in the
-                // total.
+                // Counted before the coroutine starts; the loads wait a frame, so every event is in
+                // the total before TexrureLoaded can compare.
                 AllTextures++;
                 StartCoroutine(LoadEventTexture(Row[5].Trim(), ev));
             }
@@ -85,6 +84,7 @@ public class EventManager : MonoBehaviour
     // LoadEventTexture
     //*****************************************************************************
     IEnumerator LoadEventTexture(string image_path, GameEvent ev) {
+        yield return null;
         string localPath = LocalTexturePath(image_path);
         if (localPath != null && System.IO.File.Exists(localPath)) {
             ZenrilorDebug.Log("Texture Exists: " + image_path);

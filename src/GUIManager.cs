@@ -737,8 +737,8 @@ public class GUIManager : MonoBehaviour
 
     public static void ShowStandardMessage(STANDARD_MSG msg)
     {
-        // Fetched up front because the Shop branches below scroll this same instance.
-        WidgetShop w = Popup<WidgetShop>();
+        // The shop shown (Shop or ShopEn by language), which the branches below scroll.
+        WidgetShop w = CurrentPopup?.PopupWidget as WidgetShop;
 
         switch (msg)
         {
@@ -750,7 +750,7 @@ public class GUIManager : MonoBehaviour
             int timeGold = (GameManager.Client.nxt_vid_gold_time - (int)GameManager.CurrentTimeRough);
             // If the shop is already current, it only scrolls. Otherwise it opens with a tag
             // naming the section to focus.
-            if (CurrentPopup != null && CurrentPopup.Popup == POPUP.Shop)
+            if (w != null && w.gameObject.activeInHierarchy)
             {
                 if (timeGold <= 0)
                     w.scrBottom.value = w.VideoScrollPos;
@@ -769,7 +769,7 @@ public class GUIManager : MonoBehaviour
             ShowToast(GameDic.tr(Dic.not_enogh_money), 1);
 
             int timeMon = (GameManager.Client.nxt_vid_money_time - (int)GameManager.CurrentTimeRough);
-            if (CurrentPopup != null && CurrentPopup.Popup == POPUP.Shop)
+            if (w != null && w.gameObject.activeInHierarchy)
             {
                 if (timeMon <= 0)
                     w.scrBottom.value = w.VideoScrollPos;

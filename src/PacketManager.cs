@@ -243,7 +243,10 @@ public class PacketManager : MonoBehaviour
 				return;
 			
 			if (body == "locked")
+			{
 				StartMessage.Show(StartMessage.START_MSG.Locked);
+				return;
+			}
 
 			var optionsDict = JsonConvert.DeserializeObject<Dictionary<string, string>>(body);
 
@@ -658,7 +661,7 @@ public class PacketManager : MonoBehaviour
 			{
 				GameManager.Opponent = new GameClient(false);
 
-				if (body == "none" || body == GameClient.MainId)
+				if (body == null || body == "none" || body == GameClient.MainId)
 				{
 					CreateAnonymousOponent();
 					GotoArena();

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Rename popup; the OK button is enabled only while the displayed name is 1 to 20 characters long.
+/// Rename popup; the OK button is enabled only while the typed name is 1 to 20 characters long.
 /// </summary>
 public class WidgetChangeName : MenuWidget
 {
@@ -35,7 +35,7 @@ public class WidgetChangeName : MenuWidget
     {
         base.Update();
 
-        int length = lblName.text.Length;
+        int length = lblInput.text.Length;
 
         if (0 < length && length <= 20)
             btnOK.isEnabled = true;

@@ -46,11 +46,12 @@ public class WidgetInviteCode : MenuWidget
 
     public void btnRedeem_Clicked()
     {
-        // Input is trimmed of surrounding whitespace before the screen closes.
+        // The trimmed input is redeemed as a friend's invite code, then the screen closes.
         var name = lblInput.text;
-        name.Replace("\n", "");
+        name = name.Replace("\n", "");
         name = name.Trim();
 
+        PacketManager.ShopInvRedeem(GameClient.InvID2ClientNo(name));
         GUIManager.GoBacK();
     }
 

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Net;
+using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -21,21 +23,37 @@ namespace SocketIO
     }
 
     /// <summary>
-    /// Keeps the handlers registered with On and, while connected, hands each event given to
-    /// Deliver to them on the main thread (in Update), as the real client does. No network yet:
-    /// Emit sends nothing.
+    /// A small client of the game server stand-in's room events, over plain HTTP: Connect opens a
+    /// session (a fresh sid), Emit posts the event to {url}/emit?sid=.., and while connected Update
+    /// posts to {url}/poll?sid=.. every half second (unscaled time) and hands the queued events to
+    /// Deliver; "connected" comes after the first answered poll. The handlers registered with On
+    /// get the events on the main thread (in Update), as with the real client. An unreachable
+    /// server gives no events and no exceptions.
     /// </summary>
     public class SocketIOComponent : MonoBehaviour
     {
+        /// <summary>The room events' address on the game server (the scene sets it).</summary>
+        public string url = "http://127.0.0.1:80/socket";
+        const float PollInterval = 0.5f;
+
         readonly Dictionary<string, List<Action<SocketIOEvent>>> handlers = new Dictionary<string, List<Action<SocketIOEvent>>>();
         readonly Queue<SocketIOEvent> received = new Queue<SocketIOEvent>();
-        bool connected;
+        bool connected, opened;
+        string sid;
+        float nextPoll;
 
-        public void Connect() { connected = true; }
+        public void Connect()
+        {
+            Close();
+            sid = Guid.NewGuid().ToString("N");
+            connected = true;
+            nextPoll = Time.unscaledTime;
+        }
 
         public void Close()
         {
-            connected = false;
+            connected = opened = false;
+            sid = null;
             lock (received) received.Clear();
         }
 
@@ -46,7 +64,50 @@ namespace SocketIO
             list.Add(callback);
         }
 
-        public void Emit(string ev, JSONObject data) { }
+        public void Emit(string ev, JSONObject data)
+        {
+            if (connected)
+                Send("emit", "{\"ev\":" + JsonConvert.ToString(ev) + ",\"data\":" + (data?.ToString() ?? "null") + "}");
+        }
+
+        /// <summary>Posts to {url}/{what}?sid=..; the answer, or null when the server can't be reached or refuses.</summary>
+        string Send(string what, string body)
+        {
+            try
+            {
+                var request = (HttpWebRequest)WebRequest.Create(url + "/" + what + "?sid=" + sid);
+                request.Method = "POST";
+                request.ContentType = "application/json";
+                request.Timeout = 2000;
+                byte[] bytes = Encoding.UTF8.GetBytes(body);
+                request.ContentLength = bytes.Length;
+                using (var stream = request.GetRequestStream())
+                    stream.Write(bytes, 0, bytes.Length);
+                using (var response = request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
+                    return reader.ReadToEnd();
+            }
+            catch (Exception) { return null; }
+        }
+
+        void Poll()
+        {
+            nextPoll = Time.unscaledTime + PollInterval;
+            string answer = Send("poll", "");
+            if (answer == null)
+                return;
+            if (!opened)
+            {
+                opened = true;
+                Deliver("connected", new JSONObject("{}"));
+            }
+            try
+            {
+                foreach (var e in JArray.Parse(answer))
+                    Deliver((string)e["ev"], new JSONObject(e["data"].ToString(Formatting.None)));
+            }
+            catch (Exception) { }
+        }
 
         /// <summary>An event from the server; any thread may call it.</summary>
         public void Deliver(string ev, JSONObject data)
@@ -56,6 +117,8 @@ namespace SocketIO
 
         void Update()
         {
+            if (connected && Time.unscaledTime >= nextPoll)
+                Poll();
             while (connected)
             {
                 SocketIOEvent e;

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -12,12 +11,9 @@ public class BootTests
     {
         Game.Boot();
 
-        Assert.Equal(SECTION.Home, GUIManager.CurrentSection.Section);
-        var top = GUIManager.Me.TopWidget;
-        Assert.StartsWith("Commander ", top.lblClientName.text);
-        Assert.Equal("1", top.lblClientLevel.text);
-        Assert.Equal("50", top.lblGold.text);
-        Assert.Equal("500", top.lblMoney.text);
+        Assert.StartsWith("section: Home", Game.BootScreen);
+        Assert.True(System.Text.RegularExpressions.Regex.IsMatch(Game.BootScreen,
+            @"\[GUITopContainer\] lblClientName: Commander \d+ \| lblClientLevel: 1 \| lblGold: 50 \| lblMoney: 500"), Game.BootScreen);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "playerprefs.txt")));
     }
 }

@@ -25,6 +25,6 @@ public class ServerTests
             Assert.NotNull(found);
             Assert.Equal(GameManager.Client.name, loaded.name);
         }
-        finally { server.Kill(); }
+        finally { Game.StopServer(server); }
     }
 }

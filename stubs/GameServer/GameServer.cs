@@ -1,6 +1,7 @@
 // Stand-in for the game's server: the HTTP routes of shared/PROTOCOL.md, data kept in memory, answers made from what was sent.
 // Usage: GameServer.exe [port (default 80)] [data folder (default: src/Data found above the program)]
-// Not done: the SocketIO guild room events (joinGuild, chat, aidRequest, online state) are not served here.
+// The SocketIO guild room events go over plain HTTP (stubs/SocketIO.cs): POST socket/emit?sid=.. with
+// {"ev":..,"data":{..}}, and POST socket/poll?sid=.. answers the events queued for that session as [{"ev":..,"data":{..}}].
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,6 +22,7 @@ public static class GameServer
         // pending "later" changes: key -> "int$5" (later_add sums them)
         public JObject LaterSet = new JObject(), LaterAdd = new JObject();
         public string LaterSupport = "";
+        public bool Locked;
     }
 
     class Guild
@@ -30,7 +32,16 @@ public static class GameServer
         public List<string> Members = new List<string>(), Messages = new List<string>(), Aids = new List<string>();
     }
 
+    // a SocketIO client: the guild room it joined and the events waiting for its next poll
+    class Session
+    {
+        public string Room;
+        public DateTime Seen = DateTime.UtcNow;
+        public JArray Queue = new JArray();
+    }
+
     static readonly object Gate = new object();
+    static readonly Dictionary<string, Session> Sessions = new Dictionary<string, Session>();
     static readonly Dictionary<string, Client> Clients = new Dictionary<string, Client>();
     static readonly Dictionary<string, Guild> Guilds = new Dictionary<string, Guild>();
     static readonly Random Rnd = new Random();
@@ -84,6 +95,9 @@ public static class GameServer
                     lock (Gate)
                         result = Route(ctx.Request.HttpMethod, parts.Skip(2).ToArray(), body);
             }
+            else if (parts.Length == 2 && parts[0] == "socket" && ctx.Request.QueryString["sid"] != null)
+                lock (Gate)
+                    result = Socket(parts[1], ctx.Request.QueryString["sid"], body);
             if (result == null)
             {
                 code = 404;
@@ -140,12 +154,14 @@ public static class GameServer
             case "GET client_id":
                 if (p.Length < 2 || !Clients.TryGetValue(p[1], out c))
                     return "none";
-                return c.Keys;
+                return c.Locked ? "locked" : (object)c.Keys;
 
             case "GET later":
             {
                 if (p.Length < 2 || !Clients.TryGetValue(p[1], out c))
                     return "none";
+                if (c.Locked)
+                    return "locked";
                 var answer = new JObject
                 {
                     ["later_set"] = c.LaterSet.Count == 0 ? "" : c.LaterSet.ToString(Formatting.None),
@@ -158,6 +174,16 @@ public static class GameServer
                 c.LaterSupport = "";
                 return answer;
             }
+
+            case "PUT later":
+                // The operators' side (the game never sends it): queues later_set/later_add changes
+                // ({key:"int$5"}) for the client's next GET later, and locks or unlocks the account.
+                if (p.Length < 2 || !Clients.TryGetValue(p[1], out c))
+                    return "none";
+                c.LaterSet.Merge(json["later_set"]);
+                c.LaterAdd.Merge(json["later_add"]);
+                c.Locked = (bool?)json["locked"] ?? c.Locked;
+                return "ok";
 
             case "GET find_opp":
             {
@@ -288,6 +314,72 @@ public static class GameServer
                 return "ok";
         }
         return null;
+    }
+
+    static object Socket(string what, string sid, string body)
+    {
+        // a session not polled for a minute is gone (its client closed or quit)
+        foreach (var old in Sessions.Where(x => DateTime.UtcNow - x.Value.Seen > TimeSpan.FromMinutes(1)).ToList())
+            Sessions.Remove(old.Key);
+        if (!Sessions.TryGetValue(sid, out Session session))
+            Sessions[sid] = session = new Session();
+        session.Seen = DateTime.UtcNow;
+        if (what == "poll")
+        {
+            var queued = session.Queue;
+            session.Queue = new JArray();
+            return queued;
+        }
+        if (what != "emit")
+            return null;
+        var e = JObject.Parse(body);
+        var data = e["data"] as JObject ?? new JObject();
+        string guild = (string)data["guild"];
+        Guilds.TryGetValue(guild ?? "", out Guild g);
+        switch ((string)e["ev"])
+        {
+            case "joinGuild":
+                session.Room = guild;
+                break;
+            case "chat":
+                // kept on the guild, at most the 100 rows the chat list shows; the room gets them all
+                if (g == null) break;
+                Keep(g.Messages, (string)data["message"], 100);
+                ToRoom(guild, "chatChanged", new JObject { ["messages"] = new JArray(g.Messages) });
+                break;
+            case "aidRequest":
+                if (g == null) break;
+                Keep(g.Aids, (string)data["request"], 50);
+                ToRoom(guild, "aidsChanged", new JObject { ["aids"] = new JArray(g.Aids) });
+                break;
+            case "reqOnlineStat":
+                // the members answer to the asker's session
+                ToRoom(guild, "reqOnlineStat", new JObject { ["reciever"] = sid });
+                break;
+            case "resOnlineStat":
+                // to one asker (its session id) or to a whole guild room
+                string to = (string)data["reciever"] ?? "";
+                var state = new JObject { ["_id"] = data["_id"], ["online"] = data["online"] };
+                if (Sessions.TryGetValue(to, out Session asker))
+                    asker.Queue.Add(new JObject { ["ev"] = "resOnlineStat", ["data"] = state });
+                else
+                    ToRoom(to, "resOnlineStat", state);
+                break;
+        }
+        return "ok";
+    }
+
+    static void Keep(List<string> list, string entry, int max)
+    {
+        list.Add(entry ?? "");
+        if (list.Count > max)
+            list.RemoveRange(0, list.Count - max);
+    }
+
+    static void ToRoom(string room, string ev, JObject data)
+    {
+        foreach (var s in Sessions.Values.Where(x => room != null && x.Room == room))
+            s.Queue.Add(new JObject { ["ev"] = ev, ["data"] = data.DeepClone() });
     }
 
     static void AddLater(Client c, string key, int amount)

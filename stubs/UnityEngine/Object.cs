@@ -57,7 +57,8 @@ namespace UnityEngine
             var map = new Dictionary<Object, Object>();
             var copy = go.CopyTree(map);
             copy.transform.SetParent(parent, false);
-            foreach (var pair in map.Where(p => p.Key is Component).ToList())
+            // Transforms are built by CopyTree; copying their fields would point the copy at the sample's parent.
+            foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList())
                 CopyFields(pair.Key, pair.Value, map);
             copy.objName = go.name + "(Clone)";
             Engine.Activate(copy);

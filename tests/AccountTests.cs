@@ -1,0 +1,259 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Reflection;
+using Newtonsoft.Json;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The account jobs: new and returning player, profile, name, avatar, restore, invite, server-side updates.</summary>
+public class AccountTests : IDisposable
+{
+    // The player as the test found it, given back after it (the tests share one booted game).
+    readonly Dictionary<string, object> player;
+
+    public AccountTests()
+    {
+        Game.Boot();
+        player = new Dictionary<string, object>(GameManager.Client.MongoClient);
+    }
+
+    public void Dispose()
+    {
+        ClosePopups();
+        GameManager.Client.MongoClient = player;
+        GameManager.Client.UpdateLocalClient();
+        GameManager.Client.SaveToPrefs();
+        GUIFiller.UpdateClientName();
+        GUIFiller.UpdateClientAvatar();
+        Engine.Run(1f);
+    }
+
+    /// <summary>The game's start again (GameManager.Start), as a relaunch runs it on the saved PlayerPrefs.</summary>
+    static void Relaunch()
+    {
+        typeof(GameManager).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(GameManager.Me, null);
+        Engine.Run(1.5f);
+    }
+
+    /// <summary>A new player on the running server: the start without a saved id creates one.</summary>
+    static void NewPlayer()
+    {
+        PlayerPrefs.DeleteKey("ClientId");
+        Relaunch();
+        Assert.True(PlayerPrefs.HasKey("ClientId"));
+    }
+
+    /// <summary>The player's record as the server holds it.</summary>
+    static GameClient OnServer(string id)
+    {
+        var loaded = new GameClient(false);
+        string body = null;
+        PacketManager.ClientLoad(id, loaded, b => body = b);
+        Engine.Run(0.5f);
+        Assert.NotNull(body);
+        return loaded;
+    }
+
+    /// <summary>Ends the server stand-in the test started (it has exited when another one holds the port).</summary>
+    static void Stop(System.Diagnostics.Process server)
+    {
+        if (server.HasExited) return;
+        server.Kill();
+        server.WaitForExit();
+    }
+
+    static void ClosePopups()
+    {
+        for (int i = 0; i < 5 && GUIManager.CurrentPopup != null && GUIManager.CurrentPopup.PopupWidget.gameObject.activeInHierarchy; i++)
+            Game.Type("back", "wait 1");
+    }
+
+    static string Toast => GUIManager.Me.ToastScreen.gameObject.activeInHierarchy ? GUIManager.Me.ToastScreen.lblMainText.text : null;
+
+    [Fact]
+    public void NewPlayerIsCreatedOnTheServerAndAReturningPlayerKeepsItsDataAndUpdatesIt()
+    {
+        var server = Game.StartServer();
+        try
+        {
+            NewPlayer();
+            string id = GameClient.MainId;
+            Assert.Equal(GameManager.Client.name, OnServer(id).name);
+            Assert.Equal(GameManager.Client.name, GUIManager.Me.TopWidget.lblClientName.text);
+
+            GameManager.Client.gold = 1234;
+            GameManager.Client.SaveToPrefs();
+            Relaunch();
+            Assert.Equal(id, GameClient.MainId);
+            Assert.Equal(1234, (int)GameManager.Client.gold);
+            Assert.Equal(1234, (int)OnServer(id).gold);
+        }
+        finally { Stop(server); }
+    }
+
+    [Fact]
+    public void ProfileShowsNameCodeTrophiesAndLevel()
+    {
+        ClosePopups();
+        GameManager.Client.trophy = 123;
+        Game.Type("tap GUITopContainer.btnClient_Clicked");
+
+        var profile = GUIManager.Popup<WidgetClientProperties>();
+        Assert.Equal(GameManager.Client.name, profile.lblClientName.text);
+        Assert.Equal(GameClient.ClientNoToInvID(GameClient.MainNo), profile.lblClientID.text);
+        Assert.Equal("Trophies: 123", profile.lblTrophy.text);
+        Assert.Equal("Level " + CommonDB.XPToLevel(GameManager.Client.xp), profile.lblLevel.text);
+    }
+
+    [Fact]
+    public void ChangedNameIsUnmarkedShownAndSavedAndAnEmptyNameIsRefused()
+    {
+        var server = Game.StartServer();
+        try
+        {
+            NewPlayer();
+            ClosePopups();
+            Game.Type("tap GUITopContainer.btnClient_Clicked", "tap WidgetClientProperties.btnChangeName_Clicked",
+                "type WidgetChangeName.lblInput Bob: the #1", "tap WidgetChangeName.btnOK_Clicked");
+            Assert.Equal("Bob the 1", GUIManager.Me.TopWidget.lblClientName.text);
+            Assert.Equal("Bob the 1", OnServer(GameClient.MainId).name);
+
+            Game.Type("tap WidgetClientProperties.btnChangeName_Clicked", "type WidgetChangeName.lblInput");
+            Assert.False(GUIManager.Popup<WidgetChangeName>().btnOK.isEnabled);
+            Assert.Throws<ArgumentException>(() => Game.Type("tap WidgetChangeName.btnOK_Clicked"));
+            Assert.Equal("Bob the 1", GameManager.Client.name);
+        }
+        finally { Stop(server); }
+    }
+
+    [Fact]
+    public void SelectedAvatarIsSavedAndShown()
+    {
+        var server = Game.StartServer();
+        try
+        {
+            NewPlayer();
+            ClosePopups();
+            int avatar = (GameManager.Client.avatar_no + 1) % 15;
+            Game.Type("tap WidgetHome.btnAvatar_Clicked", "tap WidgetSelectAvatar.Avatars[" + avatar + "].btnClicked", "tap WidgetSelectAvatar.btnOk_Clicked");
+            Assert.Equal(avatar, GameManager.Client.avatar_no);
+            Assert.Equal("avatar_" + avatar, GUIManager.Popup<WidgetClientProperties>().iconAvatar.spriteName);
+            Assert.Equal(avatar, OnServer(GameClient.MainId).avatar_no);
+        }
+        finally { Stop(server); }
+    }
+
+    [Fact]
+    public void RestoreCodeBringsBackAnotherAccountAndRefusesWrongAndOwnCodes()
+    {
+        var server = Game.StartServer();
+        try
+        {
+            NewPlayer();
+            PacketManager.ClientChangeName("Alice");
+            string aliceId = GameClient.MainId, aliceCode = GameClient.MainUsername;
+            NewPlayer();
+            PacketManager.ClientChangeName("Bob");
+            Engine.Run(0.5f);
+            ClosePopups();
+
+            Game.Type("tap GUITopContainer.btnClient_Clicked", "tap WidgetClientProperties.btnManualRecovery_Clicked");
+            Assert.Equal(GameClient.MainUsername, GUIManager.Popup<WidgetSaveRestore>().lblMyCode.text);
+            Game.Type("type WidgetSaveRestore.lblInput " + aliceCode.Split('-')[0], "tap WidgetSaveRestore.btnRestore_Clicked");
+            Assert.Equal(GameDic.tr(Dic.restore_incorrect_id), Toast);
+            Game.Type("wait 2", "type WidgetSaveRestore.lblInput " + aliceCode + "1", "tap WidgetSaveRestore.btnRestore_Clicked");
+            Assert.Equal(GameDic.tr(Dic.inv_incorrect_id), Toast);
+            Game.Type("wait 2", "type WidgetSaveRestore.lblInput " + GameClient.MainUsername, "tap WidgetSaveRestore.btnRestore_Clicked");
+            Assert.Equal(GameDic.tr(Dic.inv_my_code), Toast);
+            Assert.Equal("Bob", GameManager.Client.name);
+
+            Game.Type("wait 2", "tap GUITopContainer.btnClient_Clicked", "tap WidgetClientProperties.btnManualRecovery_Clicked",
+                "type WidgetSaveRestore.lblInput " + aliceCode.ToUpper(), "tap WidgetSaveRestore.btnRestore_Clicked");
+            Assert.Equal(GameDic.tr(Dic.restart_to_take_effect), Toast);
+            Assert.Equal("Alice", GameManager.Client.name);
+            Assert.Equal("Alice", GUIManager.Me.TopWidget.lblClientName.text);
+            Assert.Equal(aliceId, GameClient.MainId);
+            Assert.Equal(aliceCode, GameClient.MainUsername);
+        }
+        finally { Stop(server); }
+    }
+
+    [Fact]
+    public void InviteCodeIsRedeemedOnceForGoldAndRefusesWrongAndOwnCodes()
+    {
+        var server = Game.StartServer();
+        try
+        {
+            NewPlayer();
+            string inviterCode = GameClient.ClientNoToInvID(GameClient.MainNo);
+            NewPlayer();
+            GameManager.Client.inv_redeem = false;
+            ClosePopups();
+            int gold = GameManager.Client.gold;
+
+            Game.Type("tap GUITopContainer.btnClient_Clicked", "tap WidgetClientProperties.btnInviteFriend_Clicked");
+            Assert.Equal(GameClient.ClientNoToInvID(GameClient.MainNo), GUIManager.Popup<WidgetInviteCode>().lblMyCode.text);
+            Game.Type("type WidgetInviteCode.lblInput zzzzzzz", "tap WidgetInviteCode.btnRedeem_Clicked");
+            Assert.Equal(GameDic.tr(Dic.inv_incorrect_id), Toast);
+            Game.Type("wait 2", "tap WidgetClientProperties.btnInviteFriend_Clicked",
+                "type WidgetInviteCode.lblInput " + GameClient.ClientNoToInvID(GameClient.MainNo), "tap WidgetInviteCode.btnRedeem_Clicked");
+            Assert.Equal(GameDic.tr(Dic.inv_my_code), Toast);
+            Game.Type("wait 2", "tap WidgetClientProperties.btnInviteFriend_Clicked",
+                "type WidgetInviteCode.lblInput " + inviterCode.ToUpper() + " ", "tap WidgetInviteCode.btnRedeem_Clicked");
+            Assert.Equal(string.Format(GameDic.tr(Dic.inv_success), CommonDB.InviteRedeemGold), Toast);
+            Assert.Equal(gold + CommonDB.InviteRedeemGold, (int)GameManager.Client.gold);
+            Assert.True(OnServer(GameClient.MainId).inv_redeem);
+            Game.Type("wait 2", "tap WidgetClientProperties.btnInviteFriend_Clicked",
+                "type WidgetInviteCode.lblInput " + inviterCode, "tap WidgetInviteCode.btnRedeem_Clicked");
+            Assert.Equal(GameDic.tr(Dic.inv_used_before), Toast);
+            Assert.Equal(gold + CommonDB.InviteRedeemGold, (int)GameManager.Client.gold);
+        }
+        finally { Stop(server); }
+    }
+
+    [Fact]
+    public void LaterUpdatesSetAndAddTheClientsValuesAndALockedAccountShowsTheLockedDialog()
+    {
+        var server = Game.StartServer();
+        var stdout = Console.Out;
+        try
+        {
+            NewPlayer();
+            string id = GameClient.MainId;
+            int gold = GameManager.Client.gold;
+            Operator(id, new { later_set = new { trophy = "int$300", name = "string$Renamed" }, later_add = new { gold = "int$25" } });
+            PacketManager.ClientLaterUpdate();
+            Engine.Run(0.5f);
+            Assert.Equal(300, (int)GameManager.Client.trophy);
+            Assert.Equal("Renamed", GameManager.Client.name);
+            Assert.Equal(gold + 25, (int)GameManager.Client.gold);
+            Assert.Equal(gold + 25, (int)OnServer(id).gold);
+
+            Operator(id, new { locked = true });
+            var output = new StringWriter();
+            Console.SetOut(output);
+            PacketManager.ClientLaterUpdate();
+            Engine.Run(0.5f);
+            Console.SetOut(stdout);
+            Assert.Contains("[android] showExitMessage: " + id + " | " + GameDic.tr(Dic.account_locked), output.ToString());
+            Assert.Equal(gold + 25, (int)GameManager.Client.gold);
+        }
+        finally
+        {
+            Console.SetOut(stdout);
+            Stop(server);
+        }
+    }
+
+    /// <summary>What the game's operators queue on the server for a client (PUT later/{id}).</summary>
+    static void Operator(string id, object changes)
+    {
+        using (var web = new WebClient())
+        {
+            web.Headers[HttpRequestHeader.ContentType] = "application/json";
+            Assert.Equal("ok", web.UploadString("http://127.0.0.1/api/" + ServerManager.ProjectName + "/later/" + id, "PUT", JsonConvert.SerializeObject(changes)));
+        }
+    }
+}

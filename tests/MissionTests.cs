@@ -1,0 +1,169 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class MissionTests
+{
+    static SECTION Section => GUIManager.CurrentSection.Section;
+
+    static void WaitFor(SECTION section, float seconds = 20)
+    {
+        for (float t = 0; t < seconds && Section != section; t += 0.25f) Game.Type("wait 0.25");
+        Assert.True(section == Section, section + " expected, shown: " + Scene.Describe());
+    }
+
+    /// <summary>From Home, a typed attack up to the versus screen.</summary>
+    static void Attack()
+    {
+        HomeTests.AtHome();
+        Game.Type("tap WidgetHome.btnAttack_Clicked");
+        Assert.Equal(SECTION.OnlineSearch, Section);
+        WaitFor(SECTION.MissionStarting);
+    }
+
+    /// <summary>Back to Home from the match or its end screen.</summary>
+    static void Leave()
+    {
+        if (Section == SECTION.Pause) Game.Type("tap WidgetPause.btnExit_Clicked");
+        if (Section == SECTION.MissionAction) Game.Type("tap WidgetMissionAction.btnPaused_Clicked", "tap WidgetPause.btnExit_Clicked");
+        if (Section == SECTION.MissionEnding) Game.Type("tap WidgetMissionEnding.GoMainBase_Clicked");
+        WaitFor(SECTION.Home);
+    }
+
+    [Fact]
+    public void AttackShowsTheVersusScreenThenTheMatchWithAHandOfFourCardsAndTheClockRunning()
+    {
+        try
+        {
+            Attack();
+            var versus = GUIManager.Section<WidgetMissionStarting>();
+            Assert.Equal(GameManager.Client.name, versus.lblPlayerName.text);
+            Assert.Equal(GameManager.Opponent.name, versus.lblOppName.text);
+
+            WaitFor(SECTION.MissionAction);
+            Game.Type("wait 1");
+            var action = GUIManager.Section<WidgetMissionAction>();
+            var hand = HomeTests.Get<CardMain[]>(action, "BottomCards");
+            var deck = GameManager.Client.deck_data.Select(c => (int)c.CardID).ToList();
+            var uids = hand.Where(c => c.gameObject.activeInHierarchy).Select(c => HomeTests.Get<CommonDB.UnitData>(c, "MyDbUnit").UID).ToList();
+            Assert.Equal(4, uids.Distinct().Count(deck.Contains));
+            int score = MissionManager.MissionScore, frames = MissionManager.TotFrames;
+            Game.Type("wait 2");
+            Assert.Equal(frames + 80, MissionManager.TotFrames);
+            Assert.True(MissionManager.MissionScore > score);
+            Assert.Equal(string.Format("{0:00}:{1:00}", (MissionManager.MaxFrames - MissionManager.TotFrames) / 2400,
+                (MissionManager.MaxFrames - MissionManager.TotFrames) % 2400 / 40), action.lblTimer.text);
+        }
+        finally { Leave(); }
+    }
+
+    [Fact]
+    public void TheAIBuysCardsAndItsUnitsWalkTheirLanesFightAndCrossThePlayersLine()
+    {
+        try
+        {
+            Attack();
+            WaitFor(SECTION.MissionAction);
+            GameUnit Walker() => MissionManager.OpponentMovingUnits.FirstOrDefault(u => u.MyDbUnitData.UnitType != MissionManager.UnitType.Building);
+            for (int i = 0; i < 60 && Walker() == null; i++) Game.Type("wait 0.5");
+            var unit = Walker();
+            Assert.NotNull(unit);
+            float x = unit.transform.position.x;
+            Game.Type("wait 2");
+            Assert.True(unit.transform.position.x < x);
+
+            for (int i = 0; i < 120 && MissionManager.PlayerLineCross == 5; i++) Game.Type("wait 0.5");
+            Assert.True(MissionManager.PlayerLineCross < 5);
+
+            // Riflemen of the player's in every lane, as a dropped card spawns them: they meet the AI's units.
+            for (int lane = 0; lane < 3; lane++)
+                MissionManager.Me.SpawnMovingUnit(CommonDB.AllUnits[0], MissionManager.TotFrames, MissionManager.Team.Player, lane, Vector3.zero);
+            var riflemen = Resources.FindObjectsOfTypeAll(typeof(SoldierController)).Cast<SoldierController>()
+                .Where(s => s.gameObject.activeInHierarchy && HomeTests.Get<MissionManager.Team>(s, "MyTeam") == MissionManager.Team.Player).ToList();
+            Assert.Equal(3, riflemen.Count);
+            bool Hit() => riflemen.Any(s => s == null || HomeTests.Get<float>(s, "Health") < HomeTests.Get<float>(s, "MaxHealth"));
+            for (int i = 0; i < 120 && !Hit(); i++) Game.Type("wait 0.5");
+            Assert.True(Hit());
+        }
+        finally { Leave(); }
+    }
+    [Fact]
+    public void AWinByLivesPaysTrophiesMoneyAndAChestTheNextMatchPlaysTheHarderAIAndADrawByTimeEasesItAgain()
+    {
+        Game.Boot();
+        var client = GameManager.Client;
+        try
+        {
+            client.trophy = 100;
+            client.ai_diff = 0.75f;
+            int money = client.money, wins = client.win_no;
+            Attack();
+            WaitFor(SECTION.MissionAction);
+            // The AI's lives gone, as the player's units crossing its line take them.
+            MissionManager.OppLineCross = 0;
+            WaitFor(SECTION.MissionEnding);
+            Game.Type("wait 8");
+            var end = GUIManager.Section<WidgetMissionEnding>();
+            int won = MissionManager.MissionTrophy, prize = int.Parse(end.lblPrizeMoney.text.TrimStart('+'));
+            Assert.InRange(won, 16, 22);
+            Assert.Equal("+" + won, end.lblTrophy.text);
+            Assert.InRange(prize, 20, 29);
+            Assert.Equal(100 + won, (int)client.trophy);
+            Assert.Equal(money + prize + MissionManager.MultiKillMoney, (int)client.money);
+            Assert.Equal(wins + 1, (int)client.win_no);
+            var chest = client.chestlist_data[0];
+            Assert.NotEqual(-1, (int)chest.ChestID);
+            Assert.Equal(CommonDB.Chests[chest.ChestID].Name, end.lblChest.text);
+            Assert.Equal(0.75f * 1.05f, client.ai_diff, 4);
+            Assert.True(end.btnOK.activeSelf);
+
+            Game.Type("tap WidgetMissionEnding.GoMainBase_Clicked");
+            WaitFor(SECTION.Home);
+            Game.Type("wait 1");
+            Assert.Equal($"{100 + won:N0}", GUIManager.Section<WidgetHome>().lbltrophy.text);
+            Assert.Equal($"{(int)client.money:N0}", GUIManager.Me.TopWidget.lblMoney.text);
+
+            Attack();
+            Assert.Equal(client.ai_diff, AIManager.AIDiff, 4);
+            WaitFor(SECTION.MissionAction);
+            MissionManager.MaxFrames = MissionManager.TotFrames + 40;
+            WaitFor(SECTION.MissionEnding);
+            Assert.Equal(0, (int)MissionManager.MissionTrophy);
+            Assert.Equal(100 + won, (int)client.trophy);
+            Assert.Equal(0.75f, client.ai_diff, 4);
+        }
+        finally { Leave(); }
+    }
+
+    [Fact]
+    public void PauseStopsTheMatchAndResumesRestartsOrExitsToHome()
+    {
+        try
+        {
+            Attack();
+            WaitFor(SECTION.MissionAction);
+            Game.Type("wait 1", "tap WidgetMissionAction.btnPaused_Clicked");
+            Assert.Equal(SECTION.Pause, Section);
+            int frames = MissionManager.TotFrames;
+            Game.Type("wait 2");
+            Assert.Equal(frames, MissionManager.TotFrames);
+
+            Game.Type("tap WidgetPause.btnResume_Clicked");
+            Assert.Equal(SECTION.MissionAction, Section);
+            Assert.True(MissionManager.TotFrames > frames);
+
+            Game.Type("tap WidgetMissionAction.btnPaused_Clicked", "tap WidgetPause.btnRestart_Clicked");
+            WaitFor(SECTION.MissionStarting);
+            Assert.Equal(0, MissionManager.TotFrames);
+            WaitFor(SECTION.MissionAction);
+            Assert.InRange(MissionManager.TotFrames, 1, 20);
+
+            Game.Type("tap WidgetMissionAction.btnPaused_Clicked", "tap WidgetPause.btnExit_Clicked");
+            WaitFor(SECTION.Home);
+            Assert.Equal(Game_MODE.MainMenu, GameManager.GameMode);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(MissionManager.Me.gameObject.activeSelf);
+        }
+        finally { Leave(); }
+    }
+}
