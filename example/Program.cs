@@ -8,7 +8,7 @@ using UnityEngine;
 
 public static class Program
 {
-    const string Help = "commands: wait SECONDS | tap Class.Method [ARGS] | type Class.field TEXT | back | show | quit";
+    const string Help = "commands: wait SECONDS | tap Class.Method [ARGS] | type Class.field TEXT | drag CARD X Z | back | show | quit";
 
     public static int Main()
     {
@@ -48,6 +48,10 @@ public static class Program
                 break;
             case "type":
                 Type(words[1], words.Length > 2 ? words[2] : "");
+                break;
+            case "drag":
+                var to = words[2].Split(' ');
+                Drag(int.Parse(words[1]), float.Parse(to[0], CultureInfo.InvariantCulture), float.Parse(to[1], CultureInfo.InvariantCulture));
                 break;
             default:
                 Console.WriteLine(Help);
@@ -100,6 +104,34 @@ public static class Program
             ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
         method.Invoke(target, values);
         Scene.Wired(target, method.Name);
+    }
+
+    /// <summary>A finger on hand card N (NGUI's OnPress on the card) moving over frames to the screen point
+    /// over the ground point (x, 0, z), as the mission camera shows it, then lifted.</summary>
+    static void Drag(int card, float x, float z)
+    {
+        var target = (Component)Target("WidgetMissionAction.BottomCards[" + card + "]");
+        var press = target.GetType().GetMethod("OnPress", BindingFlags.Instance | BindingFlags.NonPublic);
+        Vector3 from = new Vector3(Screen.width * (0.3f + 0.13f * card), Screen.height * 0.05f, 0);
+        void Finger(Vector3 at, TouchPhase phase)
+        {
+            Input.mousePosition = at;
+            Input.touches = new[] { new Touch { fingerId = 0, position = at, phase = phase } };
+        }
+        Finger(from, TouchPhase.Began);
+        press.Invoke(target, new object[] { true });
+        Engine.Frame();
+        const int steps = 20;
+        for (int i = 1; i <= steps + 5; i++)
+        {
+            var end = MissionCamera.Me.Cam.WorldToScreenPoint(new Vector3(x, 0, z));
+            Finger(Vector3.Lerp(from, new Vector3(end.x, end.y, 0), i / (float)steps), TouchPhase.Moved);
+            Engine.Frame();
+        }
+        Input.touches = new[] { new Touch { fingerId = 0, position = Input.mousePosition, phase = TouchPhase.Ended } };
+        press.Invoke(target, new object[] { false });
+        Engine.Frame();
+        Input.touches = new Touch[0];
     }
 
     static void Type(string field, string text)

@@ -185,6 +185,7 @@ public static class Scene
         HomeChestsCards(gui, dic);
         Shop(gui, dic);
         Options(gui, gm, dic, serverGO.GetComponent<PacketManager>());
+        GuildsLeaderBoard(gui, dic);
 
         var missionGO = new GameObject("Mission");
         var mission = missionGO.AddComponent<MissionManager>();
@@ -192,6 +193,7 @@ public static class Scene
         gm._MissionManager = mission;
         Add<MissionCamera>(missionGO.transform).Cam = Add<Camera>(missionGO.transform, "MissionCam");
         Mission(mission, gui, gmGO.GetComponentInChildren<SpecialEffectManager>(), dic);
+        Fighting(mission);
 
         gm.AllGameObjects = new[] { serverGO, gmGO, guiGO, missionGO };
 
@@ -242,6 +244,31 @@ public static class Scene
             var pair = text.Split(new[] { '=' }, 2);
             dic.LangEn.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
         }
+    }
+
+    /// <summary>The guild screen's three views, each holding its own parts (its buttons reach only while it shows),
+    /// the chat row's own and others' layouts, and the texts of the guild and leaderboard screens.</summary>
+    static void GuildsLeaderBoard(GUIManager gui, GameDic dic)
+    {
+        var g = (WidgetGuilds)gui.SectionStructs.First(s => s.Section == SECTION.Guilds).SectionWidget;
+        void Into(GameObject holder, params Component[] parts) { foreach (var part in parts) part.transform.SetParent(holder.transform, false); }
+        Into(g.objSearchGuild, g.txtSearch, g.lblNoGuildFounded, g.SampleGuildItem, g.waitGuild);
+        Into(g.objCreateGuild, g.txtGuilName, g.txtGuildDesc);
+        Into(g.objInsideGuild, g.lblMyGuildFlag, g.lblMyGuilName, g.lblMyGuildDescription, g.lblMyGuildMemberCount, g.lblMyGuildScore,
+            g.txtMessage, g.lblMessage, g.btnChat, g.btnAid, g.btnExitGuild, g.waitChat, g.waitMembers,
+            g.ScrollViewChat.transform, g.ScrollViewAid.transform, g.ScrollViewMembers.transform);
+        Into(g.ScrollViewChat, g.SampleChatItem);
+        Into(g.ScrollViewAid, g.SampleAidItem);
+        Into(g.ScrollViewMembers, g.SampleMemberItem);
+        Into(g.SampleChatItem.objMe, g.SampleChatItem.lblNameMe, g.SampleChatItem.lblMessageMe);
+        Into(g.SampleChatItem.objOth, g.SampleChatItem.lblNameOth, g.SampleChatItem.lblMessageOth);
+        g.lblNoGuildFounded.text = "No guild found";
+        Buttons["WidgetGuilds.btnSearchGuild_Clicked"] = Buttons["WidgetGuilds.GotoCreateGuild_Clicked"] = g.objSearchGuild;
+        Buttons["WidgetGuilds.btnCreateGuild_Clicked"] = g.objCreateGuild;
+        foreach (var handler in new[] { "btnSendChat_Clicked", "btnAidRequest_Clicked", "btnExitGuild_Clicked", "ShowChatList", "ShowAidList" })
+            Buttons["WidgetGuilds." + handler] = g.objInsideGuild;
+        dic.LangEn.DyTexts.Add(new GameLang.LangText("%my_trophy%") { Value = "Trophies: {0}" });
+        dic.LangEn.DyTexts.Add(new GameLang.LangText("%my_rank%") { Value = "Rank: {0}" });
     }
 
     static GUINoConnection NoConnection;
@@ -535,6 +562,22 @@ public static class Scene
         bomb.Skins[0].BombEffect = SpecialEffectManager.SPEffects.BigExplosion;
         bomb.Skins[1].BombEffect = SpecialEffectManager.SPEffects.EMPBomb;
         return go;
+    }
+
+    /// <summary>What the fighting units' skins hold besides: a box collider that shots and missiles hit, and
+    /// an engine exhaust that their speed drives.</summary>
+    static void Fighting(MissionManager mission)
+    {
+        foreach (var skin in mission.SampleGameUnits.SelectMany(u => u.GetComponentsInChildren<SingleVehicle>(true).Cast<Component>().Concat(u.GetComponentsInChildren<SingleHelicopter>(true))))
+        {
+            var box = skin.gameObject.AddComponent<BoxCollider>();
+            box.center = new Vector3(0, skin is SingleVehicle ? 10 : 0, 0);
+            box.size = new Vector3(40, 20, 40);
+            var exhaust = Child(skin.transform, "Exhaust");
+            exhaust.AddComponent<ParticleSystem>().emission.rateOverTime = 20;
+            var particles = new[] { exhaust.AddComponent<MovingUnitParticle>() };
+            if (skin is SingleVehicle vehicle) vehicle.Particles = particles; else ((SingleHelicopter)skin).Particles = particles;
+        }
     }
 
     /// <summary>A level scene: the camera's place over the field and the ground on the level layer.</summary>

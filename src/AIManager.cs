@@ -282,7 +282,9 @@ public class AIManager : MonoBehaviour
 							}
 						}
 
-						// Throws if every slot is excluded.
+						// Every slot taken: no building this time.
+						if (BuildingPosList.Count == 0)
+							return;
 						BuildPos = BuildingPosList [UnityEngine.Random.Range (0, BuildingPosList.Count)];
 						break;
 					case MissionManager.UnitType.Bomb:

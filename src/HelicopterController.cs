@@ -46,6 +46,7 @@ public class HelicopterController : GameUnit
 		foreach (MovingUnitParticle particle in CurrentHelicopter.Particles)
 		{
 			particle.gameObject.SetActive (true) ;
+			particle.Initialize () ;
 		}
 		
 		foreach (ParticleSystem particleSys in CurrentHelicopter.KillParticles)

@@ -261,6 +261,7 @@ public class WidgetHome : MenuWidget
 
     public void btnGuilds_Clicked()
     {
+        GUIManager.GoToSection(SECTION.Guilds);
     }
 
     public void btnZenrilorGames_Clicked()

@@ -14,9 +14,7 @@ public class GuildRoomTests
         var other = new GameObject("other member").AddComponent<SocketIOComponent>();
         try
         {
-            // Home has no way to the guild screen yet, so the test opens it.
-            GUIManager.GoToSection(SECTION.Guilds);
-            Game.Type("wait 1", "tap WidgetGuilds.GotoCreateGuild_Clicked",
+            Game.Type("tap WidgetHome.btnGuilds_Clicked", "wait 1", "tap WidgetGuilds.GotoCreateGuild_Clicked",
                 "type WidgetGuilds.txtGuilName Guild " + Guid.NewGuid().ToString("N").Substring(0, 8),
                 "tap WidgetGuilds.btnCreateGuild_Clicked", "wait 1");
             string guild = GameManager.Client.guildId;
@@ -34,6 +32,7 @@ public class GuildRoomTests
             Game.Type("type WidgetGuilds.txtMessage hello guild", "tap WidgetGuilds.btnSendChat_Clicked", "wait 1");
             string sent = GameClient.MainId + ":" + GameManager.Client.name + ":hello guild";
             Assert.Equal("[\"" + sent + "\"]", messages);
+            Assert.Contains("lblNameMe: " + GameManager.Client.name + " | lblMessageMe: hello guild", Scene.Describe());
 
             // the guild keeps it, and the screen's member answers when asked whether it is online
             Dictionary<string, object> loaded = null;
@@ -50,7 +49,7 @@ public class GuildRoomTests
             GameManager.Client.guildId = "none";
             other.Close();
             UnityEngine.Object.Destroy(other.gameObject);
-            server.Kill();
+            Game.StopServer(server);
         }
     }
 }

@@ -142,7 +142,8 @@ public class HomeTests
         client.chest_end_time = 0;
         client.vicchest_end_time = 0;
         client.vicchest_winno = 3;
-        Game.Type("wait 1");
+        // Home refreshes once a second.
+        Game.Type("wait 1.5");
         Assert.True(home.objDailyChestReady.activeInHierarchy);
         Assert.False(home.objVictoryChestReady.activeInHierarchy);
         Assert.Equal(0.6f, home.prgVictoryChestWinNo.value, 3);
@@ -158,7 +159,7 @@ public class HomeTests
         Assert.Throws<System.ArgumentException>(() => Game.Type("tap WidgetHome.btnDailyChest_Clicked"));
 
         client.vicchest_winno = 5;
-        Game.Type("wait 1", "tap WidgetHome.btnVictoryChest_Clicked", "wait 1");
+        Game.Type("wait 1.5", "tap WidgetHome.btnVictoryChest_Clicked", "wait 1");
         Assert.Equal(money + CommonDB.Chests[2].Money + CommonDB.Chests[3].Money, (int)client.money);
         Assert.Equal(0, (int)client.vicchest_winno);
         Assert.True(home.lblVictoryChestTimer.gameObject.activeInHierarchy);

@@ -19,11 +19,14 @@ public class MissionTests
         Game.Type("tap WidgetHome.btnAttack_Clicked");
         Assert.Equal(SECTION.OnlineSearch, Section);
         WaitFor(SECTION.MissionStarting);
+        // The section is current at once; its widget takes its data once the previous one has hidden.
+        Game.Type("wait 0.5");
     }
 
     /// <summary>Back to Home from the match or its end screen.</summary>
     static void Leave()
     {
+        if (Section == SECTION.LoadMission || Section == SECTION.MissionStarting) WaitFor(SECTION.MissionAction);
         if (Section == SECTION.Pause) Game.Type("tap WidgetPause.btnExit_Clicked");
         if (Section == SECTION.MissionAction) Game.Type("tap WidgetMissionAction.btnPaused_Clicked", "tap WidgetPause.btnExit_Clicked");
         if (Section == SECTION.MissionEnding) Game.Type("tap WidgetMissionEnding.GoMainBase_Clicked");

@@ -1,5 +1,5 @@
 // Stand-in for Unity's runtime services: Time, Debug, Application, Screen, PlayerPrefs (a file),
-// Input (set by the host), Resources, Physics (the ground plane y = 0) and Camera projections.
+// Input (set by the host), Resources, Physics (the ground plane y = 0 and box colliders) and Camera projections.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -147,12 +147,29 @@ namespace UnityEngine
         // The ground is the plane y = 0.
         public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask = -1)
         {
-            hit = new RaycastHit();
-            if (Math.Abs(ray.direction.y) < 1e-6f) return false;
-            float d = -ray.origin.y / ray.direction.y;
-            if (d < 0 || d > maxDistance) return false;
+            float d = Math.Abs(ray.direction.y) < 1e-6f ? -1 : -ray.origin.y / ray.direction.y;
+            if (d < 0) d = float.MaxValue;
+            // An enabled box collider on the mask's layers: the box (center, size) around its object, axis-aligned.
+            foreach (var box in Resources.FindObjectsOfTypeAll(typeof(BoxCollider)).Cast<BoxCollider>())
+                if (box.enabled && box.gameObject.activeInHierarchy && (layerMask & (1 << box.gameObject.layer)) != 0)
+                    d = Math.Min(d, Enter(ray, box.transform.TransformPoint(box.center), Vector3.Scale(box.size, box.transform.lossyScale) * 0.5f));
             hit = new RaycastHit { point = ray.origin + ray.direction * d, distance = d };
-            return true;
+            return d <= maxDistance;
+        }
+
+        /// <summary>Where a ray enters a box (center, half extents), or float.MaxValue.</summary>
+        static float Enter(Ray ray, Vector3 c, Vector3 h)
+        {
+            float near = 0, far = float.MaxValue;
+            for (int i = 0; i < 3; i++)
+            {
+                float o = ray.origin[i] - c[i], dir = ray.direction[i], e = Math.Abs(h[i]);
+                if (Math.Abs(dir) < 1e-6f) { if (Math.Abs(o) > e) return float.MaxValue; continue; }
+                float t1 = (-e - o) / dir, t2 = (e - o) / dir;
+                near = Math.Max(near, Math.Min(t1, t2));
+                far = Math.Min(far, Math.Max(t1, t2));
+            }
+            return near <= far ? near : float.MaxValue;
         }
     }
 

@@ -142,7 +142,7 @@ namespace UnityEngine
     }
 
     public class Collider : Component { public bool enabled { get; set; } = true; }
-    public class BoxCollider : Collider { }
+    public class BoxCollider : Collider { public Vector3 center; public Vector3 size = Vector3.one; }
 
     public class ParticleSystem : Component
     {

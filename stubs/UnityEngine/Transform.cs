@@ -30,7 +30,7 @@ namespace UnityEngine
             else if (was && !gameObject.activeInHierarchy) Engine.Deactivate(gameObject);
         }
 
-        Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
+        public Vector3 lossyScale => parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale);
 
         public Vector3 position
         {

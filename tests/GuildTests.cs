@@ -1,0 +1,214 @@
+using System;
+using System.Linq;
+using System.Net;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The guild jobs from Home's guild button, against the server stand-in; other players are
+/// other devices' plain requests to it.</summary>
+public class GuildTests
+{
+    /// <summary>Another device's request to the server stand-in (the path after /api/).</summary>
+    internal static string Request(string path, object body = null)
+    {
+        using (var web = new WebClient())
+        {
+            string url = "http://" + Scene.ServerAddress + ":80/api/" + path;
+            if (body == null) return web.DownloadString(url);
+            web.Headers[HttpRequestHeader.ContentType] = "application/json";
+            return web.UploadString(url, "PUT", JObject.FromObject(body).ToString());
+        }
+    }
+
+    /// <summary>Another player on the server; its id.</summary>
+    internal static string OtherPlayer(string name, int trophy) =>
+        (string)JObject.Parse(Request(ServerManager.ProjectName + "/client", new { name, trophy, xp = 0, avatar_no = 1 }))["client_id"];
+
+    /// <summary>The player made anew on the running server, as the game's first start makes it.</summary>
+    internal static void PlayerOnServer()
+    {
+        string body = null;
+        GameManager.Client.UpdateMongoClient();
+        PacketManager.ClientNew(b => body = b);
+        Engine.Run(0.5f);
+        GameClient.MainId = (string)JObject.Parse(body)["client_id"];
+    }
+
+    /// <summary>Home with no popup, the player in no guild, the guild search box empty: where each test starts and ends.</summary>
+    internal static void AtHome()
+    {
+        for (int i = 0; i < 5 && GUIManager.CurrentPopup != null && GUIManager.CurrentPopup.PopupWidget.gameObject.activeInHierarchy; i++)
+            Game.Type("back", "wait 1");
+        GUIManager.GoToSection(SECTION.Home);
+        Engine.Run(1f);
+        GameManager.Client.guildId = "none";
+        GUIManager.Section<WidgetGuilds>().txtSearch.value = "";
+    }
+
+    /// <summary>A guild that another player leads and is in; its id.</summary>
+    static string OtherGuild(string name, string leader)
+    {
+        string id = Request("Guilds/guild/new/" + ServerManager.ProjectName, new { leader, name, description = "the guild of " + name, flag = 2 });
+        Request("Guilds/guild/clients/" + id, new { prevId = (string)null, afterId = leader });
+        return id;
+    }
+
+    static JObject GuildOnServer(string id) => JObject.Parse(Request("Guilds/guild/id/" + id));
+
+    static string Token() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+    [Fact]
+    public void GuildListShowsTheGuildsAndSearchFindsThemByName()
+    {
+        Game.Boot();
+        var server = Game.StartServer();
+        try
+        {
+            AtHome();
+            string token = Token(), leader = OtherPlayer("Leader " + token, 100);
+            OtherGuild("Alpha " + token, leader);
+            OtherGuild("Bravo " + token, leader);
+
+            Game.Type("tap WidgetHome.btnGuilds_Clicked", "wait 1");
+            Assert.Equal(SECTION.Guilds, GUIManager.CurrentSection.Section);
+            Assert.Contains("lblGuildName: ", Scene.Describe());
+
+            Game.Type("type WidgetGuilds.txtSearch " + token, "tap WidgetGuilds.btnSearchGuild_Clicked", "wait 1");
+            string both = Scene.Describe();
+            Assert.Contains("lblGuildName: Alpha " + token, both);
+            Assert.Contains("lblGuildName: Bravo " + token, both);
+
+            Game.Type("type WidgetGuilds.txtSearch bravo " + token, "tap WidgetGuilds.btnSearchGuild_Clicked", "wait 1");
+            string one = Scene.Describe();
+            Assert.DoesNotContain("Alpha " + token, one);
+            Assert.Contains("lblGuildName: Bravo " + token + " | lblGuildTrophy: 0 | lblGuildMembers: 1 / 50", one);
+
+            Game.Type("type WidgetGuilds.txtSearch nothing " + token, "tap WidgetGuilds.btnSearchGuild_Clicked", "wait 1");
+            Assert.Contains("lblNoGuildFounded: No guild found", Scene.Describe());
+            Assert.DoesNotContain("lblGuildName", Scene.Describe());
+        }
+        finally
+        {
+            AtHome();
+            Game.StopServer(server);
+        }
+    }
+
+    [Fact]
+    public void CreatedGuildOpensWithItsNameDescriptionAndThePlayerAsItsMember()
+    {
+        Game.Boot();
+        var server = Game.StartServer();
+        try
+        {
+            AtHome();
+            PlayerOnServer();
+            string name = "Guild " + Token();
+            Game.Type("tap WidgetHome.btnGuilds_Clicked", "wait 1", "tap WidgetGuilds.GotoCreateGuild_Clicked",
+                "type WidgetGuilds.txtGuilName " + name, "type WidgetGuilds.txtGuildDesc we hold the bridge",
+                "tap WidgetGuilds.btnCreateGuild_Clicked", "wait 1.5");
+
+            string id = GameManager.Client.guildId;
+            Assert.NotEqual("none", id);
+            Assert.Contains("[WidgetGuilds] lblMyGuilName: " + name + " | lblMyGuildDescription: we hold the bridge | lblMyGuildMemberCount: 1 / 50", Scene.Describe());
+            Assert.Contains("lblNo: .1 | lblClientName: " + GameManager.Client.name, Scene.Describe());
+            var guild = GuildOnServer(id);
+            Assert.Equal(GameClient.MainId, (string)guild["leader"]);
+            Assert.Equal(new[] { GameClient.MainId }, guild["members"].Select(m => (string)m));
+        }
+        finally
+        {
+            AtHome();
+            Game.StopServer(server);
+        }
+    }
+
+    [Fact]
+    public void JoiningAGuildFromTheListShowsItsMembersByTrophiesAndTheirSum()
+    {
+        Game.Boot();
+        var server = Game.StartServer();
+        try
+        {
+            AtHome();
+            PlayerOnServer();
+            string token = Token(), leader = OtherPlayer("Leader " + token, 100000);
+            string id = OtherGuild("Charlie " + token, leader);
+
+            Game.Type("tap WidgetHome.btnGuilds_Clicked", "wait 1", "type WidgetGuilds.txtSearch " + token,
+                "tap WidgetGuilds.btnSearchGuild_Clicked", "wait 1", "tap WidgetGuilds.GuildList[0].btnJoin_Clicked", "wait 1.5");
+
+            Assert.Equal(id, GameManager.Client.guildId);
+            Assert.Equal(new[] { leader, GameClient.MainId }, GuildOnServer(id)["members"].Select(m => (string)m));
+            string screen = Scene.Describe();
+            Assert.Contains("lblMyGuilName: Charlie " + token + " | lblMyGuildDescription: the guild of Charlie " + token
+                + " | lblMyGuildMemberCount: 2 / 50 | lblMyGuildScore: " + string.Format("{0:N0}", 100000 + GameManager.Client.trophy), screen);
+            Assert.Contains("lblNo: .1 | lblClientName: Leader " + token, screen);
+            Assert.Contains("lblNo: .2 | lblClientName: " + GameManager.Client.name, screen);
+        }
+        finally
+        {
+            AtHome();
+            Game.StopServer(server);
+        }
+    }
+
+    [Fact]
+    public void CardAskedForInTheGuildShowsInItsAidList()
+    {
+        Game.Boot();
+        var server = Game.StartServer();
+        try
+        {
+            AtHome();
+            PlayerOnServer();
+            string id = OtherGuild("Delta " + Token(), GameClient.MainId);
+            GameManager.Client.guildId = id;
+            int card = Enumerable.Range(0, CommonDB.AllUnits.Length).First(i => GameManager.Client.units_data[i].Level > 0);
+
+            Game.Type("tap WidgetHome.btnGuilds_Clicked", "wait 1.5", "tap WidgetGuilds.btnAidRequest_Clicked", "wait 1");
+            Assert.Equal(POPUP.Aid, GUIManager.CurrentPopup.Popup);
+            Game.Type("tap WidgetRequestCard.Cards[" + card + "].Clicked", "tap WidgetRequestCard.btnOk_Clicked", "wait 1",
+                "tap WidgetGuilds.ShowAidList");
+
+            Assert.Contains("lblCardName: " + CommonDB.AllUnits[card].Name + " | lblSenderName: " + GameManager.Client.name, Scene.Describe());
+            Assert.Equal(new[] { GameClient.MainId + ":" + GameManager.Client.name + ":Card:" + card + ":0:0" },
+                GuildOnServer(id)["aids"].Select(a => (string)a));
+        }
+        finally
+        {
+            AtHome();
+            Game.StopServer(server);
+        }
+    }
+
+    [Fact]
+    public void LeavingTheGuildTakesThePlayerOutAndBackToTheGuildList()
+    {
+        Game.Boot();
+        var server = Game.StartServer();
+        try
+        {
+            AtHome();
+            PlayerOnServer();
+            string name = "Echo " + Token(), id = OtherGuild(name, OtherPlayer("Leader of " + name, 10));
+            Request("Guilds/guild/clients/" + id, new { prevId = (string)null, afterId = GameClient.MainId });
+            GameManager.Client.guildId = id;
+
+            Game.Type("tap WidgetHome.btnGuilds_Clicked", "wait 1.5");
+            Assert.Contains("lblMyGuilName: " + name, Scene.Describe());
+            Game.Type("tap WidgetGuilds.btnExitGuild_Clicked", "wait 1");
+
+            Assert.Equal("none", GameManager.Client.guildId);
+            Assert.DoesNotContain(GameClient.MainId, GuildOnServer(id)["members"].Select(m => (string)m));
+            Assert.DoesNotContain("lblMyGuilName", Scene.Describe());
+            Assert.Contains("lblGuildName: ", Scene.Describe());
+        }
+        finally
+        {
+            AtHome();
+            Game.StopServer(server);
+        }
+    }
+}
