@@ -612,7 +612,8 @@ public static class Scene
     {
         if (!widget.gameObject.activeInHierarchy) return;
         var texts = widget.GetComponentsInChildren<UILabel>()
-            .Where(l => !string.IsNullOrEmpty(l.text)).Select(l => l.name + ": " + l.text.Replace("\n", " / ")).ToList();
+            .Where(l => !string.IsNullOrEmpty(l.text)).Select(l => l.name + ": " + l.text.Replace("\n", " / "))
+            .Concat(widget.GetComponentsInChildren<UIProgressBar>().Where(b => !(b is UIScrollBar)).Select(b => b.name + ": " + b.value.ToString("0.##"))).ToList();
         if (texts.Count > 0) sb.AppendLine("  [" + widget.GetType().Name + "] " + string.Join(" | ", texts));
     }
 }

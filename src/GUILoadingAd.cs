@@ -17,8 +17,8 @@ public class GUILoadingAd : MonoBehaviour
 
     void Update()
     {
-        // Once time runs out, it either gives up or moves to the next system; showTime is not
-        // reset, so every later frame moves on again until the list ends.
+        // Once time runs out, it either gives up or moves to the next system, which gets its own
+        // LifeTime.
         if (Time.unscaledTime - showTime > LifeTime)
         {
             // With ExclusiveAd only the first system is tried.
@@ -30,6 +30,7 @@ public class GUILoadingAd : MonoBehaviour
             }
             else
             {
+                showTime = Time.unscaledTime;
                 CheckADSystems();
             }
         }

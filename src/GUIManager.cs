@@ -738,7 +738,7 @@ public class GUIManager : MonoBehaviour
     public static void ShowStandardMessage(STANDARD_MSG msg)
     {
         // The shop shown (Shop or ShopEn by language), which the branches below scroll.
-        WidgetShop w = CurrentPopup?.PopupWidget as WidgetShop;
+        WidgetShop w = CurrentPopup != null ? CurrentPopup.PopupWidget as WidgetShop : null;
 
         switch (msg)
         {

@@ -342,8 +342,8 @@ public class GUIShopItemContainer : MonoBehaviour
         switch (MyType)
         {
             case Type.VideoChest:
-                // A negative difference means the cooldown is over.
-                if (GameManager.Client.nxt_vid_chest_time - GameManager.CurrentTimeRough < 0)
+                // A zero or negative difference means the cooldown is over.
+                if (GameManager.Client.nxt_vid_chest_time - GameManager.CurrentTimeRough <= 0)
                 {
                     lblPrice.color = Color.yellow;
                     btnMe.isEnabled = true;
@@ -360,7 +360,7 @@ public class GUIShopItemContainer : MonoBehaviour
 
                 break;
             case Type.VideoGold:
-                if (GameManager.Client.nxt_vid_gold_time - GameManager.CurrentTimeRough < 0)
+                if (GameManager.Client.nxt_vid_gold_time - GameManager.CurrentTimeRough <= 0)
                 {
                     lblPrice.color = Color.yellow;
                     btnMe.isEnabled = true;
@@ -376,7 +376,7 @@ public class GUIShopItemContainer : MonoBehaviour
                 lblPrice.fontSize = 23;
                 break;
             case Type.VideoMoney:
-                if (GameManager.Client.nxt_vid_money_time - GameManager.CurrentTimeRough < 0)
+                if (GameManager.Client.nxt_vid_money_time - GameManager.CurrentTimeRough <= 0)
                 {
                     lblPrice.color = Color.yellow;
                     btnMe.isEnabled = true;

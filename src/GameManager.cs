@@ -148,6 +148,7 @@ public class GameManager : MonoBehaviour
 		switch (GUIManager.CurrentSection.Section) {
 		#region Splash Screen
 		case SECTION.SplashScreen:
+			GUIManager.Section<WidgetSplashScreen> ().SetPercent (LoadingStepNo * LoadingStepWeight);
 			if (AllDataGatheredFromServer) {
 				// The splash only ends once server data is in and the wait has counted down below
 				// zero.
@@ -157,9 +158,6 @@ public class GameManager : MonoBehaviour
 				} else {
 					WaitAtSplash -= Time.deltaTime;
 				}
-			} else {
-
-				GUIManager.Section<WidgetSplashScreen> ().SetPercent (LoadingStepNo * LoadingStepWeight);
 			}
 			break;
 		#endregion

@@ -50,6 +50,7 @@ public class PacketManager : MonoBehaviour
 	private static PacketManager Me = null;
 	private static Queue PacketQueue = new Queue();
 	private static int MaxLeaderBoardUsers = 100;
+	private static int MissionTrophyTaken = 0;
 
 	private float Timer = 0;
 	private int Retry = 0;
@@ -766,7 +767,7 @@ public class PacketManager : MonoBehaviour
 			ZenrilorAnalytics.AddTag("lose_no", 1);
 		}
 		
-		client.trophy += missionTrophy + 10;
+		client.trophy += missionTrophy + MissionTrophyTaken;
 		client.money += (missionPrize + MissionManager.MultiKillMoney);
 
 		if (MissionManager.PlayerMultiKillNo >= 2)
@@ -802,7 +803,8 @@ public class PacketManager : MonoBehaviour
 	{
 		GameClient client = GameManager.Client;
 
-		client.trophy = Mathf.Max(client.trophy - 10, 0);
+		MissionTrophyTaken = Mathf.Min(client.trophy, 10);
+		client.trophy -= MissionTrophyTaken;
 
 		ClientUpdate("trophy");
 	}
@@ -993,7 +995,7 @@ public class PacketManager : MonoBehaviour
 			Dictionary<string, object> sendDic = new Dictionary<string, object>();
 			AddPacket(new Packet("PUT", PacketType.Online, "client_inv/" + inviteID + "/" + CommonDB.InviteRedeemGold, null, sendDic, delegate(string body)
 			{
-				if (body == "none")
+				if (body == null || body == "none")
 				{
 					GUIManager.ShowToast(GameDic.tr(Dic.inv_incorrect_id), 1);
 					return;

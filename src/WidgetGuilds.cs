@@ -326,6 +326,9 @@ public class WidgetGuilds : MenuWidget
             }
         }
 
+        for (int i = messages.Count; i < ChatItemList.Length; i++)
+            ChatItemList[i].gameObject.SetActive(false);
+
         // Setting the spring target to the origin scrolls the list back to its start after each
         // refresh.
         springChat.target = new Vector3(0f, 0f, 0f);
@@ -358,9 +361,9 @@ public class WidgetGuilds : MenuWidget
             {
                 item.gameObject.SetActive(true);
 
-                // The unit index is clamped to the last entry of AllUnits, so an index past the
-                // end shows the last card instead of indexing out of range.
-                CommonDB.UnitData unit = CommonDB.AllUnits[Mathf.Min(int.Parse(UnitIdx), CommonDB.AllUnits.Length - 1)];
+                // The unit index is clamped to the entries of AllUnits, so an index out of range
+                // shows the first or last card.
+                CommonDB.UnitData unit = CommonDB.AllUnits[Mathf.Clamp(int.Parse(UnitIdx), 0, CommonDB.AllUnits.Length - 1)];
 
                 item.lblSenderName.text = GUIManager.LangFix(SenderName);
                 item.lblRecievedCards.text = ReceivedCards;
@@ -382,6 +385,9 @@ public class WidgetGuilds : MenuWidget
                 }
             }
         }
+
+        for (int i = aids.Count; i < AidItemList.Length; i++)
+            AidItemList[i].gameObject.SetActive(false);
 
         springAid.target = new Vector3(0f, 0f, 0f);
         springAid.enabled = true;

@@ -149,8 +149,6 @@ public class WidgetHome : MenuWidget
         // visible from an earlier one.
         if (CommonDB.SpecialEvent == "Noruz") objNorouz.gameObject.SetActive(true);
         else objNorouz.gameObject.SetActive(false);
-
-        lbltrophy.text = $"{GameManager.Client.trophy:N0}";
     }
 
     public void InitializeChests()
@@ -169,6 +167,7 @@ public class WidgetHome : MenuWidget
         var currentArena = CommonDB.Arenas[CommonDB.TrophyToArena((int) GameManager.Client.trophy)];
         lblArenaName.text = currentArena.Name + " ";
         lblArenaName.text = currentArena.Name;
+        lbltrophy.text = $"{GameManager.Client.trophy:N0}";
 
         iconArena.spriteName = string.Format("Mission ({0})", currentArena.SprNo);
 

@@ -25,9 +25,15 @@ public class WidgetOnlineSearch : MenuWidget
         objWaiting.SetActive(true);
         // Needs an AudioSource on the same object.
         this.GetComponent<AudioSource>().Play();
-        // Waits between half a second and three seconds before requesting an opponent. Closing the
-        // screen does not cancel this Invoke.
+        // Waits between half a second and three seconds before requesting an opponent; Hide cancels
+        // the request.
         Invoke("StartAIMatch", Random.Range(0.5f, 3));
+    }
+    // ================================================================================
+    public override void Hide()
+    {
+        CancelInvoke("StartAIMatch");
+        base.Hide();
     }
     // ================================================================================
     void StartAIMatch()

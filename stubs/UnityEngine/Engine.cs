@@ -113,6 +113,9 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour target, string method, float time) =>
             invokes.Add(new Invocation { target = target, method = method, time = Time.time + time });
 
+        internal static void CancelInvoke(MonoBehaviour target, string method) =>
+            invokes.RemoveAll(i => i.target == target && i.method == method);
+
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             var co = new Coroutine { owner = owner };
