@@ -90,8 +90,12 @@ public static class Program
     {
         int dot = handler.LastIndexOf('.');
         var target = Target(handler.Substring(0, dot));
-        var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-            .FirstOrDefault(m => m.Name == handler.Substring(dot + 1) && m.GetParameters().Length == args.Length)
+        // A touch reaches only the UI: components under the GUI's UI root, and their public methods (the engine's aside).
+        var under = (target as Component)?.transform;
+        while (under != null && under != GUIManager.Me._UIRoot) under = under.parent;
+        if (under == null) throw new ArgumentException(handler.Substring(0, dot) + " is not on the UI");
+        var method = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+            .FirstOrDefault(m => m.Name == handler.Substring(dot + 1) && m.GetParameters().Length == args.Length && m.DeclaringType.Assembly == typeof(GameManager).Assembly)
             ?? throw new ArgumentException("no handler " + handler + " with " + args.Length + " arguments");
         // A handler the scene puts on a button of its own (Scene.Buttons) is reached only while that button shows.
         if (Scene.Buttons.TryGetValue(target.GetType().Name + "." + method.Name, out var shown) && !shown.activeInHierarchy) throw new ArgumentException(handler + ": its button is not on the screen");

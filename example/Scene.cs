@@ -161,7 +161,6 @@ public static class Scene
             Popup<WidgetShop>(ui, POPUP.ShopEn),
             Popup<WidgetStartPopup>(ui, POPUP.StartPopup),
             Popup<WidgetSure>(ui, POPUP.Sure),
-            Popup<WidgetUnlockSooner>(ui, POPUP.None),
         };
         var aid = (WidgetRequestCard)gui.PopupStructs.First(p => p.Popup == POPUP.Aid).PopupWidget;
         aid.SampleCard = Card(aid.transform);
@@ -210,15 +209,22 @@ public static class Scene
         sample.AddComponent<GUIAvatar>();
         avatars.SampleAvatar = sample;
         avatars.AvatarIndicator = Add<GUIAvatarIndic>(avatars.transform);
-        foreach (var text in new[] {
+        Texts(dic,
             "commander_av=avatar_{0}", "my_level=Level {0}", "my_trophy_2=Trophies: {0}",
             "restore_incorrect_id=Incorrect restore code", "restart_to_take_effect=Restart the game to take effect",
             "account_locked=This account is locked", "inv_main_content=Redeem a friend's invite code and get {0} gold",
             "inv_my_code=This is your own code", "inv_success=Invite code redeemed: {0} gold", "inv_incorrect_id=Incorrect code",
-            "inv_used_before=You have redeemed an invite code before" })
+            "inv_used_before=You have redeemed an invite code before");
+    }
+
+    /// <summary>Gives both languages the texts ("key=text", the key a Dic name): English, and Persian the same as its placeholder until it is translated.</summary>
+    static void Texts(GameDic dic, params string[] texts)
+    {
+        foreach (var text in texts)
         {
             var pair = text.Split(new[] { '=' }, 2);
-            dic.LangEn.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
+            foreach (var lang in new[] { dic.LangEn, dic.LangFa })
+                lang.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
         }
     }
 
@@ -236,14 +242,11 @@ public static class Scene
         foreach (var state in new[] { "One", "Two", "Three" })
             Wiring["GUISettingState.btnState" + state + "_Clicked"] = c => gm.RefreshGraphicsQuality();
         Wiring["GUISettingSlider.Slider"] = c => { ((GUISettingSlider)c).Slider_Changed(); AudioManager.Me.RefreshAudio(); };
-        foreach (var text in new[] {
+        Texts(dic,
             "gift_success=Gift code redeemed: {0} gold", "gift_incorrect=Incorrect gift code", "gift_used=You have used this gift code",
             "app_upgrade_title=New version", "app_upgrade_content=A new version of the game is out", "sys_ok=OK",
-            "sys_upgrade=Upgrade", "sys_continue=Continue", "get_prize=Get the prize", "install_get_prize=Install and get the prize" })
-        {
-            var pair = text.Split(new[] { '=' }, 2);
-            dic.LangEn.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
-        }
+            "sys_upgrade=Upgrade", "sys_continue=Continue", "get_prize=Get the prize", "install_get_prize=Install and get the prize",
+            "no_connection=No connection", "unexpected_error=Something went wrong", "unexpected_error_sys=Something went wrong; the game will close");
     }
 
     /// <summary>The guild screen's three views, each holding its own parts (its buttons reach only while it shows),
@@ -267,8 +270,7 @@ public static class Scene
         Buttons["WidgetGuilds.btnCreateGuild_Clicked"] = g.objCreateGuild;
         foreach (var handler in new[] { "btnSendChat_Clicked", "btnAidRequest_Clicked", "btnExitGuild_Clicked", "ShowChatList", "ShowAidList" })
             Buttons["WidgetGuilds." + handler] = g.objInsideGuild;
-        dic.LangEn.DyTexts.Add(new GameLang.LangText("%my_trophy%") { Value = "Trophies: {0}" });
-        dic.LangEn.DyTexts.Add(new GameLang.LangText("%my_rank%") { Value = "Rank: {0}" });
+        Texts(dic, "my_trophy=Trophies: {0}", "my_rank=Rank: {0}");
     }
 
     static GUINoConnection NoConnection;
@@ -295,14 +297,10 @@ public static class Scene
             shop.DailyScrollPos = 0f; shop.VideoScrollPos = 0.25f; shop.GoldScrollPos = 0.5f; shop.MoneyScrollPos = 0.75f; shop.ChestScrollPos = 1f;
         }
         gui.LoadingAd.gameObject.SetActive(false);
-        foreach (var text in new[] {
+        Texts(dic,
             "not_enough_gold=Not enough gold", "not_enogh_money=Not enough money", "price={0} Toman", "ready=Ready",
             "vid_description=Watch a video", "vid_chest_desc=Free chest", "vid_gold_desc={0} gold", "vid_money_desc={0} money",
-            "sure_ex_header=Exchange", "sure_ex_content=Get {0} money for gold?", "ad_not_available=No video is available now" })
-        {
-            var pair = text.Split(new[] { '=' }, 2);
-            dic.LangEn.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
-        }
+            "sure_ex_header=Exchange", "sure_ex_content=Get {0} money for gold?", "ad_not_available=No video is available now");
     }
 
     /// <summary>Handlers ("Class.method") whose button the scene holds: a tap reaches them only while it shows.</summary>
@@ -317,9 +315,20 @@ public static class Scene
     }
 
     /// <summary>Home's chest slot sample, daily and victory chest states, the chest popup's states, the
-    /// upgrade popup's buttons with their labels, the opening chest's curve, and the texts they show.</summary>
+    /// upgrade popup's buttons with their labels, the opening chest's curve, the card rows, and the texts they show.</summary>
     static void HomeChestsCards(GUIManager gui, GameDic dic)
     {
+        // The store cards in a row 150 apart, the deck's eight in a row below 130 apart, an arena's cards in rows of four.
+        var cards = (WidgetCards)gui.SectionStructs.First(s => s.Section == SECTION.Cards).SectionWidget;
+        cards.InitPos = new Vector3(-500, 40, 0);
+        cards.ItemDistant = 150;
+        cards.InitPosDeck = new Vector3(-455, 0, 0);
+        cards.ItemDistantDeck = 130;
+        var arenas = (WidgetArenas)gui.SectionStructs.First(s => s.Section == SECTION.Arenas).SectionWidget;
+        arenas.InitPos = new Vector3(250, 120, 0);
+        arenas.ItemDistantX = 100;
+        arenas.ItemDistantY = 120;
+
         var home = (WidgetHome)gui.SectionStructs.First(s => s.Section == SECTION.Home).SectionWidget;
         var slot = home.SampleChestSlot;
         slot.StartUnlock = State(slot.transform, "StartUnlock", "Start unlock");
@@ -356,16 +365,12 @@ public static class Scene
 
         gui.OpeningChestEffect.curvChest = new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.1f, 1), new Keyframe(0.2f, -1), new Keyframe(0.3f, 0));
 
-        foreach (var text in new[] {
-            "another_chest_running=Another chest is unlocking", "not_enough_gold=Not enough gold", "not_enogh_money=Not enough money",
+        Texts(dic,
+            "another_chest_running=Another chest is unlocking",
             "max_upgrade=This card is at its highest level", "already_in_deck=This card is already in the deck", "rank_icon=Rank {0}",
             "txt_power={0}: {1:0.#}", "txt_plus= (+{0:0.#})", "txt_health=Health: {0:0.#}", "txt_target=Target: {0}", "txt_path=Moves on: {0}",
             "txt_speed=Speed: {0}", "txt_range=Range: {0}", "txt_count=Count: {0}", "txt_damage_rad=Damage radius: {0}",
-            "single_target=Single target", "txt_rof=Fires every {0:0.##} s", "ground=Ground", "air=Air", "ground_and_air=Ground and air" })
-        {
-            var pair = text.Split(new[] { '=' }, 2);
-            dic.LangEn.DyTexts.Add(new GameLang.LangText("%" + pair[0] + "%") { Value = pair[1] });
-        }
+            "single_target=Single target", "txt_rof=Fires every {0:0.##} s", "ground=Ground", "air=Air", "ground_and_air=Ground and air");
     }
 
     /// <summary>A level scene: what it holds for the mission (the lanes and poses sit on MissionManager).</summary>
@@ -393,7 +398,8 @@ public static class Scene
     /// effect samples, the action widget's parts and the loading screen's splash.</summary>
     static void Mission(MissionManager mission, GUIManager gui, SpecialEffectManager effects, GameDic dic)
     {
-        dic.LangEn.DyTexts.Add(new GameLang.LangText("%slot_is_full%") { Value = "All chest slots are full" });
+        Texts(dic, "slot_is_full=All chest slots are full", "txt_Victory=Victory", "txt_Defeat=Defeat", "txt_Draw=Draw",
+            "permission_denied=Permission denied");
         var root = mission.transform;
         var cam = root.GetComponentInChildren<MissionCamera>();
         cam.Cam.transform.SetParent(cam.transform, false);
@@ -472,6 +478,9 @@ public static class Scene
         var ending = (WidgetMissionEnding)gui.SectionStructs.First(s => s.Section == SECTION.MissionEnding).SectionWidget;
         ending.Stars = Enumerable.Range(0, 3).Select(i => Child(ending.transform, "Star " + i).transform).ToArray();
         ending.Fireworks = Enumerable.Range(0, 3).Select(i => Add<ParticleSystem>(ending.transform, "Firework " + i)).ToArray();
+        // The chest won shows on the chest's backdrop, which shows on a win alone.
+        ending.iconChest.transform.SetParent(ending.BackChest.transform, false);
+        ending.lblChest.transform.SetParent(ending.BackChest.transform, false);
         var loading = (WidgetLoadMission)gui.SectionStructs.First(s => s.Section == SECTION.LoadMission).SectionWidget;
         loading.RaceTextures = new[] { new Texture() };
     }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net;
 using System.Reflection;
 using Newtonsoft.Json;
@@ -21,7 +20,7 @@ public class AccountTests : IDisposable
 
     public void Dispose()
     {
-        ClosePopups();
+        Game.Home();
         GameManager.Client.MongoClient = player;
         GameManager.Client.UpdateLocalClient();
         GameManager.Client.SaveToPrefs();
@@ -56,27 +55,12 @@ public class AccountTests : IDisposable
         return loaded;
     }
 
-    /// <summary>Ends the server stand-in the test started (it has exited when another one holds the port).</summary>
-    static void Stop(System.Diagnostics.Process server)
-    {
-        if (server.HasExited) return;
-        server.Kill();
-        server.WaitForExit();
-    }
-
-    static void ClosePopups()
-    {
-        for (int i = 0; i < 5 && GUIManager.CurrentPopup != null && GUIManager.CurrentPopup.PopupWidget.gameObject.activeInHierarchy; i++)
-            Game.Type("back", "wait 1");
-    }
-
     static string Toast => GUIManager.Me.ToastScreen.gameObject.activeInHierarchy ? GUIManager.Me.ToastScreen.lblMainText.text : null;
 
     [Fact]
     public void NewPlayerIsCreatedOnTheServerAndAReturningPlayerKeepsItsDataAndUpdatesIt()
     {
-        var server = Game.StartServer();
-        try
+        Game.WithServer(() =>
         {
             NewPlayer();
             string id = GameClient.MainId;
@@ -89,14 +73,13 @@ public class AccountTests : IDisposable
             Assert.Equal(id, GameClient.MainId);
             Assert.Equal(1234, (int)GameManager.Client.gold);
             Assert.Equal(1234, (int)OnServer(id).gold);
-        }
-        finally { Stop(server); }
+        });
     }
 
     [Fact]
     public void ProfileShowsNameCodeTrophiesAndLevel()
     {
-        ClosePopups();
+        Game.Home();
         GameManager.Client.trophy = 123;
         Game.Type("tap GUITopContainer.btnClient_Clicked");
 
@@ -110,11 +93,10 @@ public class AccountTests : IDisposable
     [Fact]
     public void ChangedNameIsUnmarkedShownAndSavedAndAnEmptyNameIsRefused()
     {
-        var server = Game.StartServer();
-        try
+        Game.WithServer(() =>
         {
             NewPlayer();
-            ClosePopups();
+            Game.Home();
             Game.Type("tap GUITopContainer.btnClient_Clicked", "tap WidgetClientProperties.btnChangeName_Clicked",
                 "type WidgetChangeName.lblInput Bob: the #1", "tap WidgetChangeName.btnOK_Clicked");
             Assert.Equal("Bob the 1", GUIManager.Me.TopWidget.lblClientName.text);
@@ -124,32 +106,28 @@ public class AccountTests : IDisposable
             Assert.False(GUIManager.Popup<WidgetChangeName>().btnOK.isEnabled);
             Assert.Throws<ArgumentException>(() => Game.Type("tap WidgetChangeName.btnOK_Clicked"));
             Assert.Equal("Bob the 1", GameManager.Client.name);
-        }
-        finally { Stop(server); }
+        });
     }
 
     [Fact]
     public void SelectedAvatarIsSavedAndShown()
     {
-        var server = Game.StartServer();
-        try
+        Game.WithServer(() =>
         {
             NewPlayer();
-            ClosePopups();
+            Game.Home();
             int avatar = (GameManager.Client.avatar_no + 1) % 15;
             Game.Type("tap WidgetHome.btnAvatar_Clicked", "tap WidgetSelectAvatar.Avatars[" + avatar + "].btnClicked", "tap WidgetSelectAvatar.btnOk_Clicked");
             Assert.Equal(avatar, GameManager.Client.avatar_no);
             Assert.Equal("avatar_" + avatar, GUIManager.Popup<WidgetClientProperties>().iconAvatar.spriteName);
             Assert.Equal(avatar, OnServer(GameClient.MainId).avatar_no);
-        }
-        finally { Stop(server); }
+        });
     }
 
     [Fact]
     public void RestoreCodeBringsBackAnotherAccountAndRefusesWrongAndOwnCodes()
     {
-        var server = Game.StartServer();
-        try
+        Game.WithServer(() =>
         {
             NewPlayer();
             PacketManager.ClientChangeName("Alice");
@@ -157,7 +135,7 @@ public class AccountTests : IDisposable
             NewPlayer();
             PacketManager.ClientChangeName("Bob");
             Engine.Run(0.5f);
-            ClosePopups();
+            Game.Home();
 
             Game.Type("tap GUITopContainer.btnClient_Clicked", "tap WidgetClientProperties.btnManualRecovery_Clicked");
             Assert.Equal(GameClient.MainUsername, GUIManager.Popup<WidgetSaveRestore>().lblMyCode.text);
@@ -176,21 +154,29 @@ public class AccountTests : IDisposable
             Assert.Equal("Alice", GUIManager.Me.TopWidget.lblClientName.text);
             Assert.Equal(aliceId, GameClient.MainId);
             Assert.Equal(aliceCode, GameClient.MainUsername);
-        }
-        finally { Stop(server); }
+        });
     }
 
     [Fact]
     public void InviteCodeIsRedeemedOnceForGoldAndRefusesWrongAndOwnCodes()
     {
-        var server = Game.StartServer();
-        try
+        // Offline the request fails: another player's code is refused and pays nothing.
+        Game.Home();
+        GameManager.Client.inv_redeem = false;
+        int before = GameManager.Client.gold;
+        Game.Type("tap GUITopContainer.btnClient_Clicked", "tap WidgetClientProperties.btnInviteFriend_Clicked",
+            "type WidgetInviteCode.lblInput " + GameClient.ClientNoToInvID(GameClient.MainNo + 1), "tap WidgetInviteCode.btnRedeem_Clicked", "wait 0.5");
+        Assert.Equal(GameDic.tr(Dic.inv_incorrect_id), Toast);
+        Assert.Equal(before, (int)GameManager.Client.gold);
+        Assert.False(GameManager.Client.inv_redeem);
+
+        Game.WithServer(() =>
         {
             NewPlayer();
             string inviterCode = GameClient.ClientNoToInvID(GameClient.MainNo);
             NewPlayer();
             GameManager.Client.inv_redeem = false;
-            ClosePopups();
+            Game.Home();
             int gold = GameManager.Client.gold;
 
             Game.Type("tap GUITopContainer.btnClient_Clicked", "tap WidgetClientProperties.btnInviteFriend_Clicked");
@@ -209,16 +195,13 @@ public class AccountTests : IDisposable
                 "type WidgetInviteCode.lblInput " + inviterCode, "tap WidgetInviteCode.btnRedeem_Clicked");
             Assert.Equal(GameDic.tr(Dic.inv_used_before), Toast);
             Assert.Equal(gold + CommonDB.InviteRedeemGold, (int)GameManager.Client.gold);
-        }
-        finally { Stop(server); }
+        });
     }
 
     [Fact]
     public void LaterUpdatesSetAndAddTheClientsValuesAndALockedAccountShowsTheLockedDialog()
     {
-        var server = Game.StartServer();
-        var stdout = Console.Out;
-        try
+        Game.WithServer(() =>
         {
             NewPlayer();
             string id = GameClient.MainId;
@@ -232,19 +215,13 @@ public class AccountTests : IDisposable
             Assert.Equal(gold + 25, (int)OnServer(id).gold);
 
             Operator(id, new { locked = true });
-            var output = new StringWriter();
-            Console.SetOut(output);
-            PacketManager.ClientLaterUpdate();
-            Engine.Run(0.5f);
-            Console.SetOut(stdout);
-            Assert.Contains("[android] showExitMessage: " + id + " | " + GameDic.tr(Dic.account_locked), output.ToString());
+            Assert.Contains("[android] showExitMessage: " + id + " | " + GameDic.tr(Dic.account_locked), SettingsTests.Device(() =>
+            {
+                PacketManager.ClientLaterUpdate();
+                Engine.Run(0.5f);
+            }));
             Assert.Equal(gold + 25, (int)GameManager.Client.gold);
-        }
-        finally
-        {
-            Console.SetOut(stdout);
-            Stop(server);
-        }
+        });
     }
 
     /// <summary>What the game's operators queue on the server for a client (PUT later/{id}).</summary>

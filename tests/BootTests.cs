@@ -1,5 +1,3 @@
-using System.IO;
-using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,6 +12,7 @@ public class BootTests
         Assert.StartsWith("section: Home", Game.BootScreen);
         Assert.True(System.Text.RegularExpressions.Regex.IsMatch(Game.BootScreen,
             @"\[GUITopContainer\] lblClientName: Commander \d+ \| lblClientLevel: 1 \| lblGold: 50 \| lblMoney: 500"), Game.BootScreen);
-        Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "playerprefs.txt")));
+        // The splash bar full once the data is in.
+        Assert.Equal(1f, GUIManager.Section<WidgetSplashScreen>().progress.value);
     }
 }

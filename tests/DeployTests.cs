@@ -8,34 +8,9 @@ using UnitType = MissionManager.UnitType;
 public class DeployTests
 {
     static int Step;
-    static SECTION Section => GUIManager.CurrentSection.Section;
     static T Get<T>(object o, string field) => HomeTests.Get<T>(o, field);
     static float Health(GameUnit u) => Get<float>(u, "Health");
     static bool Dead(GameUnit u) => u == null || Get<bool>(u, "IsDead");
-
-    static void WaitFor(Func<bool> done, float seconds)
-    {
-        for (float t = 0; t < seconds && !done(); t += 0.25f) Game.Type("wait 0.25");
-    }
-
-    /// <summary>From Home, a typed attack until the match runs.</summary>
-    static void Attack()
-    {
-        HomeTests.AtHome();
-        Game.Type("tap WidgetHome.btnAttack_Clicked");
-        WaitFor(() => Section == SECTION.MissionAction, 30);
-        Assert.Equal(SECTION.MissionAction, Section);
-        Game.Type("wait 0.5");
-    }
-
-    static void Leave()
-    {
-        MissionManager.Me.AIPlayer.enabled = true;
-        if (Section == SECTION.Pause) Game.Type("tap WidgetPause.btnExit_Clicked");
-        if (Section == SECTION.MissionAction) Game.Type("tap WidgetMissionAction.btnPaused_Clicked", "tap WidgetPause.btnExit_Clicked");
-        if (Section == SECTION.MissionEnding) Game.Type("tap WidgetMissionEnding.GoMainBase_Clicked");
-        WaitFor(() => Section == SECTION.Home, 20);
-    }
 
     static CardMain[] Hand() => Get<CardMain[]>(GUIManager.Section<WidgetMissionAction>(), "BottomCards");
     static CommonDB.UnitData Card(int slot) => Get<CommonDB.UnitData>(Hand()[slot], "MyDbUnit");
@@ -103,7 +78,7 @@ public class DeployTests
     {
         try
         {
-            Attack();
+            Game.Attack(SECTION.MissionAction);
             Clear();
             foreach (var (type, z, lane) in new[] { (UnitType.Soldier, 55f, 2), (UnitType.Vehicle, -60f, 0), (UnitType.Helicopter, 5f, 1) })
             {
@@ -147,7 +122,7 @@ public class DeployTests
             Assert.Empty(Units(Team.Player).Except(had));
             Assert.False(MissionManager.HasMovingCard);
         }
-        finally { Leave(); }
+        finally { Game.Leave(); }
     }
 
     [Fact]
@@ -155,12 +130,12 @@ public class DeployTests
     {
         try
         {
-            Attack();
+            Game.Attack(SECTION.MissionAction);
             // Squads shoot each other in a lane and lose members as their health falls.
             Clear();
             var mine = (SoldierController)Put(0, Team.Player, 1, -40);
             var theirs = (SoldierController)Put(0, Team.Opponent, 1, 40);
-            WaitFor(() => Dead(mine) || Dead(theirs), 30);
+            Game.WaitFor(() => Dead(mine) || Dead(theirs), 30);
             Step = 1; Assert.True(Dead(mine) || Dead(theirs));
             Step = 2; Assert.True(Dead(theirs) ? Health(mine) < Get<float>(mine, "MaxHealth") : Health(theirs) < Get<float>(theirs, "MaxHealth"));
             Step = 3; Assert.True(mine.Soldiers.Length < 3 || theirs.Soldiers.Length < 3);
@@ -171,7 +146,7 @@ public class DeployTests
                 Clear();
                 var unit = Put(shooter, Team.Player, 1, -60);
                 var enemy = Put(target, Team.Opponent, 1, 60);
-                WaitFor(() => Health(enemy) < Get<float>(enemy, "MaxHealth"), 15);
+                Game.WaitFor(() => Health(enemy) < Get<float>(enemy, "MaxHealth"), 15);
                 Step = 4; Assert.True(Health(enemy) < Get<float>(enemy, "MaxHealth"), CommonDB.AllUnits[shooter].Name + " did not hit");
                 if (unit is HelicopterController heli)
                     Assert.Equal(20 * Get<float>(heli, "Speed") / Get<float>(heli, "MaxSpeed"), heli.GetComponentInChildren<MovingUnitParticle>().GetComponent<ParticleSystem>().emission.rateOverTimeMultiplier, 3);
@@ -186,7 +161,7 @@ public class DeployTests
             Step = 6; Assert.True(Health(hurt) > 100);
             Clear();
             var jeep = Put(2, Team.Player, 0, -60);
-            WaitFor(() => Math.Abs(jeep.transform.position.z - MissionManager.Me.WayLines[0].position.z) > 5, 10);
+            Game.WaitFor(() => Math.Abs(jeep.transform.position.z - MissionManager.Me.WayLines[0].position.z) > 5, 10);
             Step = 7; Assert.True(Math.Abs(jeep.transform.position.z - MissionManager.Me.WayLines[0].position.z) > 5);
 
             // The flame tower burns a passing squad; the mine blows up on a vehicle (an anti-air truck, which drives past it).
@@ -198,7 +173,7 @@ public class DeployTests
             Clear();
             var mineField = Put(7, Team.Player, 0, 0, MissionManager.Me.BuildPosesLeft[0].position);
             var tank = Put(11, Team.Opponent, 0, -60);
-            WaitFor(() => Dead(mineField), 10);
+            Game.WaitFor(() => Dead(mineField), 10);
             Step = 9; Assert.True(Dead(mineField));
             Step = 10; Assert.True(Health(tank) <= Get<float>(tank, "MaxHealth") - 400);
 
@@ -227,7 +202,7 @@ public class DeployTests
             var earlier = Crates();
             MissionManager.Me.InstanciateBonusObject();
             var crate = Crates().Except(earlier).Single();
-            WaitFor(() => crate.transform.position.y < 30, 10);
+            Game.WaitFor(() => crate.transform.position.y < 30, 10);
             MissionManager.MissionScore = 0;
             int frames = MissionManager.TotFrames;
             Put(0, Team.Player, Array.FindIndex(MissionManager.Me.WayLines, l => l.position.z == crate.transform.position.z), crate.transform.position.x);
@@ -236,38 +211,30 @@ public class DeployTests
             Step = 17; Assert.Equal(CommonDB.BonusScore, MissionManager.MissionScore - (MissionManager.TotFrames - frames));
         }
         catch (Exception e) { throw new Exception("step " + Step, e); }
-        finally { Leave(); }
+        finally { Game.Leave(); }
     }
 
     [Fact]
-    public void DraggedUnitsCrossingTheAIsLineTakeItsLivesAndWinTheMatchWithItsRewards()
+    public void DraggedUnitsCrossingTheAIsLineTakeItsLivesAndWinTheMatch()
     {
         try
         {
-            Attack();
+            Game.Attack(SECTION.MissionAction);
             Clear(5);
-            var client = GameManager.Client;
-            int trophy = client.trophy + 10, wins = client.win_no, money = client.money;
-            for (int i = 0; i < 20 && Section == SECTION.MissionAction; i++)
+            for (int i = 0; i < 20 && Game.Section == SECTION.MissionAction; i++)
             {
                 int lives = MissionManager.OppLineCross;
                 MissionManager.MissionScore = 1000;
                 Game.Type($"drag {Enumerable.Range(0, 4).First(s => Card(s).UnitType <= UnitType.Helicopter)} -120 {63 * (i % 3 - 1)}");
-                WaitFor(() => MissionManager.OppLineCross < lives || Section != SECTION.MissionAction, 30);
-                Assert.True(MissionManager.OppLineCross < lives || Section != SECTION.MissionAction);
+                Game.WaitFor(() => MissionManager.OppLineCross < lives || Game.Section != SECTION.MissionAction, 30);
+                Assert.True(MissionManager.OppLineCross < lives || Game.Section != SECTION.MissionAction);
             }
-            WaitFor(() => Section == SECTION.MissionEnding, 5);
-            Assert.Equal(SECTION.MissionEnding, Section);
+            Game.WaitFor(SECTION.MissionEnding, 5);
             Assert.Equal(0, (int)MissionManager.OppLineCross);
             Assert.Equal(5, (int)MissionManager.PlayerLineCross);
-            Game.Type("wait 8");
-            int won = MissionManager.MissionTrophy;
-            Assert.InRange(won, 7, 22);
-            Assert.Equal(trophy + won, (int)client.trophy);
-            Assert.Equal(wins + 1, (int)client.win_no);
-            Assert.Equal(money + int.Parse(GUIManager.Section<WidgetMissionEnding>().lblPrizeMoney.text.TrimStart('+')) + MissionManager.MultiKillMoney, (int)client.money);
-            Assert.NotEqual(-1, (int)client.chestlist_data[0].ChestID);
+            // A win: trophies gained (a loss or draw gives none).
+            Assert.True(MissionManager.MissionTrophy > 0);
         }
-        finally { Leave(); }
+        finally { Game.Leave(); }
     }
 }

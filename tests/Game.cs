@@ -4,6 +4,7 @@ using System.IO;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
+using Xunit;
 
 /// <summary>The game, booted once a test run through the example's scene code, on a fresh data folder.</summary>
 static class Game
@@ -52,10 +53,71 @@ static class Game
         throw new Exception("the server stand-in did not start");
     }
 
+    /// <summary>Ends the server stand-in a test started (it has exited when another one holds the port).</summary>
     public static void StopServer(Process server)
     {
-        server.Kill();
+        if (!server.HasExited) server.Kill();
         server.WaitForExit();
+    }
+
+    /// <summary>Runs a test's steps with the server stand-in up; Home is shown again before it stops.</summary>
+    public static void WithServer(Action steps)
+    {
+        Boot();
+        var server = StartServer();
+        try { steps(); }
+        finally
+        {
+            Home();
+            StopServer(server);
+        }
+    }
+
+    /// <summary>Home shown, with no popup and no chest opening left by an earlier test.</summary>
+    public static void Home()
+    {
+        Boot();
+        GUIManager.Me.OpeningChestEffect.gameObject.SetActive(false);
+        for (int i = 0; i < 5 && GUIManager.CurrentPopup != null && GUIManager.CurrentPopup.PopupWidget.gameObject.activeInHierarchy; i++)
+            Type("back", "wait 1");
+        GUIManager.GoToSection(SECTION.Home);
+        Type("wait 1");
+    }
+
+    public static SECTION Section => GUIManager.CurrentSection.Section;
+
+    /// <summary>Runs the game a quarter second at a time until done, at most the seconds given.</summary>
+    public static void WaitFor(Func<bool> done, float seconds = 20)
+    {
+        for (float t = 0; t < seconds && !done(); t += 0.25f) Type("wait 0.25");
+    }
+
+    public static void WaitFor(SECTION section, float seconds = 20)
+    {
+        WaitFor(() => Section == section, seconds);
+        Assert.True(section == Section, section + " expected, shown: " + Scene.Describe());
+    }
+
+    /// <summary>From Home, a typed attack up to the section given (the versus screen, or the match running).</summary>
+    public static void Attack(SECTION upTo = SECTION.MissionStarting)
+    {
+        HomeTests.AtHome();
+        Type("tap WidgetHome.btnAttack_Clicked");
+        Assert.Equal(SECTION.OnlineSearch, Section);
+        WaitFor(upTo, 30);
+        // The section is current at once; its widget takes its data once the previous one has hidden.
+        Type("wait 0.5");
+    }
+
+    /// <summary>Back to Home from the match or its end screen.</summary>
+    public static void Leave()
+    {
+        MissionManager.Me.AIPlayer.enabled = true;
+        if (Section == SECTION.LoadMission || Section == SECTION.MissionStarting) WaitFor(SECTION.MissionAction);
+        if (Section == SECTION.Pause) Type("tap WidgetPause.btnExit_Clicked");
+        if (Section == SECTION.MissionAction) Type("tap WidgetMissionAction.btnPaused_Clicked", "tap WidgetPause.btnExit_Clicked");
+        if (Section == SECTION.MissionEnding) Type("tap WidgetMissionEnding.GoMainBase_Clicked");
+        WaitFor(SECTION.Home);
     }
 }
 

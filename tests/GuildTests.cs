@@ -7,8 +7,11 @@ using Xunit;
 
 /// <summary>The guild jobs from Home's guild button, against the server stand-in; other players are
 /// other devices' plain requests to it.</summary>
-public class GuildTests
+public class GuildTests : IDisposable
 {
+    /// <summary>The player in no guild again after each test.</summary>
+    public void Dispose() => GameManager.Client.guildId = "none";
+
     /// <summary>Another device's request to the server stand-in (the path after /api/).</summary>
     internal static string Request(string path, object body = null)
     {
@@ -35,13 +38,10 @@ public class GuildTests
         GameClient.MainId = (string)JObject.Parse(body)["client_id"];
     }
 
-    /// <summary>Home with no popup, the player in no guild, the guild search box empty: where each test starts and ends.</summary>
+    /// <summary>Home with no popup, the player in no guild, the guild search box empty: where each test starts.</summary>
     internal static void AtHome()
     {
-        for (int i = 0; i < 5 && GUIManager.CurrentPopup != null && GUIManager.CurrentPopup.PopupWidget.gameObject.activeInHierarchy; i++)
-            Game.Type("back", "wait 1");
-        GUIManager.GoToSection(SECTION.Home);
-        Engine.Run(1f);
+        Game.Home();
         GameManager.Client.guildId = "none";
         GUIManager.Section<WidgetGuilds>().txtSearch.value = "";
     }
@@ -61,9 +61,7 @@ public class GuildTests
     [Fact]
     public void GuildListShowsTheGuildsAndSearchFindsThemByName()
     {
-        Game.Boot();
-        var server = Game.StartServer();
-        try
+        Game.WithServer(() =>
         {
             AtHome();
             string token = Token(), leader = OtherPlayer("Leader " + token, 100);
@@ -87,20 +85,13 @@ public class GuildTests
             Game.Type("type WidgetGuilds.txtSearch nothing " + token, "tap WidgetGuilds.btnSearchGuild_Clicked", "wait 1");
             Assert.Contains("lblNoGuildFounded: No guild found", Scene.Describe());
             Assert.DoesNotContain("lblGuildName", Scene.Describe());
-        }
-        finally
-        {
-            AtHome();
-            Game.StopServer(server);
-        }
+        });
     }
 
     [Fact]
     public void CreatedGuildOpensWithItsNameDescriptionAndThePlayerAsItsMember()
     {
-        Game.Boot();
-        var server = Game.StartServer();
-        try
+        Game.WithServer(() =>
         {
             AtHome();
             PlayerOnServer();
@@ -116,20 +107,13 @@ public class GuildTests
             var guild = GuildOnServer(id);
             Assert.Equal(GameClient.MainId, (string)guild["leader"]);
             Assert.Equal(new[] { GameClient.MainId }, guild["members"].Select(m => (string)m));
-        }
-        finally
-        {
-            AtHome();
-            Game.StopServer(server);
-        }
+        });
     }
 
     [Fact]
     public void JoiningAGuildFromTheListShowsItsMembersByTrophiesAndTheirSum()
     {
-        Game.Boot();
-        var server = Game.StartServer();
-        try
+        Game.WithServer(() =>
         {
             AtHome();
             PlayerOnServer();
@@ -146,20 +130,13 @@ public class GuildTests
                 + " | lblMyGuildMemberCount: 2 / 50 | lblMyGuildScore: " + string.Format("{0:N0}", 100000 + GameManager.Client.trophy), screen);
             Assert.Contains("lblNo: .1 | lblClientName: Leader " + token, screen);
             Assert.Contains("lblNo: .2 | lblClientName: " + GameManager.Client.name, screen);
-        }
-        finally
-        {
-            AtHome();
-            Game.StopServer(server);
-        }
+        });
     }
 
     [Fact]
     public void CardAskedForInTheGuildShowsInItsAidList()
     {
-        Game.Boot();
-        var server = Game.StartServer();
-        try
+        Game.WithServer(() =>
         {
             AtHome();
             PlayerOnServer();
@@ -175,20 +152,17 @@ public class GuildTests
             Assert.Contains("lblCardName: " + CommonDB.AllUnits[card].Name + " | lblSenderName: " + GameManager.Client.name, Scene.Describe());
             Assert.Equal(new[] { GameClient.MainId + ":" + GameManager.Client.name + ":Card:" + card + ":0:0" },
                 GuildOnServer(id)["aids"].Select(a => (string)a));
-        }
-        finally
-        {
-            AtHome();
-            Game.StopServer(server);
-        }
+
+            // Asked with no card picked: the list still shows it, as the first card.
+            Game.Type("tap WidgetGuilds.btnAidRequest_Clicked", "wait 1", "tap WidgetRequestCard.btnOk_Clicked", "wait 1");
+            Assert.Equal(2, Scene.Describe().Split(new[] { "lblSenderName: " }, StringSplitOptions.None).Length - 1);
+        });
     }
 
     [Fact]
-    public void LeavingTheGuildTakesThePlayerOutAndBackToTheGuildList()
+    public void LeavingTheGuildTakesThePlayerOutAndBackToTheGuildListAndANewGuildShowsNoneOfItsRows()
     {
-        Game.Boot();
-        var server = Game.StartServer();
-        try
+        Game.WithServer(() =>
         {
             AtHome();
             PlayerOnServer();
@@ -198,17 +172,20 @@ public class GuildTests
 
             Game.Type("tap WidgetHome.btnGuilds_Clicked", "wait 1.5");
             Assert.Contains("lblMyGuilName: " + name, Scene.Describe());
+            Game.Type("type WidgetGuilds.txtMessage old news", "tap WidgetGuilds.btnSendChat_Clicked", "wait 1",
+                "tap WidgetGuilds.btnAidRequest_Clicked", "wait 1", "tap WidgetRequestCard.btnOk_Clicked", "wait 1");
             Game.Type("tap WidgetGuilds.btnExitGuild_Clicked", "wait 1");
 
             Assert.Equal("none", GameManager.Client.guildId);
             Assert.DoesNotContain(GameClient.MainId, GuildOnServer(id)["members"].Select(m => (string)m));
             Assert.DoesNotContain("lblMyGuilName", Scene.Describe());
             Assert.Contains("lblGuildName: ", Scene.Describe());
-        }
-        finally
-        {
-            AtHome();
-            Game.StopServer(server);
-        }
+
+            // A new guild shows none of the old one's chat and aids.
+            Game.Type("tap WidgetGuilds.GotoCreateGuild_Clicked", "type WidgetGuilds.txtGuilName Foxtrot " + Token(), "tap WidgetGuilds.btnCreateGuild_Clicked", "wait 1.5");
+            Assert.DoesNotContain("old news", Scene.Describe());
+            Game.Type("tap WidgetGuilds.ShowAidList");
+            Assert.DoesNotContain("lblSenderName", Scene.Describe());
+        });
     }
 }

@@ -7,12 +7,10 @@ public class HomeTests
     /// <summary>Home shown, no popup, no chest opening, no toast left; the chest slots empty.</summary>
     internal static WidgetHome AtHome()
     {
-        Game.Boot();
-        GUIManager.Me.OpeningChestEffect.gameObject.SetActive(false);
-        for (int i = 0; i < 5 && GUIManager.CurrentPopup != null && GUIManager.CurrentPopup.PopupWidget.gameObject.activeInHierarchy; i++)
-            Game.Type("back");
+        Game.Home();
         // Home shown anew, so its slots hold the current client's chests.
-        if (GUIManager.CurrentSection.Section == SECTION.Home) { GUIManager.GoToSection(SECTION.Arenas); Game.Type("wait 1"); }
+        GUIManager.GoToSection(SECTION.Arenas);
+        Game.Type("wait 1");
         GUIManager.GoToSection(SECTION.Home);
         PlayerPrefs.DeleteKey("subs_item");
         foreach (var slot in GameManager.Client.chestlist_data) { slot.ChestID = -1; slot.FinishTime = 0; }
@@ -41,9 +39,11 @@ public class HomeTests
         int trophy = client.trophy, parts = client.units_data[0].Parts;
         try
         {
-            client.trophy = 350;
             client.units_data[0].Parts = 1000;
             Game.Type("tap WidgetHome.btnArenas_Clicked", "back", "wait 1");
+            // Trophies changed while Home shows (a later update) appear at its next refresh.
+            client.trophy = 350;
+            Game.Type("wait 1.1");
 
             Assert.Equal(SECTION.Home, GUIManager.CurrentSection.Section);
             Assert.Equal("350", home.lbltrophy.text);

@@ -8,11 +8,10 @@ public class LeaderBoardTests
     public void LeaderBoardListsThePlayersByTrophiesWithThePlayersOwnRank()
     {
         Game.Boot();
-        var server = Game.StartServer();
         int trophy = GameManager.Client.trophy;
-        try
+        Game.WithServer(() =>
         {
-            GuildTests.AtHome();
+            Game.Home();
             // the top of the board as it stands; then a rival above the player and one below
             var board = JArray.Parse(GuildTests.Request(ServerManager.ProjectName + "/leader_board/0/1/none"));
             int top = board.Count > 1 ? (int)board[1]["trophy"] : 0;
@@ -29,12 +28,7 @@ public class LeaderBoardTests
             Assert.Contains("lblNo: .1 | lblClientName: Above " + token, screen);
             Assert.Contains("lblNo: .2 | lblClientName: " + GameManager.Client.name, screen);
             Assert.Contains("lblNo: .3 | lblClientName: Below " + token, screen);
-        }
-        finally
-        {
-            GuildTests.AtHome();
-            GameManager.Client.trophy = trophy;
-            Game.StopServer(server);
-        }
+        });
+        GameManager.Client.trophy = trophy;
     }
 }

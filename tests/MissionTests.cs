@@ -4,46 +4,25 @@ using Xunit;
 
 public class MissionTests
 {
-    static SECTION Section => GUIManager.CurrentSection.Section;
-
-    static void WaitFor(SECTION section, float seconds = 20)
-    {
-        for (float t = 0; t < seconds && Section != section; t += 0.25f) Game.Type("wait 0.25");
-        Assert.True(section == Section, section + " expected, shown: " + Scene.Describe());
-    }
-
-    /// <summary>From Home, a typed attack up to the versus screen.</summary>
-    static void Attack()
-    {
-        HomeTests.AtHome();
-        Game.Type("tap WidgetHome.btnAttack_Clicked");
-        Assert.Equal(SECTION.OnlineSearch, Section);
-        WaitFor(SECTION.MissionStarting);
-        // The section is current at once; its widget takes its data once the previous one has hidden.
-        Game.Type("wait 0.5");
-    }
-
-    /// <summary>Back to Home from the match or its end screen.</summary>
-    static void Leave()
-    {
-        if (Section == SECTION.LoadMission || Section == SECTION.MissionStarting) WaitFor(SECTION.MissionAction);
-        if (Section == SECTION.Pause) Game.Type("tap WidgetPause.btnExit_Clicked");
-        if (Section == SECTION.MissionAction) Game.Type("tap WidgetMissionAction.btnPaused_Clicked", "tap WidgetPause.btnExit_Clicked");
-        if (Section == SECTION.MissionEnding) Game.Type("tap WidgetMissionEnding.GoMainBase_Clicked");
-        WaitFor(SECTION.Home);
-    }
-
     [Fact]
-    public void AttackShowsTheVersusScreenThenTheMatchWithAHandOfFourCardsAndTheClockRunning()
+    public void AttackShowsTheVersusScreenThenTheMatchWithAHandOfFourCardsAndTheClockRunningAndAClosedSearchNone()
     {
         try
         {
-            Attack();
+            // A search closed, by its button or Back, starts no match.
+            foreach (var close in new[] { "tap WidgetOnlineSearch.btnClose_Clicked", "back" })
+            {
+                HomeTests.AtHome();
+                Game.Type("tap WidgetHome.btnAttack_Clicked", close, "wait 4");
+                Assert.Equal(SECTION.Home, Game.Section);
+            }
+
+            Game.Attack();
             var versus = GUIManager.Section<WidgetMissionStarting>();
             Assert.Equal(GameManager.Client.name, versus.lblPlayerName.text);
             Assert.Equal(GameManager.Opponent.name, versus.lblOppName.text);
 
-            WaitFor(SECTION.MissionAction);
+            Game.WaitFor(SECTION.MissionAction);
             Game.Type("wait 1");
             var action = GUIManager.Section<WidgetMissionAction>();
             var hand = HomeTests.Get<CardMain[]>(action, "BottomCards");
@@ -57,7 +36,7 @@ public class MissionTests
             Assert.Equal(string.Format("{0:00}:{1:00}", (MissionManager.MaxFrames - MissionManager.TotFrames) / 2400,
                 (MissionManager.MaxFrames - MissionManager.TotFrames) % 2400 / 40), action.lblTimer.text);
         }
-        finally { Leave(); }
+        finally { Game.Leave(); }
     }
 
     [Fact]
@@ -65,8 +44,7 @@ public class MissionTests
     {
         try
         {
-            Attack();
-            WaitFor(SECTION.MissionAction);
+            Game.Attack(SECTION.MissionAction);
             GameUnit Walker() => MissionManager.OpponentMovingUnits.FirstOrDefault(u => u.MyDbUnitData.UnitType != MissionManager.UnitType.Building);
             for (int i = 0; i < 60 && Walker() == null; i++) Game.Type("wait 0.5");
             var unit = Walker();
@@ -88,7 +66,7 @@ public class MissionTests
             for (int i = 0; i < 120 && !Hit(); i++) Game.Type("wait 0.5");
             Assert.True(Hit());
         }
-        finally { Leave(); }
+        finally { Game.Leave(); }
     }
     [Fact]
     public void AWinByLivesPaysTrophiesMoneyAndAChestTheNextMatchPlaysTheHarderAIAndADrawByTimeEasesItAgain()
@@ -97,21 +75,21 @@ public class MissionTests
         var client = GameManager.Client;
         try
         {
-            client.trophy = 100;
+            // Under 10 trophies the match takes what there is and gives it back.
+            client.trophy = 4;
             client.ai_diff = 0.75f;
             int money = client.money, wins = client.win_no;
-            Attack();
-            WaitFor(SECTION.MissionAction);
+            Game.Attack(SECTION.MissionAction);
             // The AI's lives gone, as the player's units crossing its line take them.
             MissionManager.OppLineCross = 0;
-            WaitFor(SECTION.MissionEnding);
+            Game.WaitFor(SECTION.MissionEnding);
             Game.Type("wait 8");
             var end = GUIManager.Section<WidgetMissionEnding>();
             int won = MissionManager.MissionTrophy, prize = int.Parse(end.lblPrizeMoney.text.TrimStart('+'));
-            Assert.InRange(won, 16, 22);
+            Assert.InRange(won, 17, 22);
             Assert.Equal("+" + won, end.lblTrophy.text);
             Assert.InRange(prize, 20, 29);
-            Assert.Equal(100 + won, (int)client.trophy);
+            Assert.Equal(4 + won, (int)client.trophy);
             Assert.Equal(money + prize + MissionManager.MultiKillMoney, (int)client.money);
             Assert.Equal(wins + 1, (int)client.win_no);
             var chest = client.chestlist_data[0];
@@ -121,21 +99,21 @@ public class MissionTests
             Assert.True(end.btnOK.activeSelf);
 
             Game.Type("tap WidgetMissionEnding.GoMainBase_Clicked");
-            WaitFor(SECTION.Home);
+            Game.WaitFor(SECTION.Home);
             Game.Type("wait 1");
-            Assert.Equal($"{100 + won:N0}", GUIManager.Section<WidgetHome>().lbltrophy.text);
+            Assert.Equal($"{4 + won:N0}", GUIManager.Section<WidgetHome>().lbltrophy.text);
             Assert.Equal($"{(int)client.money:N0}", GUIManager.Me.TopWidget.lblMoney.text);
 
-            Attack();
+            Game.Attack();
             Assert.Equal(client.ai_diff, AIManager.AIDiff, 4);
-            WaitFor(SECTION.MissionAction);
+            Game.WaitFor(SECTION.MissionAction);
             MissionManager.MaxFrames = MissionManager.TotFrames + 40;
-            WaitFor(SECTION.MissionEnding);
+            Game.WaitFor(SECTION.MissionEnding);
             Assert.Equal(0, (int)MissionManager.MissionTrophy);
-            Assert.Equal(100 + won, (int)client.trophy);
+            Assert.Equal(4 + won, (int)client.trophy);
             Assert.Equal(0.75f, client.ai_diff, 4);
         }
-        finally { Leave(); }
+        finally { Game.Leave(); }
     }
 
     [Fact]
@@ -143,30 +121,29 @@ public class MissionTests
     {
         try
         {
-            Attack();
-            WaitFor(SECTION.MissionAction);
+            Game.Attack(SECTION.MissionAction);
             Game.Type("wait 1", "tap WidgetMissionAction.btnPaused_Clicked");
-            Assert.Equal(SECTION.Pause, Section);
+            Assert.Equal(SECTION.Pause, Game.Section);
             int frames = MissionManager.TotFrames;
             Game.Type("wait 2");
             Assert.Equal(frames, MissionManager.TotFrames);
 
             Game.Type("tap WidgetPause.btnResume_Clicked");
-            Assert.Equal(SECTION.MissionAction, Section);
+            Assert.Equal(SECTION.MissionAction, Game.Section);
             Assert.True(MissionManager.TotFrames > frames);
 
             Game.Type("tap WidgetMissionAction.btnPaused_Clicked", "tap WidgetPause.btnRestart_Clicked");
-            WaitFor(SECTION.MissionStarting);
+            Game.WaitFor(SECTION.MissionStarting);
             Assert.Equal(0, MissionManager.TotFrames);
-            WaitFor(SECTION.MissionAction);
+            Game.WaitFor(SECTION.MissionAction);
             Assert.InRange(MissionManager.TotFrames, 1, 20);
 
             Game.Type("tap WidgetMissionAction.btnPaused_Clicked", "tap WidgetPause.btnExit_Clicked");
-            WaitFor(SECTION.Home);
+            Game.WaitFor(SECTION.Home);
             Assert.Equal(Game_MODE.MainMenu, GameManager.GameMode);
             Assert.Equal(1f, Time.timeScale);
             Assert.False(MissionManager.Me.gameObject.activeSelf);
         }
-        finally { Leave(); }
+        finally { Game.Leave(); }
     }
 }

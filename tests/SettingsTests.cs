@@ -8,22 +8,12 @@ using Xunit;
 /// <summary>Settings, events and the start popup, gift code, rate us, our games, exit, the version gate, no connection.</summary>
 public class SettingsTests
 {
-    /// <summary>Closes what other tests left open and comes back to Home.</summary>
-    static void AtHome()
-    {
-        Game.Boot();
-        for (int i = 0; i < 5 && GUIManager.CurrentPopup != null && GUIManager.CurrentPopup.PopupWidget.gameObject.activeInHierarchy; i++)
-            Game.Type("back");
-        if (GUIManager.CurrentSection.Section != SECTION.Home) GUIManager.GoToSection(SECTION.Home);
-        Game.Type("wait 2");
-    }
-
     static POPUP Shown => GUIManager.CurrentPopup != null && GUIManager.CurrentPopup.PopupWidget.gameObject.activeInHierarchy ? GUIManager.CurrentPopup.Popup : POPUP.None;
 
     /// <summary>What the game asked of the device while the commands ran.</summary>
     static string Device(params string[] lines) => Device(() => Game.Type(lines));
 
-    static string Device(Action act)
+    internal static string Device(Action act)
     {
         var screen = Console.Out;
         var device = new StringWriter();
@@ -42,7 +32,7 @@ public class SettingsTests
     [Fact]
     public void GraphicsAndVolumesAreStoredAndApplied()
     {
-        AtHome();
+        Game.Home();
         Game.Type("tap GUITopContainer.btnSetting_clicked");
         Assert.Equal(POPUP.Setting, Shown);
 
@@ -63,9 +53,8 @@ public class SettingsTests
     [Fact]
     public void StartPopupListsTheServersEventsAndItsButtonsAct()
     {
-        AtHome();
-        var server = Game.StartServer();
-        try
+        Game.Home();
+        Game.WithServer(() =>
         {
             GameManager.Client.gift_code = "";
             PacketManager.EventLoad();
@@ -79,17 +68,13 @@ public class SettingsTests
                 Device("tap WidgetStartPopup.btnEvent_Clicked 1", "tap WidgetStartPopup.btnOneButton_Clicked"));
             Game.Type("tap WidgetStartPopup.btnEvent_Clicked 0", "tap WidgetStartPopup.btnRedeem_Clicked");
             Assert.Equal(POPUP.GiftCode, Shown);
-        }
-        finally
-        {
-            if (!server.HasExited) server.Kill();
-        }
+        });
     }
 
     [Fact]
     public void EventRowsFollowTheirCriteriaAndThePopupOpensWhenEveryImageIsIn()
     {
-        AtHome();
+        Game.Home();
         int recommended = CommonDB.RecomandedVersion;
         // A cached image loads at once, inside the row loop's StartCoroutine.
         File.WriteAllBytes(Path.Combine(Application.persistentDataPath, "rule-event.png"), new byte[] { 1, 2, 3 });
@@ -135,7 +120,7 @@ public class SettingsTests
     [Fact]
     public void GiftCodeGrantsItsGoldOnceAndTellsWrongAndUsedCodes()
     {
-        AtHome();
+        Game.Home();
         var client = GameManager.Client;
         client.gift_code = "";
         client.gold = 50;
@@ -162,7 +147,7 @@ public class SettingsTests
     [Fact]
     public void RateUsComesAfterThreeWinsAndSavesTheChoice()
     {
-        AtHome();
+        Game.Home();
         var client = GameManager.Client;
         int rated = client.rate_us, won = client.win_no;
         try
@@ -202,7 +187,7 @@ public class SettingsTests
     [Fact]
     public void OurGamesPaysTheInstallPrizeOnlyWhenTheDeviceHasTheApp()
     {
-        AtHome();
+        Game.Home();
         var game = CommonDB.OurGames[0];
         var client = GameManager.Client;
         ZenrilorAnalytics.SetTag(game.Bundle, 0);
@@ -235,7 +220,7 @@ public class SettingsTests
     [Fact]
     public void BackOnHomeAsksToExitAndExitQuits()
     {
-        AtHome();
+        Game.Home();
         bool quit = false;
         Action quitting = () => quit = true;
         Application.quitting += quitting;
@@ -297,7 +282,7 @@ public class SettingsTests
     [Fact]
     public void NoConnectionShowsWhenAnOnlineRequestFails()
     {
-        AtHome();
+        Game.Home();
         var sign = ((PacketManager)Resources.FindObjectsOfTypeAll(typeof(PacketManager)).Single()).NoConnection;
         string address = ServerManager.IPAdress;
         // Nothing listens there, with or without the server stand-in.

@@ -25,11 +25,7 @@ public class ShopTests : IDisposable
     /// <summary>Home shown with no popup and no chest opening; the player holds the gold and money given.</summary>
     static GameClient Player(int gold, int money)
     {
-        Game.Boot();
-        GUIManager.Me.OpeningChestEffect.gameObject.SetActive(false);
-        for (int i = 0; i < 5 && GUIManager.CurrentPopup != null && GUIManager.CurrentPopup.PopupWidget.gameObject.activeInHierarchy; i++)
-            Game.Type("back");
-        if (GUIManager.CurrentSection.Section != SECTION.Home) GUIManager.GoToSection(SECTION.Home);
+        Game.Home();
         var client = GameManager.Client;
         client.gold = gold;
         client.money = money;
@@ -136,9 +132,13 @@ public class ShopTests : IDisposable
     public void AWatchedVideoGrantsItsRewardAndDisablesTheTileUntilTheNextOne()
     {
         var client = Player(0, 0);
-        client.nxt_vid_gold_time = client.nxt_vid_money_time = client.nxt_vid_chest_time = 0;
+        client.nxt_vid_money_time = client.nxt_vid_chest_time = 0;
         float mult = CommonDB.LevelADPrizeMltplyr(CommonDB.XPToLevel(client.xp));
-        Game.Type("tap GUITopContainer.btnFreeVid_Clicked", "tap WidgetShop.VidAdItems[1].btnMain_Clicked", "tap WidgetShop.VidAdItems[2].btnMain_Clicked");
+        Game.Type("tap GUITopContainer.btnFreeVid_Clicked");
+        // Ready the moment the wait ends.
+        client.nxt_vid_gold_time = GameManager.CurrentTimeRough;
+        Shop.UpdateGUIInfo();
+        Game.Type("tap WidgetShop.VidAdItems[1].btnMain_Clicked", "tap WidgetShop.VidAdItems[2].btnMain_Clicked");
 
         Assert.Equal(Mathf.RoundToInt(CommonDB.VidGoldAmount * mult), (int)client.gold);
         Assert.Equal(Mathf.RoundToInt(CommonDB.VidMoneyAmount * mult), (int)client.money);
@@ -168,10 +168,13 @@ public class ShopTests : IDisposable
             Assert.True(client.gold > 0);
             Assert.False(GUIManager.Me.LoadingAd.gameObject.activeSelf);
 
-            CommonDB.ADSystems = new[] { ADSystem.Tapsell };
+            // Each network that never answers gets its own wait before the overlay gives up.
+            CommonDB.ADSystems = new[] { ADSystem.Tapsell, ADSystem.AdMob };
             client.gold = 0;
             client.nxt_vid_money_time = 0;
             Game.Type("wait 1", "tap WidgetShop.VidAdItems[2].btnMain_Clicked", "wait 6");
+            Assert.True(GUIManager.Me.LoadingAd.gameObject.activeSelf);
+            Game.Type("wait 5");
             Assert.False(GUIManager.Me.LoadingAd.gameObject.activeSelf);
             Assert.Equal(0, (int)client.money);
         }

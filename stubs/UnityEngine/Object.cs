@@ -138,7 +138,11 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
-            var c = (Component)Activator.CreateInstance(type);
+            // As Unity, a script without a parameterless constructor is made without one; the engine's own fields still start set.
+            var c = (Component)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+            var t = type;
+            while (t.GetConstructor(Type.EmptyTypes) == null) t = t.BaseType;
+            t.GetConstructor(Type.EmptyTypes).Invoke(c, null);
             c.gameObject = this;
             components.Add(c);
             if (!blank) Engine.FillSerialized(c);
