@@ -14,7 +14,6 @@ public abstract class UIRect : MonoBehaviour
         public float relative;
         public int absolute;
 
-        public AnchorPoint() { }
         public AnchorPoint(float relative) { this.relative = relative; }
     }
 
@@ -134,22 +133,15 @@ public class UIButton : MonoBehaviour
     public string disabledSprite { get => mDisabled; set => mDisabled = value ?? ""; }
 }
 
-/// <summary>A text field: value holds the typed text and is shown on its label.</summary>
+/// <summary>A text field: value holds the typed text.</summary>
 public class UIInput : MonoBehaviour
 {
-    /// <summary>The label that shows the typed text (the scene wires it).</summary>
-    public UILabel label;
-
     string mValue = "";
 
     public string value
     {
         get => mValue;
-        set
-        {
-            mValue = value ?? "";
-            if (label != null) label.text = mValue;
-        }
+        set => mValue = value ?? "";
     }
 }
 
@@ -218,5 +210,5 @@ public static class NGUITools
 
 public static class NGUIText
 {
-    public enum Alignment { Automatic, Left, Center, Right, Justified }
+    public enum Alignment { Automatic, Left, Right }
 }

@@ -24,7 +24,7 @@ namespace UnityEngine
         public static void LogError(object message) => Console.Error.WriteLine("Error: " + message);
     }
 
-    public enum ThreadPriority { Low, BelowNormal, Normal, High }
+    public enum ThreadPriority { Low }
 
     public static class Application
     {
@@ -86,19 +86,17 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static int GetInt(string key, int defaultValue = 0) => Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) =>
-            Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
-        public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) ? v : defaultValue;
+        public static int GetInt(string key) => Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : 0;
+        public static float GetFloat(string key) =>
+            Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : 0f;
+        public static string GetString(string key) => Values.TryGetValue(key, out var v) ? v : "";
         public static void SetInt(string key, int value) { Values[key] = value.ToString(); Save(); }
         public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); Save(); }
         public static void SetString(string key, string value) { Values[key] = value ?? ""; Save(); }
         public static void Save() => File.WriteAllLines(FilePath, Values.Select(p => Escape(p.Key) + "\t" + Escape(p.Value)));
-        /// <summary>Forgets what was read, so the file is read again (a new start of the program).</summary>
-        public static void Reload() => values = null;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Ended }
 
     public struct Touch
     {
@@ -139,7 +137,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public float distance { get; set; }
     }
 
     public static class Physics
@@ -153,7 +150,7 @@ namespace UnityEngine
             foreach (var box in Resources.FindObjectsOfTypeAll(typeof(BoxCollider)).Cast<BoxCollider>())
                 if (box.enabled && box.gameObject.activeInHierarchy && (layerMask & (1 << box.gameObject.layer)) != 0)
                     d = Math.Min(d, Enter(ray, box.transform.TransformPoint(box.center), Vector3.Scale(box.size, box.transform.lossyScale) * 0.5f));
-            hit = new RaycastHit { point = ray.origin + ray.direction * d, distance = d };
+            hit = new RaycastHit { point = ray.origin + ray.direction * d };
             return d <= maxDistance;
         }
 
@@ -176,21 +173,19 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public bool orthographic;
-        public float orthographicSize = 1f;
 
-        float Focal => orthographic ? Screen.height / (2f * orthographicSize) : Screen.height / 2f / Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
+        float Focal => Screen.height / 2f / Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
 
         public Vector3 WorldToScreenPoint(Vector3 p)
         {
             var l = Quaternion.Inverse(transform.rotation) * (p - transform.position);
-            float k = orthographic ? Focal : Focal / l.z;
+            float k = Focal / l.z;
             return new Vector3(Screen.width / 2f + l.x * k, Screen.height / 2f + l.y * k, l.z);
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 s)
         {
-            float k = orthographic ? 1f / Focal : s.z / Focal;
+            float k = s.z / Focal;
             var l = new Vector3((s.x - Screen.width / 2f) * k, (s.y - Screen.height / 2f) * k, s.z);
             return transform.position + transform.rotation * l;
         }
@@ -198,7 +193,7 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 s)
         {
             var near = ScreenToWorldPoint(new Vector3(s.x, s.y, 1f));
-            return orthographic ? new Ray(near, transform.forward) : new Ray(transform.position, near - transform.position);
+            return new Ray(transform.position, near - transform.position);
         }
     }
 }

@@ -242,17 +242,17 @@ namespace UnityEngine
             }
         }
 
-        // Scenes: the host registers a builder by name; loading a scene alone destroys what is not kept.
+        // Scenes: the host registers a builder by name; loading a scene destroys what is not kept.
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        static readonly List<(string name, bool single, AsyncOperation op)> sceneLoads = new List<(string, bool, AsyncOperation)>();
+        static readonly List<(string name, AsyncOperation op)> sceneLoads = new List<(string, AsyncOperation)>();
 
         public static void RegisterScene(string name, Action builder) => scenes[name] = builder;
 
-        internal static AsyncOperation QueueScene(string name, bool single)
+        internal static AsyncOperation QueueScene(string name)
         {
             if (!scenes.ContainsKey(name)) throw new ArgumentException("Scene '" + name + "' couldn't be loaded: it is not registered.");
             var op = new AsyncOperation();
-            sceneLoads.Add((name, single, op));
+            sceneLoads.Add((name, op));
             return op;
         }
 
@@ -261,12 +261,9 @@ namespace UnityEngine
             foreach (var load in sceneLoads.ToList())
             {
                 sceneLoads.Remove(load);
-                if (load.single)
-                {
-                    foreach (var go in objects.Where(g => g.transform.parent == null && !g.keepOnLoad && !g.destroyed).ToList())
-                        destroyQueue.Add(go);
-                    FlushDestroyed();
-                }
+                foreach (var go in objects.Where(g => g.transform.parent == null && !g.keepOnLoad && !g.destroyed).ToList())
+                    destroyQueue.Add(go);
+                FlushDestroyed();
                 LoadScene(scenes[load.name]);
                 load.op.progress = 1f;
                 load.op.isDone = true;
@@ -312,6 +309,5 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

@@ -33,14 +33,13 @@ namespace UnityEngine
         }
     }
 
-    public class AnimationState { public float normalizedTime { get; set; } public float speed { get; set; } = 1f; }
+    public class AnimationState { public float normalizedTime { get; set; } }
 
     public class Animation : Behaviour
     {
         readonly System.Collections.Generic.Dictionary<string, AnimationState> states = new System.Collections.Generic.Dictionary<string, AnimationState>();
         public AnimationState this[string name] => states.TryGetValue(name, out var s) ? s : states[name] = new AnimationState();
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+        public void Play() { }
     }
 
     public struct AnimatorStateInfo
@@ -67,9 +66,9 @@ namespace UnityEngine
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
-    public class AudioClip : Object { public float length { get; set; } }
+    public class AudioClip : Object { }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { Logarithmic }
 
     public class AudioSource : Behaviour
     {
@@ -83,9 +82,8 @@ namespace UnityEngine
         public float maxDistance { get; set; }
         public float spatialBlend { get; set; }
         public AudioRolloffMode rolloffMode { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class AudioListener : Behaviour
@@ -152,18 +150,13 @@ namespace UnityEngine
             public MinMaxCurve(float constant) { this.constant = constant; }
             public static implicit operator MinMaxCurve(float v) => new MinMaxCurve(v);
         }
-        public class EmissionModule { public bool enabled { get; set; } = true; public MinMaxCurve rateOverTime { get; set; } public float rateOverTimeMultiplier { get; set; } = 1f; }
-        public class MainModule { public MinMaxCurve startSpeed { get; set; } public MinMaxCurve startLifetime { get; set; } public MinMaxGradient startColor { get; set; } }
+        public class EmissionModule { public MinMaxCurve rateOverTime { get; set; } public float rateOverTimeMultiplier { get; set; } = 1f; }
+        public class MainModule { public MinMaxCurve startLifetime { get; set; } public MinMaxGradient startColor { get; set; } }
         public struct MinMaxGradient
         {
-            public Color color;
-            public MinMaxGradient(Color color) { this.color = color; }
-            public static implicit operator MinMaxGradient(Color c) => new MinMaxGradient(c);
+            public static implicit operator MinMaxGradient(Color c) => new MinMaxGradient();
         }
         public EmissionModule emission { get; } = new EmissionModule();
         public MainModule main { get; } = new MainModule();
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
     }
 }
