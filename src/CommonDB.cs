@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 
 public static class CommonDB
@@ -367,21 +368,21 @@ public static class CommonDB
             // Name, Description and AttackName go through GameDic.db, while the other text fields
             // are stored as they are.
             Name = GameDic.db(strArray[i++].Trim());
-            SoldierDamageBonus = float.Parse(strArray[i++].Trim());
-            VehicleDamageBonus = float.Parse(strArray[i++].Trim());
-            HelicopterDamageBonus = float.Parse(strArray[i++].Trim());
-            BuildingDamageBonus = float.Parse(strArray[i++].Trim());
+            SoldierDamageBonus = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
+            VehicleDamageBonus = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
+            HelicopterDamageBonus = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
+            BuildingDamageBonus = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
             Attack = int.Parse(strArray[i++].Trim());
             Health = int.Parse(strArray[i++].Trim());
 
             Target = (MissionManager.UnitMedia)Enum.Parse(typeof(MissionManager.UnitMedia), strArray[i++].Trim());
             Media = (MissionManager.UnitMedia)Enum.Parse(typeof(MissionManager.UnitMedia), strArray[i++].Trim());
 
-            Speed = float.Parse(strArray[i++].Trim());
-            Range = float.Parse(strArray[i++].Trim());
+            Speed = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
+            Range = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
             ROF = int.Parse(strArray[i++].Trim());
             Count = int.Parse(strArray[i++].Trim());
-            Radius = float.Parse(strArray[i++].Trim());
+            Radius = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
             CardCost = int.Parse(strArray[i++].Trim());
             Description = GameDic.db(strArray[i++].Trim());
 
@@ -646,10 +647,10 @@ public static class CommonDB
         MaxInviteCount = int.Parse(strArray[i++].Trim());
         InviteRedeemGold = int.Parse(strArray[i++].Trim());
         MoneyPerGold = int.Parse(strArray[i++].Trim());
-        MoneyToXPMul = float.Parse(strArray[i++].Trim());
-        TimeToGoldMultiplyer = float.Parse(strArray[i++].Trim());
-        TimeToGoldBase = float.Parse(strArray[i++].Trim());
-        TimeToGoldPow = float.Parse(strArray[i++].Trim());
+        MoneyToXPMul = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
+        TimeToGoldMultiplyer = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
+        TimeToGoldBase = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
+        TimeToGoldPow = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
 
         VidChestTime = int.Parse(strArray[i++].Trim());
         VidGoldTime = int.Parse(strArray[i++].Trim());
@@ -663,16 +664,16 @@ public static class CommonDB
         MaxScore = int.Parse(strArray[i++].Trim());
         InitScore = int.Parse(strArray[i++].Trim());
         RateGold = int.Parse(strArray[i++].Trim());
-        UpgradePercent = float.Parse(strArray[i++].Trim());
+        UpgradePercent = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
         SpecialEvent = strArray[i++].Trim();
         MultiKillMoney = int.Parse(strArray[i++].Trim());
         InstagramID = strArray[i++].Trim();
         ChangeEveryLvl = int.Parse(strArray[i++].Trim());
         MaxLevel = int.Parse(strArray[i++].Trim());
         InitGoldPerLevel = int.Parse(strArray[i++].Trim());
-        ChangeGoldPerLvl = float.Parse(strArray[i++].Trim());
-        InitADMltplyrPerLevel = float.Parse(strArray[i++].Trim());
-        ChangeADMltplyrPerLevel = float.Parse(strArray[i++].Trim());
+        ChangeGoldPerLvl = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
+        InitADMltplyrPerLevel = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
+        ChangeADMltplyrPerLevel = float.Parse(strArray[i++].Trim(), CultureInfo.InvariantCulture);
         // The values are already assigned before this check, so a mismatch leaves them loaded.
         if (strArray.Length != i) Debug.Log("Load Constant Data Problem");
     }
@@ -777,7 +778,7 @@ public static class CommonDB
     {
         return Mathf.Max(1, (int)(
             0.5 +
-            (0.02f * Math.Sqrt((double)(625f + 100f * score)))));
+            (0.02 * Math.Sqrt((double)(625f + 100f * score)))));
     }
 
     /// <summary>

@@ -111,12 +111,16 @@ public class EventManager : MonoBehaviour
                     // sent.
                     if (localPath != null)
                         System.IO.File.WriteAllBytes(localPath, www.texture.EncodeToJPG());
-                    TexrureLoaded();
                 }
+                else
+                    ZenrilorDebug.LogError(www.error);
             }
             catch (System.Exception ex) {
                 ZenrilorDebug.LogError(ex.Message);
             }
+            // A failed download or cache write still counts, so the popup still opens; an event
+            // whose download failed shows without its image.
+            TexrureLoaded();
         }
     }
 
@@ -147,8 +151,8 @@ public class EventManager : MonoBehaviour
     //*****************************************************************************
     void TexrureLoaded() {
         LoadTextures++;
-        // The start popup opens only once every counted texture is in, and it shows only the first
-        // active event. With no active events nothing is counted, so this never runs.
+        // The start popup opens only once every counted texture is in or has failed, and it shows
+        // only the first active event. With no active events nothing is counted, so this never runs.
         if (LoadTextures == AllTextures) {
             ZenrilorDebug.Log("All Event Textures Loaded");
             GUIManager.ShowPopupMessage(POPUP.StartPopup, string.Empty);

@@ -64,9 +64,10 @@ public class GameClient {
         {
             int val1 = FinishTime;
             int val2 = other.FinishTime;
-            // An empty slot counts as finishing 100000 after the current time, so it sorts behind
-            // chests that finish before then.
+            // An empty slot, on either side, counts as finishing 100000 after the current time, so
+            // it sorts behind chests that finish before then.
             if (ChestID == -1) val1 = GameManager.CurrentTimeRough + 100000;
+            if (other.ChestID == -1) val2 = GameManager.CurrentTimeRough + 100000;
             return val1 - val2;
         }
     }//CLASS
@@ -273,7 +274,7 @@ public class GameClient {
         DefaultClient.trophy = int.Parse(Row[k++].Trim());
         DefaultClient.money = int.Parse(Row[k++].Trim());
         DefaultClient.gold = int.Parse(Row[k++].Trim());
-        DefaultClient.ai_diff = float.Parse(Row[k++].Trim());
+        DefaultClient.ai_diff = float.Parse(Row[k++].Trim(), System.Globalization.CultureInfo.InvariantCulture);
 
         // Initial Player's Cards
         int unitID = 0;

@@ -97,9 +97,8 @@ public class GameManager : MonoBehaviour
 			PacketManager.ClientUpdate ();
 			Invoke ("MainClientLoadFinished", 1);
 		} else {
-			// The response callback may land after the one second Invoke below, so
-			// MainClientLoadFinished can run before MainId is set; a failed parse only logs and
-			// leaves the id unset.
+			// Loading finishes a second after the reply, so MainId is set first; a failed request or
+			// parse only logs and leaves the id unset.
 			PacketManager.ClientNew (delegate(string body) {
 				try {
 					Dictionary<string,string> temp = JsonConvert.DeserializeObject<Dictionary<string, string>> (body);
@@ -110,8 +109,8 @@ public class GameManager : MonoBehaviour
 				} catch (System.Exception e) {
 					ZenrilorDebug.Log ("Can not Create New Client: " + e.Message);
 				}
+				Invoke ("MainClientLoadFinished", 1);
 			});
-			Invoke ("MainClientLoadFinished", 1);
 
 		}
 		// Outside release mode the splash wait is skipped entirely.

@@ -78,6 +78,10 @@ public class PacketManager : MonoBehaviour
 
 			ServerManager.SendRequest(packet.Kind, packet.ResServer, packet.Url, packet.ExtraInfo, packet.JsonDic, (code, body) =>
 			{
+				// A packet sent again after the timeout gets two replies; only the first one counts.
+				if (PacketQueue.Count == 0 || PacketQueue.Peek() != packet)
+					return;
+
 				if (code == 200)
 				{
 					ZenrilorDebug.Log("code[" + code + "] ReqUrl :" + packet.Url + "\n" + body + "\n", DebugMODE.ExtendedDebug);
@@ -256,6 +260,7 @@ public class PacketManager : MonoBehaviour
 
 			LaterCalc(optionsDict["later_set"], false);
 			LaterCalc(optionsDict["later_add"], true);
+			LaterSupport(optionsDict["later_support"]);
 			GameManager.Client.UpdateLocalClient();
 			ClientUpdate();
 		}));
@@ -292,9 +297,9 @@ public class PacketManager : MonoBehaviour
 				
 				case "float":
 					if (relative)
-						GameManager.Client.MongoClient[laterTag] = float.Parse(laterValue) + float.Parse(GameManager.Client.MongoClient[laterTag].ToString());
+						GameManager.Client.MongoClient[laterTag] = float.Parse(laterValue, System.Globalization.CultureInfo.InvariantCulture) + float.Parse(GameManager.Client.MongoClient[laterTag].ToString());
 					else
-						GameManager.Client.MongoClient[laterTag] = float.Parse(laterValue);
+						GameManager.Client.MongoClient[laterTag] = float.Parse(laterValue, System.Globalization.CultureInfo.InvariantCulture);
 					break;
 			}
 		}
@@ -338,7 +343,7 @@ public class PacketManager : MonoBehaviour
 				ZenrilorDebug.LogError("Unable To Load Client! " + e.Message);
 
 				if (func != null)
-					func(body);
+					func(null);
 			}
 		}));
 	}
@@ -539,6 +544,9 @@ public class PacketManager : MonoBehaviour
 
 		AddPacket(new Packet("PUT", PacketType.Online, "guild/clients/" + guildId, null, sendDic, delegate(string body)
 		{
+			if (body == null)
+				return;
+
 			if (getIn)
 				GameManager.Client.guildId = guildId;
 			else
@@ -562,13 +570,15 @@ public class PacketManager : MonoBehaviour
 		{
 			try
 			{
-				if (guildId == "none")
-				{}
+				if (guildId == null || guildId == "none")
+					GUIManager.ShowToast(GameDic.tr(Dic.unexpected_error), 1);
 				else if (callBack != null)
 					callBack(guildId.Replace("\"", ""));
 			}
 			catch (Exception e)
-			{}
+			{
+				GUIManager.ShowToast(GameDic.tr(Dic.unexpected_error), 1);
+			}
 		}, false, ResponsiveServer.GuildServer));
 	}
 
@@ -671,7 +681,7 @@ public class PacketManager : MonoBehaviour
 				{
 					ClientLoad(body, GameManager.Opponent, delegate(string body2)
 					{
-						if (body2 != null && body2.StartsWith("locked"))
+						if (body2 == null || body2.StartsWith("locked"))
 							CreateAnonymousOponent();
 
 						GotoArena();

@@ -147,9 +147,11 @@ public class ServerManager : MonoBehaviour
 		{
 			if (string.IsNullOrEmpty(www.error))
 			{
+				// Decrypted before it is stored, so an answer that is not cipher text throws here and is
+				// never kept.
+				ZenrilorDebug.Log("IP Adress Changed: " + Cipher.Decrypt(www.text));
 				PlayerPrefs.SetString("IPAdress", www.text);
 				PlayerPrefs.Save();
-				ZenrilorDebug.Log("IP Adress Changed: " + Cipher.Decrypt(www.text));
 			}
 		}
 		catch (Exception ex)

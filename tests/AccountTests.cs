@@ -62,7 +62,17 @@ public class AccountTests : IDisposable
     {
         Game.WithServer(() =>
         {
-            NewPlayer();
+            // The server's reply comes later than a second: the start waits for the id.
+            var packets = ServerManager.Me.GetComponent<PacketManager>();
+            PlayerPrefs.DeleteKey("ClientId");
+            GameManager.AllDataGatheredFromServer = false;
+            packets.enabled = false;
+            try { Relaunch(); }
+            finally { packets.enabled = true; }
+            Assert.False(GameManager.AllDataGatheredFromServer);
+            Engine.Run(1.5f);
+            Assert.True(GameManager.AllDataGatheredFromServer);
+            Assert.True(PlayerPrefs.HasKey("ClientId"));
             string id = GameClient.MainId;
             Assert.Equal(GameManager.Client.name, OnServer(id).name);
             Assert.Equal(GameManager.Client.name, GUIManager.Me.TopWidget.lblClientName.text);
@@ -73,6 +83,12 @@ public class AccountTests : IDisposable
             Assert.Equal(id, GameClient.MainId);
             Assert.Equal(1234, (int)GameManager.Client.gold);
             Assert.Equal(1234, (int)OnServer(id).gold);
+
+            // A client the server doesn't know: the load fails and says so.
+            string body = "";
+            PacketManager.ClientLoad("unknown", new GameClient(false), b => body = b);
+            Engine.Run(0.5f);
+            Assert.Null(body);
         });
     }
 
@@ -213,6 +229,11 @@ public class AccountTests : IDisposable
             Assert.Equal("Renamed", GameManager.Client.name);
             Assert.Equal(gold + 25, (int)GameManager.Client.gold);
             Assert.Equal(gold + 25, (int)OnServer(id).gold);
+
+            Operator(id, new { later_support = "Answered" });
+            PacketManager.ClientLaterUpdate();
+            Engine.Run(0.5f);
+            Assert.Equal("Answered", PlayerPrefs.GetString("SupportAnswer"));
 
             Operator(id, new { locked = true });
             Assert.Contains("[android] showExitMessage: " + id + " | " + GameDic.tr(Dic.account_locked), SettingsTests.Device(() =>

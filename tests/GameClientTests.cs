@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 
 public class GameClientTests
@@ -13,5 +15,18 @@ public class GameClientTests
         string tampered = code.Substring(0, 6) + (code[6] == 'a' ? 'b' : 'a');
         Assert.Equal(-1, GameClient.InvID2ClientNo(tampered));
         Assert.Equal("-", GameClient.ClientNoToInvID(-1));
+    }
+
+    [Fact]
+    public void ChestsSortByFinishTimeWithEmptySlotsLast()
+    {
+        var chests = new List<GameClient.ClientChest>
+        {
+            new GameClient.ClientChest { ChestID = 2, FinishTime = 500 },
+            new GameClient.ClientChest(),
+            new GameClient.ClientChest { ChestID = 1, FinishTime = 100 },
+        };
+        chests.Sort();
+        Assert.Equal(new[] { 1, 2, -1 }, chests.Select(c => (int)c.ChestID));
     }
 }

@@ -96,8 +96,13 @@ public class GuildTests : IDisposable
             AtHome();
             PlayerOnServer();
             string name = "Guild " + Token();
+            // A guild without a name is refused, and the player is told.
             Game.Type("tap WidgetHome.btnGuilds_Clicked", "wait 1", "tap WidgetGuilds.GotoCreateGuild_Clicked",
-                "type WidgetGuilds.txtGuilName " + name, "type WidgetGuilds.txtGuildDesc we hold the bridge",
+                "type WidgetGuilds.txtGuilName", "tap WidgetGuilds.btnCreateGuild_Clicked", "wait 0.5");
+            Assert.True(GUIManager.Me.ToastScreen.gameObject.activeInHierarchy);
+            Assert.Equal(GameDic.tr(Dic.unexpected_error), GUIManager.Me.ToastScreen.lblMainText.text);
+            Assert.Equal("none", GameManager.Client.guildId);
+            Game.Type("type WidgetGuilds.txtGuilName " + name, "type WidgetGuilds.txtGuildDesc we hold the bridge",
                 "tap WidgetGuilds.btnCreateGuild_Clicked", "wait 1.5");
 
             string id = GameManager.Client.guildId;
@@ -162,6 +167,13 @@ public class GuildTests : IDisposable
     [Fact]
     public void LeavingTheGuildTakesThePlayerOutAndBackToTheGuildListAndANewGuildShowsNoneOfItsRows()
     {
+        // Offline the leave request fails: the player stays in the guild.
+        Game.Home();
+        GameManager.Client.guildId = "offline";
+        PacketManager.GuildChange("offline", false, null);
+        Game.Type("wait 0.5");
+        Assert.Equal("offline", GameManager.Client.guildId);
+
         Game.WithServer(() =>
         {
             AtHome();

@@ -54,6 +54,10 @@ public class SettingsTests
     public void StartPopupListsTheServersEventsAndItsButtonsAct()
     {
         Game.Home();
+        // The image's cache can't be written (a folder in its place): the popup opens all the same.
+        string cache = Path.Combine(Application.persistentDataPath, "event.png");
+        File.Delete(cache);
+        Directory.CreateDirectory(cache);
         Game.WithServer(() =>
         {
             GameManager.Client.gift_code = "";
@@ -69,6 +73,7 @@ public class SettingsTests
             Game.Type("tap WidgetStartPopup.btnEvent_Clicked 0", "tap WidgetStartPopup.btnRedeem_Clicked");
             Assert.Equal(POPUP.GiftCode, Shown);
         });
+        Directory.Delete(cache);
     }
 
     [Fact]
@@ -81,10 +86,13 @@ public class SettingsTests
         File.Delete(Path.Combine(Application.persistentDataPath, "rule-missing.png"));
         try
         {
-            // The popup waits for every event's image: here the second one never arrives.
+            // The popup waits for every event's image, and a failed download counts: here the second one fails.
             EventManager.Me.ResetFromDB(new[] { "1,true,,Website,Here,rule-event.png,https://example.com,Open,0", "2,true,,Website,Missing,rule-missing.png,https://example.com,Open,0" });
-            Game.Type("wait 1");
             Assert.Equal(POPUP.None, Shown);
+            Game.Type("wait 1");
+            Assert.Equal(POPUP.StartPopup, Shown);
+            Assert.Equal(new[] { "Here", "Missing" }, GUIManager.Popup<WidgetStartPopup>().EventButtons.Where(b => b.gameObject.activeSelf).Select(b => b.lblText.text));
+            Game.Type("back");
 
             CommonDB.RecomandedVersion = GameManager.Me.Version + 1;
             GameManager.Client.gift_code = CommonDB.GiftCode;
@@ -277,6 +285,28 @@ public class SettingsTests
             GameManager.Client = client;
             GameManager.Opponent = opponent;
         }
+    }
+
+    [Fact]
+    public void ARequestSentAgainAfterItsTimeoutIsAnsweredOnceAndTheNextOneStillGoesOut()
+    {
+        Game.Home();
+        var packets = (PacketManager)Resources.FindObjectsOfTypeAll(typeof(PacketManager)).Single();
+        float timeOut = packets.TimeOut;
+        var answers = new System.Collections.Generic.List<string>();
+        try
+        {
+            // The first reply is slower than the timeout: two frames send the request before it lands.
+            packets.TimeOut = 0;
+            PacketManager.ClientLoad("first", new GameClient(false), b => answers.Add("first"));
+            PacketManager.ClientLoad("second", new GameClient(false), b => answers.Add("second"));
+            var update = typeof(PacketManager).GetMethod("Update", BindingFlags.Instance | BindingFlags.NonPublic);
+            update.Invoke(packets, null);
+            update.Invoke(packets, null);
+            Game.Type("wait 0.5");
+        }
+        finally { packets.TimeOut = timeOut; }
+        Assert.Equal(new[] { "first", "second" }, answers);
     }
 
     [Fact]

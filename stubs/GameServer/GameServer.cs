@@ -1,5 +1,6 @@
 // Stand-in for the game's server: the HTTP routes of shared/PROTOCOL.md, data kept in memory, answers made from what was sent.
 // Usage: GameServer.exe [port (default 80)] [data folder (default: src/Data found above the program)]
+// It serves files/{name} and the address answer games/{name} (the game's Website) from the data folder.
 // The SocketIO guild room events go over plain HTTP (stubs/SocketIO.cs): POST socket/emit?sid=.. with
 // {"ev":..,"data":{..}}, and POST socket/poll?sid=.. answers the events queued for that session as [{"ev":..,"data":{..}}].
 using System;
@@ -95,6 +96,8 @@ public static class GameServer
                     lock (Gate)
                         result = Route(ctx.Request.HttpMethod, parts.Skip(2).ToArray(), body);
             }
+            else if (parts.Length == 2 && parts[0] == "games" && ctx.Request.HttpMethod == "GET")
+                result = File(parts[1]);
             else if (parts.Length == 2 && parts[0] == "socket" && ctx.Request.QueryString["sid"] != null)
                 lock (Gate)
                     result = Socket(parts[1], ctx.Request.QueryString["sid"], body);
@@ -177,11 +180,13 @@ public static class GameServer
 
             case "PUT later":
                 // The operators' side (the game never sends it): queues later_set/later_add changes
-                // ({key:"int$5"}) for the client's next GET later, and locks or unlocks the account.
+                // ({key:"int$5"}) and a later_support answer for the client's next GET later, and
+                // locks or unlocks the account.
                 if (p.Length < 2 || !Clients.TryGetValue(p[1], out c))
                     return "none";
                 c.LaterSet.Merge(json["later_set"]);
                 c.LaterAdd.Merge(json["later_add"]);
+                c.LaterSupport = (string)json["later_support"] ?? c.LaterSupport;
                 c.Locked = (bool?)json["locked"] ?? c.Locked;
                 return "ok";
 
