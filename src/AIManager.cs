@@ -289,6 +289,9 @@ public class AIManager : MonoBehaviour
 						break;
 					case MissionManager.UnitType.Bomb:
 						if (Data.AIType == MissionManager.AIType.HAll || Data.AIType == MissionManager.AIType.HP || Data.AIType == MissionManager.AIType.HV) {
+							// None of its own units to heal: no bomb this time.
+							if (MissionManager.OpponentMovingUnits.Count == 0)
+								return;
 							BuildPos = MissionManager.OpponentMovingUnits [UnityEngine.Random.Range (0, MissionManager.OpponentMovingUnits.Count)].transform.position;
 						} else {
 							BuildPos = MissionManager.PlayerMovingUnits [UnityEngine.Random.Range (0, MissionManager.PlayerMovingUnits.Count)].transform.position;

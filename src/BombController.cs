@@ -102,19 +102,19 @@ public class BombController : MonoBehaviour
                             switch (oppUnit.MyDbUnitData.UnitType)
                             {
                                 case MissionManager.UnitType.Soldier:
-                                    // The per-type bonus replaces dam, not multiplies it. For a
-                                    // type outside the listed cases, dam stays at its starting
-                                    // value.
-                                    dam = MyUnitData.SoldierDamageBonus;
+                                    // The per-type bonus multiplies dam, so the AI difficulty
+                                    // stays in it. For a type outside the listed cases, dam stays
+                                    // at its starting value.
+                                    dam *= MyUnitData.SoldierDamageBonus;
                                     break;
                                 case MissionManager.UnitType.Vehicle:
-                                    dam = MyUnitData.VehicleDamageBonus;
+                                    dam *= MyUnitData.VehicleDamageBonus;
                                     break;
                                 case MissionManager.UnitType.Helicopter:
-                                    dam = MyUnitData.HelicopterDamageBonus;
+                                    dam *= MyUnitData.HelicopterDamageBonus;
                                     break;
                                 case MissionManager.UnitType.Building:
-                                    dam = MyUnitData.BuildingDamageBonus;
+                                    dam *= MyUnitData.BuildingDamageBonus;
                                     break;
                             }
 
@@ -165,16 +165,16 @@ public class BombController : MonoBehaviour
                             switch (ourUnit.MyDbUnitData.UnitType)
                             {
                                 case MissionManager.UnitType.Soldier:
-                                    rec = MyUnitData.SoldierDamageBonus;
+                                    rec *= MyUnitData.SoldierDamageBonus;
                                     break;
                                 case MissionManager.UnitType.Vehicle:
-                                    rec = MyUnitData.VehicleDamageBonus;
+                                    rec *= MyUnitData.VehicleDamageBonus;
                                     break;
                                 case MissionManager.UnitType.Helicopter:
-                                    rec = MyUnitData.HelicopterDamageBonus;
+                                    rec *= MyUnitData.HelicopterDamageBonus;
                                     break;
                                 case MissionManager.UnitType.Building:
-                                    rec = MyUnitData.BuildingDamageBonus;
+                                    rec *= MyUnitData.BuildingDamageBonus;
                                     break;
                             }
 

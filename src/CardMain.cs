@@ -363,8 +363,9 @@ public class CardMain : MonoBehaviour
             }
         }
 
-        // Shows the upgrade glow on store cards that already hold enough parts for the next level.
-        if (MyClUnit.Level < 18 && MyType == Type.CardStore && (int)MyClUnit.Parts >= CommonDB.LevelToParts(MyClUnit.Level + 1))
+        // Shows the upgrade glow on store cards that already hold enough parts for the next level;
+        // an empty placeholder (uid -1) has no unit.
+        if (UID != -1 && MyClUnit.Level < 18 && MyType == Type.CardStore && (int)MyClUnit.Parts >= CommonDB.LevelToParts(MyClUnit.Level + 1))
         {
             if (!objUpgradeHollow.activeInHierarchy) objUpgradeHollow.SetActive(true);
         }

@@ -41,10 +41,12 @@ public class GUIMissionActionStarting : MonoBehaviour
     }
 
     /// <summary>
-    /// Call Init before each run. It clears the played flags so the sounds fire again.
+    /// Call Init before each run. It clears the played flags and hides the impact effect so the
+    /// sounds and the effect fire again.
     /// </summary>
     public void Init()
     {
+        Effect.SetActive(false);
         Percent = 0;
         firstAudioPlayed = false;
         impactAudioPlayed = false;

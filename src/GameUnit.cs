@@ -3,8 +3,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Base for every battle unit: parachute drop, activation at its start frame, lane blocking, target
-/// search, damage, healing and line crossing. Orientation comes from LTR, which is 1 for the host's
-/// player units and 0 for all others.
+/// search, damage, healing and line crossing. Orientation comes from LTR, which is 1 for the units
+/// that start on the left (the host's player units, or the opponent's on the other side) and 0 for
+/// the others.
 /// </summary>
 public class GameUnit : MonoBehaviour
 {
@@ -119,7 +120,7 @@ public class GameUnit : MonoBehaviour
 
 
         var MSM = MissionManager.Me;
-        if (MissionManager.Host && MyTeam == MissionManager.Team.Player)
+        if (MissionManager.Host == (MyTeam == MissionManager.Team.Player))
         {
             LTR = 1;
             OurLine = MSM.LineLeft.transform.position.x;

@@ -107,14 +107,15 @@ public class HelicopterController : GameUnit
 		if (EnemyInSight != null)
 		{
 			// The y of this cross product is signed: its sign says which side the enemy is on, and
-			// it nears 0 as the nose lines up.
+			// it nears 0 as the nose lines up (and as the tail does, so a shot also needs the enemy
+			// ahead).
 			Vector3 crApprch = Vector3.Cross (CurrentHelicopter.MainBody.forward,(EnemyInSight.tranMiddle.position - CurrentHelicopter.MainBody.position)) ;
 			deltaZ = crApprch.y ;
 			if (MyDbUnitData.WeaponType == MissionManager.WeaponType.Rocket)
 			{
 				
 				// Fire only when nearly facing the target, so rockets leave roughly forward.
-				if (Mathf.Abs (deltaZ) < 10)
+				if (Mathf.Abs (deltaZ) < 10 && Vector3.Dot (CurrentHelicopter.MainBody.forward,EnemyInSight.tranMiddle.position - CurrentHelicopter.MainBody.position) > 0)
 				{
 					ShootRocket (EnemyInSight) ;
 				}
@@ -123,7 +124,7 @@ public class HelicopterController : GameUnit
 			else if (MyDbUnitData.WeaponType == MissionManager.WeaponType.Rifle)
 			{
 				
-				if (Mathf.Abs (deltaZ) < 10)
+				if (Mathf.Abs (deltaZ) < 10 && Vector3.Dot (CurrentHelicopter.MainBody.forward,EnemyInSight.tranMiddle.position - CurrentHelicopter.MainBody.position) > 0)
 				{
 					ShootTurret (EnemyInSight) ;
 				}

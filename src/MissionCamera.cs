@@ -79,7 +79,7 @@ public class MissionCamera : MonoBehaviour
                         if (unit.MyDbUnitData.UnitType == MissionManager.UnitType.Soldier || unit.MyDbUnitData.UnitType == MissionManager.UnitType.Vehicle || unit.MyDbUnitData.UnitType == MissionManager.UnitType.Helicopter)
                         {
                             var myX = unit.transform.position.x;
-                            if (myX > xPos * LTR) xPos = myX * LTR;
+                            if (myX * LTR > xPos * LTR) xPos = myX;
                         }
                     }
 
@@ -104,7 +104,7 @@ public class MissionCamera : MonoBehaviour
 
                 if (ShakeMagnitude > 0.01f)
                 {
-                    Cam.transform.localPosition = new Vector3(Random.Range(0f, ShakeMagnitude), Random.Range(0f, ShakeMagnitude), Random.Range(0f, ShakeMagnitude));
+                    Cam.transform.localPosition = new Vector3(Random.Range(-ShakeMagnitude, ShakeMagnitude), Random.Range(-ShakeMagnitude, ShakeMagnitude), Random.Range(-ShakeMagnitude, ShakeMagnitude));
                 }
                 else
                 {

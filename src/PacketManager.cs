@@ -50,7 +50,7 @@ public class PacketManager : MonoBehaviour
 	private static PacketManager Me = null;
 	private static Queue PacketQueue = new Queue();
 	private static int MaxLeaderBoardUsers = 100;
-	private static int MissionTrophyTaken = 0;
+	internal static int MissionTrophyTaken = 0;
 
 	private float Timer = 0;
 	private int Retry = 0;

@@ -283,7 +283,7 @@ public class SoldierController : GameUnit
 	{
 		base.ApplyDamage (damage) ;
 
-		if (Random.Range (0,5) == 0)
+		if (Random.Range (0,5) == 0 && Soldiers.Length > 0)
 		{
 			Transform tmpSoldier = Soldiers[Random.Range (0,Soldiers.Length)].tranMiddle ;
 			SpecialEffectManager.ShowEffect (SpecialEffectManager.SPEffects.Blood,tmpSoldier.position,tmpSoldier.rotation) ;

@@ -172,9 +172,9 @@ public class WidgetMissionAction : MenuWidget
         iconOppAvatar.spriteName = string.Format(GameDic.tr(Dic.commander_av), GameManager.Opponent.avatar_no);
         lblPlayerName.text = GUIManager.LangFix(GameManager.Client.name);
         lblOppName.text = GUIManager.LangFix(GameManager.Opponent.name);
-        // The player's trophy count is shown ten higher than the stored value; the opponent's is
-        // shown as stored.
-        lblPlayerTrophy.text = string.Format("{0:N0}", (GameManager.Client.trophy + 10));
+        // The player's trophy count is shown with the stake the match took (at most ten) added
+        // back; the opponent's is shown as stored.
+        lblPlayerTrophy.text = string.Format("{0:N0}", (GameManager.Client.trophy + PacketManager.MissionTrophyTaken));
         lblOppTrophy.text = string.Format("{0:N0}", GameManager.Opponent.trophy);
 
         // ---   
@@ -317,7 +317,7 @@ public class WidgetMissionAction : MenuWidget
         {
             EffPlayerBlood.gameObject.SetActive(true);
             var main = EffPlayerHealth.main;
-            main.startColor = HealthColors[(int)MissionManager.PlayerLineCross];
+            main.startColor = HealthColors[Mathf.Max(0, (int)MissionManager.PlayerLineCross - 1)];
             PlayerLineCrossOld = (int)MissionManager.PlayerLineCross;
         }
 
@@ -325,7 +325,7 @@ public class WidgetMissionAction : MenuWidget
         {
             EffOppBlood.gameObject.SetActive(true);
             var main = EffOppHealth.main;
-            main.startColor = HealthColors[(int)MissionManager.OppLineCross];
+            main.startColor = HealthColors[Mathf.Max(0, (int)MissionManager.OppLineCross - 1)];
             OppLineCrossOld = (int)MissionManager.OppLineCross;
         }
 

@@ -102,6 +102,7 @@ public class WidgetMissionEnding : MenuWidget
         Hex.transform.localScale = Unity3n * 50f;
         Hex.alpha = 0f;
 
+        WinEffect.gameObject.SetActive(false);
         TrophyEffect.gameObject.SetActive(false);
         MoneyEffect.gameObject.SetActive(false);
         Shine1.gameObject.SetActive(false);

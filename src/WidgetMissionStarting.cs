@@ -29,8 +29,9 @@ public class WidgetMissionStarting : MenuWidget
         base.SetData(serializedData);
         lblPlayerName.text = GUIManager.LangFix(GameManager.Client.name);
         iconPlayerAvatar.spriteName = string.Format(GameDic.tr(Dic.commander_av), GameManager.Client.avatar_no);
-        // Same ten-trophy offset as the action overlay so both screens agree.
-        lblPlayerTrophy.text = string.Format("{0:N0}", (GameManager.Client.trophy + 10));
+        // The stake the match took (at most ten) is added back, as on the action overlay, so both
+        // screens show the count the player came with.
+        lblPlayerTrophy.text = string.Format("{0:N0}", (GameManager.Client.trophy + PacketManager.MissionTrophyTaken));
         lblOppName.text = GUIManager.LangFix(GameManager.Opponent.name);
         iconOppAvatar.spriteName = string.Format(GameDic.tr(Dic.commander_av), GameManager.Opponent.avatar_no);
         lblOppTrophy.text = string.Format("{0:N0}", GameManager.Opponent.trophy);

@@ -20,7 +20,7 @@ public class DeployTests
 
     /// <summary>The AI stopped and the field emptied, so a test sets up the fight it looks at; the lives
     /// set (many, so the units a test deploys do not end the match by crossing).</summary>
-    static void Clear(int lives = 100)
+    internal static void Clear(int lives = 100)
     {
         MissionManager.OppLineCross = MissionManager.PlayerLineCross = lives;
         MissionManager.Me.AIPlayer.enabled = false;
@@ -139,6 +139,11 @@ public class DeployTests
             Step = 1; Assert.True(Dead(mine) || Dead(theirs));
             Step = 2; Assert.True(Dead(theirs) ? Health(mine) < Get<float>(mine, "MaxHealth") : Health(theirs) < Get<float>(theirs, "MaxHealth"));
             Step = 3; Assert.True(mine.Soldiers.Length < 3 || theirs.Soldiers.Length < 3);
+            // More hits in the frame a squad's last member falls (a blast and a shot) only hurt.
+            var fallen = (SoldierController)Put(0, Team.Opponent, 1, 100);
+            fallen.ApplyDamage(Get<float>(fallen, "MaxHealth"));
+            for (int i = 0; i < 40; i++) fallen.ApplyDamage(1);
+            Step = 18; Assert.Empty(fallen.Soldiers);
 
             // Rockets, tank shots and helicopter guns hit their targets; the helicopter's exhaust follows its speed.
             foreach (var (shooter, target) in new[] { (1, 3), (3, 2), (4, 0) })
@@ -196,6 +201,27 @@ public class DeployTests
             Game.Type("wait 1");
             Step = 15; Assert.Equal(x, far.transform.position.x);
 
+            // The AI's air strike hurts by its difficulty too, and made a healing bomb it heals the AI's units by it.
+            Clear();
+            AIManager.AIDiff = 1.5f;
+            var strike = CommonDB.AllUnits[6];
+            float scaled = 1.5f * strike.VehicleDamageBonus * (CommonDB.UpgradePercent * (GameManager.Opponent.units_data[6].Level - 1) + 1) * strike.Attack;
+            var hit = Put(14, Team.Player, 0, -100);
+            var healed = Put(14, Team.Opponent, 2, 100);
+            SetHealth(healed, 100);
+            Game.Type("wait 0.1");
+            MissionManager.Me.SpawnMovingUnit(strike, MissionManager.TotFrames, Team.Opponent, 0, hit.transform.position);
+            Game.Type("wait 1.5");
+            Step = 19; Assert.Equal(Get<float>(hit, "MaxHealth") - scaled, Health(hit), 1);
+            strike.SpecAbility = MissionManager.SpecAbilType.HealthBomb;
+            try
+            {
+                MissionManager.Me.SpawnMovingUnit(strike, MissionManager.TotFrames, Team.Opponent, 0, healed.transform.position);
+                Game.Type("wait 1.5");
+            }
+            finally { strike.SpecAbility = MissionManager.SpecAbilType.SlfDstAll; }
+            Step = 20; Assert.Equal(100 + scaled, Health(healed), 1);
+
             // A crate falls on a lane; a unit of the player's reaching it gives the bonus score.
             Clear();
             BonusObject[] Crates() => Resources.FindObjectsOfTypeAll(typeof(BonusObject)).Cast<BonusObject>().Where(b => b.gameObject.activeInHierarchy).ToArray();
@@ -212,6 +238,41 @@ public class DeployTests
         }
         catch (Exception e) { throw new Exception("step " + Step, e); }
         finally { Game.Leave(); }
+    }
+
+    [Fact]
+    public void OnTheSideThatIsNotTheHostTheAIsUnitsComeFromTheLeftAndTheCameraLeadsThePlayersFrontLeftward()
+    {
+        try
+        {
+            Game.Attack(SECTION.MissionAction);
+            Clear();
+            // The sides as MissionManager sets them for a client that is not the host.
+            MissionManager.Host = false;
+            void Arrow(string field, Transform arrow) => typeof(MissionManager).GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(MissionManager.Me, arrow);
+            Arrow("PlayerArrow", MissionManager.Me.ArrowRTL);
+            Arrow("OppArrow", MissionManager.Me.ArrowLTR);
+            MissionCamera.Me.ResetFromDB();
+
+            // An AI squad behind its line (x -150) walks right, and has crossed nothing.
+            var squad = Put(0, Team.Opponent, 1, -200);
+            Game.Type("wait 1");
+            Assert.False(Dead(squad));
+            Assert.True(squad.transform.position.x > -200);
+            Assert.Equal(100, (int)MissionManager.PlayerLineCross);
+
+            // A jeep of the player's held behind its line (x 150): the camera leads 100 left of that line.
+            Clear();
+            var jeep = Put(2, Team.Player, 0, 200);
+            jeep.DoEMP(100000);
+            Game.Type("wait 20");
+            Assert.Equal(50, MissionCamera.Me.transform.position.x, 0);
+        }
+        finally
+        {
+            MissionManager.Host = true;
+            Game.Leave();
+        }
     }
 
     [Fact]

@@ -86,6 +86,18 @@ static class Game
 
     public static SECTION Section => GUIManager.CurrentSection.Section;
 
+    /// <summary>Runs the steps; the first error the game's scripts threw meanwhile (the engine logs it and
+    /// goes on, as Unity does), or null.</summary>
+    public static Exception Thrown(Action steps)
+    {
+        Exception first = null;
+        var log = Engine.OnException;
+        Engine.OnException = e => { first = first ?? e; log(e); };
+        try { steps(); }
+        finally { Engine.OnException = log; }
+        return first;
+    }
+
     /// <summary>Runs the game a quarter second at a time until done, at most the seconds given.</summary>
     public static void WaitFor(Func<bool> done, float seconds = 20)
     {

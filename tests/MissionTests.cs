@@ -65,6 +65,30 @@ public class MissionTests
             bool Hit() => riflemen.Any(s => s == null || HomeTests.Get<float>(s, "Health") < HomeTests.Get<float>(s, "MaxHealth"));
             for (int i = 0; i < 120 && !Hit(); i++) Game.Type("wait 0.5");
             Assert.True(Hit());
+
+            // Player's riflemen on the field: a healing bomb drawn while the AI has no unit to heal (the EMP
+            // blast made one), or a building with every build slot of the AI's taken, spawns nothing.
+            DeployTests.Clear();
+            MissionManager.Me.SpawnMovingUnit(CommonDB.AllUnits[0], MissionManager.TotFrames, MissionManager.Team.Player, 1, Vector3.zero);
+            Game.Type("wait 0.1");
+            var hand = HomeTests.Get<int[]>(MissionManager.Me.AIPlayer, "BottomCardUIDs");
+            void Draw(int uid)
+            {
+                for (int i = 0; i < 4; i++) hand[i] = uid;
+                AIManager.MissionScore = 1000 - AIManager.AIDiff;
+                MissionManager.Me.AIPlayer.enabled = true;
+                Assert.Null(Game.Thrown(() => Game.Type("wait 0.1")));
+                MissionManager.Me.AIPlayer.enabled = false;
+            }
+            var emp = CommonDB.AllUnits[12];
+            var aiType = emp.AIType;
+            emp.AIType = MissionManager.AIType.HP;
+            try { Draw(emp.UID); }
+            finally { emp.AIType = aiType; }
+            foreach (var pose in MissionManager.Me.BuildPosesRight)
+                MissionManager.Me.SpawnMovingUnit(CommonDB.AllUnits[5], MissionManager.TotFrames, MissionManager.Team.Opponent, 0, pose.position);
+            Game.Type("wait 0.1");
+            Draw(5);
         }
         finally { Game.Leave(); }
     }
@@ -80,6 +104,9 @@ public class MissionTests
             client.ai_diff = 0.75f;
             int money = client.money, wins = client.win_no;
             Game.Attack(SECTION.MissionAction);
+            // Both screens show the trophies the player came with: the stake taken is added back.
+            Assert.Equal("4", GUIManager.Section<WidgetMissionStarting>().lblPlayerTrophy.text);
+            Assert.Equal("4", GUIManager.Section<WidgetMissionAction>().lblPlayerTrophy.text);
             // The AI's lives gone, as the player's units crossing its line take them.
             MissionManager.OppLineCross = 0;
             Game.WaitFor(SECTION.MissionEnding);
