@@ -26,7 +26,13 @@ public class BlurEffect : MonoBehaviour
         // Blit src to pass, with matH
         Graphics.Blit(src, pass, matH);
 
-        // Blit pass to dest, with matH
-        Graphics.Blit(pass, dest, matH);
+        // Blit pass to dest, with matV
+        Graphics.Blit(pass, dest, matV);
+    }
+
+    void OnDestroy()
+    {
+        if (pass != null)
+            Destroy(pass);
     }
 }

@@ -69,7 +69,8 @@ public class GUIFreeTouch : MonoBehaviour
 
         if (IsMoving)
         {
-            if (touchCount < 2)
+            // The zoom needs two fingers still down; after their release the glide moves.
+            if (touchCount < 2 || Input.touches.Length < 2)
             {
                 GUIManager.Me.FreeTouch_Move(AxisSmooth, ExactDelta, Input.mousePosition);
             }

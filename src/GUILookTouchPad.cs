@@ -60,10 +60,10 @@ public class GUILookTouchPad : MonoBehaviour
 			}
 			AxisDelta = curTouchPos - PrevTouchPos;
 			AxisDelta = Vector2.Scale(AxisDelta, new Vector2(SettingSensitivity * Sensitivity, SettingSensitivity * Sensitivity));
-			// Blend factor is 1/Smoothing, 10 at the default 0.1; LerpUnclamped does not clip it
-			// to 0..1.
-			AxisX = Mathf.LerpUnclamped(AxisX, SensitivityFunction(AxisDelta.x), 1 / Smoothing);
-			AxisY = Mathf.LerpUnclamped(AxisY, SensitivityFunction(AxisDelta.y), 1 / Smoothing);
+			// Blend rate is 1/Smoothing per second, 10 at the default 0.1; Lerp clips each frame's
+			// factor to 0..1.
+			AxisX = Mathf.Lerp(AxisX, SensitivityFunction(AxisDelta.x), Time.deltaTime / Smoothing);
+			AxisY = Mathf.Lerp(AxisY, SensitivityFunction(AxisDelta.y), Time.deltaTime / Smoothing);
 			PrevTouchPos = curTouchPos;
 		}
 		else

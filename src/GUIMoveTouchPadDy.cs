@@ -121,9 +121,9 @@ public class GUIMoveTouchPadDy : MonoBehaviour
 
 		if(GameManager.GameMode == Game_MODE.MissionAction)
 		{
-			// Eases toward the target at Sharpness per second; zeroed outside MissionAction.
-			AxisX = Mathf.Lerp(AxisX, NewAxisX, Sharpness * Time.deltaTime) * XScale;
-			AxisY = Mathf.Lerp(AxisY, NewAxisY, Sharpness * Time.deltaTime) * YScale;
+			// Eases toward the scaled target at Sharpness per second; zeroed outside MissionAction.
+			AxisX = Mathf.Lerp(AxisX, NewAxisX * XScale, Sharpness * Time.deltaTime);
+			AxisY = Mathf.Lerp(AxisY, NewAxisY * YScale, Sharpness * Time.deltaTime);
 		}
 		else
 		{

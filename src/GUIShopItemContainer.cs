@@ -161,9 +161,9 @@ public class GUIShopItemContainer : MonoBehaviour
                     lblPrice.color = GUIManager.GoldColor(xchItem.GoldAmount);
                     iconMain.gameObject.SetActive(true);
                     iconMain.spriteName = string.Format("icon Money ({0})", ItemId);
-                    // The discount is measured on the money received rather than the gold paid,
-                    // e.g. 800 of 1000 shows 20.
-                    lblSalePercent.text = string.Format("{0:N0}", (1f - (float)xchItem.MoneyAmount / (float)xchItem.InitMoneyAmount) * 100f);
+                    // The bonus is measured on the money received rather than the gold paid,
+                    // e.g. 1200 of 1000 shows 20.
+                    lblSalePercent.text = string.Format("{0:N0}", ((float)xchItem.MoneyAmount / (float)xchItem.InitMoneyAmount - 1f) * 100f);
                     if (xchItem.InitMoneyAmount != xchItem.MoneyAmount)
                     {
                         objSale.SetActive(true);

@@ -102,9 +102,9 @@ public class GameLang : MonoBehaviour {
             UILabel uiLabel = o as UILabel;
 
             foreach (GameLang.LangFont lngFont in Fonts) {
-                // Fonts match by name, not by reference. A label with no bitmapFont would throw
-                // here.
-                if (uiLabel.bitmapFont.name == lngFont.SrcFont.name) {
+                // Fonts match by name, not by reference. A label with no bitmapFont (a dynamic
+                // font) keeps its font.
+                if (uiLabel.bitmapFont != null && uiLabel.bitmapFont.name == lngFont.SrcFont.name) {
                     uiLabel.bitmapFont = lngFont.DesFont;
                     break;
                 }

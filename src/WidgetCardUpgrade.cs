@@ -81,7 +81,8 @@ public class WidgetCardUpgrade : MenuWidget
             // Costs, XP and parts are for the next level, Level + 1.
             int UpgradeCost = CommonDB.LevelToUpgradeCost(MyClUnitData.Level + 1, MyDbUnitData.Rarity);
             int UpgradeXP = CommonDB.LevelToUpgradeXP(MyClUnitData.Level + 1);
-            int restParts = CommonDB.LevelToParts(MyClUnitData.Level + 1) - MyClUnitData.Parts;
+            // Parts held beyond those needed leave none missing, not a negative count.
+            int restParts = Mathf.Max(CommonDB.LevelToParts(MyClUnitData.Level + 1) - MyClUnitData.Parts, 0);
             // Unit UID 12 shows no attack increase.
             if(MyDbUnitData.UID != 12)
             {
@@ -225,7 +226,7 @@ public class WidgetCardUpgrade : MenuWidget
         int UpgradeCost = CommonDB.LevelToUpgradeCost(MyClUnitData.Level + 1, MyDbUnitData.Rarity);
         int UpgradeXP = CommonDB.LevelToUpgradeXP(MyClUnitData.Level + 1);
         // Must match the gold price shown in SetData; the server receives this amount.
-        SafeInt restParts = CommonDB.LevelToParts(MyClUnitData.Level + 1) - MyClUnitData.Parts;
+        SafeInt restParts = Mathf.Max(CommonDB.LevelToParts(MyClUnitData.Level + 1) - MyClUnitData.Parts, 0);
         SafeInt UpgradeGold = 0;
         if (MyDbUnitData.Rarity == CardMain.Rarity.Common)
         {

@@ -50,6 +50,8 @@ public class WidgetCards : MenuWidget
 	int InitValueLeft, InitValueRight, InitValueTop, InitValueBottom;
     
 	bool InitComplete = false;
+	// The InitCards run under way; a new one stops it, so only one fills the store row.
+	Coroutine InitCardsRun;
 	
 	// Use this for initialization
 	void Start ()
@@ -248,7 +250,7 @@ public class WidgetCards : MenuWidget
 	{
 		base.SetData (serializedData);
 
-		StartCoroutine (InitCards());
+		InitCardsRun = StartCoroutine (InitCards());
 		StartCoroutine (InitDeckCards());
 		ScrollBar.value = 0f;
 
@@ -302,12 +304,14 @@ public class WidgetCards : MenuWidget
     }
 
 	/// <summary>
-	/// Shared by all filter buttons: restarts the card layout and resets every button to Off; the
-	/// caller then sets its own button On.
+	/// Shared by all filter buttons: restarts the card layout (stopping a run still under way) and
+	/// resets every button to Off; the caller then sets its own button On.
 	/// </summary>
 	void btnSection_Clicked()
 	{
-		StartCoroutine (InitCards());
+		if (InitCardsRun != null)
+			StopCoroutine (InitCardsRun);
+		InitCardsRun = StartCoroutine (InitCards());
 		btnAll.normalSprite = "slice Main Button Off";
 		btnSoldiers.normalSprite = "slice Main Button Off";
 		btnVehicles.normalSprite = "slice Main Button Off";

@@ -110,8 +110,8 @@ public class WidgetLeaderBoard : MenuWidget
             for (var i = 1; i < result.Count; i++)
             {
                 var item = result[i];
-                // Each player is packed as "name,trophy,xp,avatar_no"; UpdateLeaderBoard splits on
-                // commas, so a name with a comma shifts the fields.
+                // Each player is packed as "name,trophy,xp,avatar_no"; UpdateLeaderBoard takes the
+                // three numbers from the end, so a name may hold commas.
                 this.TopPlayersOnline.Add($"{item["name"]},{item["trophy"]},{item["xp"]},{item["avatar_no"]}");
             }
             
@@ -147,8 +147,9 @@ public class WidgetLeaderBoard : MenuWidget
         foreach (string clientStr in topPlayers)
         {
             var s = clientStr.Split(',');
+            int n = s.Length;
             // More than MaxTopPlayerCnt entries would overrun the TopPlayers array.
-            TopPlayers[i].Initialize(-1, "", s[0], int.Parse(s[1]), int.Parse(s[2]), int.Parse(s[3]), true);
+            TopPlayers[i].Initialize(-1, "", string.Join(",", s, 0, n - 3), int.Parse(s[n - 3]), int.Parse(s[n - 2]), int.Parse(s[n - 1]), true);
             i++;
         }
     }

@@ -20,6 +20,9 @@ public class WidgetOurGames : MenuWidget
 
     UIWidget CenterContainer;
     int ItemIndex;
+    // The picture load under way (a newer one stops it) and the last picture it made.
+    Coroutine TextureLoad;
+    Texture2D LoadedTexture;
 
     void Start()
     {
@@ -37,7 +40,9 @@ public class WidgetOurGames : MenuWidget
         base.UpdateGUIInfo();
         var data = CommonDB.OurGames[ItemIndex];
         lblPrize.text = $"+{data.Prize:N0}";
-        StartCoroutine(LoadTexture(data.ImagePath));
+        if (TextureLoad != null)
+            StopCoroutine(TextureLoad);
+        TextureLoad = StartCoroutine(LoadTexture(data.ImagePath));
 
         btnInstall.gameObject.SetActive(false);
         btnInstallPrize.gameObject.SetActive(false);
@@ -153,7 +158,9 @@ public class WidgetOurGames : MenuWidget
             // image.
             UnityEngine.Texture2D texture = new Texture2D(1280, 720);
             texture.LoadImage(File.ReadAllBytes(Application.persistentDataPath + "/" + image_path.Replace(".jpg", ".dat")));
-            texMain.mainTexture = texture;
+            if (LoadedTexture != null)
+                Destroy(LoadedTexture);
+            texMain.mainTexture = LoadedTexture = texture;
 
         }
         else
@@ -174,7 +181,9 @@ public class WidgetOurGames : MenuWidget
                 {
                     ZenrilorDebug.Log("Texture Downloaded: " + image_path);
                     File.WriteAllBytes(Application.persistentDataPath + "/" + image_path.Replace(".jpg", ".dat"), www.texture.EncodeToJPG());
-                    texMain.mainTexture = www.texture;
+                    if (LoadedTexture != null)
+                        Destroy(LoadedTexture);
+                    texMain.mainTexture = LoadedTexture = www.texture;
 
                 }
             }

@@ -54,6 +54,13 @@ public class CardTests
             Assert.Equal(spare.UID, (int)client.deck_data[2].CardID);
             Assert.Equal(spare.UID, Get<int>(Deck(cards)[2], "UID"));
             Assert.All(Deck(cards), c => Assert.Equal(CardMain.Type.CardDeck, c.MyType));
+
+            // A filter tapped while the cards still fill in: the earlier fill stops, the filter's fill alone shows them.
+            HomeTests.AtHome();
+            Game.Type("tap WidgetHome.btnCards_Clicked", "tap WidgetCards.btnVehicle_Clicked");
+            int filling = Store(cards).Count(c => c.gameObject.activeSelf);
+            Game.Type("wait 1");
+            Assert.True(filling < Store(cards).Count(c => c.gameObject.activeSelf));
         }
         finally
         {

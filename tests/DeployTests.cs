@@ -121,6 +121,26 @@ public class DeployTests
             Assert.Same(cheap, Card(0));
             Assert.Empty(Units(Team.Player).Except(had));
             Assert.False(MissionManager.HasMovingCard);
+
+            // Two fingers on the map, moved and lifted together: the view glides on with no error.
+            var touch = GUIManager.Me.FreeTouch;
+            var (sensitivity, report, errors) = (touch.Sensitivity, Engine.OnException, new System.Collections.Generic.List<Exception>());
+            void Fingers(TouchPhase phase, float y) => Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(200, y), phase = phase }, new Touch { fingerId = 1, position = new Vector2(500, y), phase = phase } };
+            (touch.Sensitivity, touch.Smoothing, Engine.OnException) = (1, 10, errors.Add);
+            try
+            {
+                Fingers(TouchPhase.Began, 100);
+                touch.DoPressEvent(true);
+                Engine.Frame();
+                Fingers(TouchPhase.Moved, 150);
+                Engine.Frame();
+                Fingers(TouchPhase.Ended, 150);
+                touch.DoPressEvent(false);
+                Input.touches = new Touch[0];
+                Game.Type("wait 1");
+            }
+            finally { (touch.Sensitivity, Engine.OnException) = (sensitivity, report); }
+            Assert.Empty(errors);
         }
         finally { Game.Leave(); }
     }
