@@ -21,7 +21,7 @@ public class AndroidPlugin : MonoBehaviour
         // A second copy is removed so only one object receives native callbacks and the statics
         // are set once.
         if (Me != null)
-            Destroy(this);
+            Destroy(gameObject);
         else
         {
             Me = this;

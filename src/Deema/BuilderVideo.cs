@@ -76,6 +76,7 @@ namespace Deema
             if (_onVideoReadyCallback == null)
             {
                 Debug.LogError("DeemaSDKLog :: Unity:: onVideoReady in Builder Video Creashed !!!!");
+                return;
             }
 
             _onVideoReadyCallback();
@@ -91,6 +92,7 @@ namespace Deema
             if (_onVideoErrorCallback == null)
             {
                 Debug.LogError("DeemaSDKLog :: Unity:: OnError in Builder Video Creashed !!!!");
+                return;
             }
 
             Exception exception = new Exception(message: error);
@@ -104,6 +106,7 @@ namespace Deema
             if (_onVideoDismissCallback == null)
             {
                 Debug.LogError("DeemaSDKLog :: Unity:: OnVideoDismiss in Builder Video Creashed !!!!");
+                return;
             }
 
             _onVideoDismissCallback();
@@ -134,6 +137,7 @@ namespace Deema
             if (_onVideoClickCallback == null)
             {
                 Debug.LogError("DeemaSDKLog :: Unity:: OnVideoClick in Builder Video Creashed !!!!");
+                return;
             }
 
             _onVideoClickCallback();

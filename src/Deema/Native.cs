@@ -46,6 +46,7 @@ namespace Deema
             if (_deemaNativeListenerCallback == null)
             {
                 Debug.LogError("DeemaSDKLog :: Unity:: OnNative method in Builder Native Creashed !!!!");
+                return;
             }
 
             byte[] buff = FileToByteArray(fileUrl);
@@ -63,6 +64,7 @@ namespace Deema
             BinaryReader br = new BinaryReader(fs);
             long numBytes = new FileInfo(fileName).Length;
             buff = br.ReadBytes((int)numBytes);
+            br.Close();
             return buff;
         }
 
@@ -71,6 +73,7 @@ namespace Deema
             if(_errorDeemaNativeListenerDelegate == null)
             {
                 Debug.LogError("DeemaSDKLog :: Unity:: OnErrorNative method in Builder Native Creashed !!!!");
+                return;
             }
             Exception exception = new Exception(message: errorMessageNative);
             _errorDeemaNativeListenerDelegate(ex: exception);
