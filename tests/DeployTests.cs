@@ -124,23 +124,25 @@ public class DeployTests
 
             // Two fingers on the map, moved and lifted together: the view glides on with no error.
             var touch = GUIManager.Me.FreeTouch;
-            var (sensitivity, report, errors) = (touch.Sensitivity, Engine.OnException, new System.Collections.Generic.List<Exception>());
+            var sensitivity = touch.Sensitivity;
             void Fingers(TouchPhase phase, float y) => Input.touches = new[] { new Touch { fingerId = 0, position = new Vector2(200, y), phase = phase }, new Touch { fingerId = 1, position = new Vector2(500, y), phase = phase } };
-            (touch.Sensitivity, touch.Smoothing, Engine.OnException) = (1, 10, errors.Add);
+            (touch.Sensitivity, touch.Smoothing) = (1, 10);
             try
             {
-                Fingers(TouchPhase.Began, 100);
-                touch.DoPressEvent(true);
-                Engine.Frame();
-                Fingers(TouchPhase.Moved, 150);
-                Engine.Frame();
-                Fingers(TouchPhase.Ended, 150);
-                touch.DoPressEvent(false);
-                Input.touches = new Touch[0];
-                Game.Type("wait 1");
+                Assert.Null(Game.Thrown(() =>
+                {
+                    Fingers(TouchPhase.Began, 100);
+                    touch.DoPressEvent(true);
+                    Engine.Frame();
+                    Fingers(TouchPhase.Moved, 150);
+                    Engine.Frame();
+                    Fingers(TouchPhase.Ended, 150);
+                    touch.DoPressEvent(false);
+                    Input.touches = new Touch[0];
+                    Game.Type("wait 1");
+                }));
             }
-            finally { (touch.Sensitivity, Engine.OnException) = (sensitivity, report); }
-            Assert.Empty(errors);
+            finally { touch.Sensitivity = sensitivity; }
         }
         finally { Game.Leave(); }
     }
