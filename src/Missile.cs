@@ -99,7 +99,7 @@ public class Missile : MonoBehaviour
                 {
                     var dam = 1f;
                     if (MyTeam == MissionManager.Team.Opponent) dam *= AIManager.AIDiff;
-                    oppUnt.ApplyDamage(Attack);
+                    oppUnt.ApplyDamage(Attack * dam);
                 }
             }
         }

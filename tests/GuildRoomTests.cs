@@ -14,6 +14,7 @@ public class GuildRoomTests
             var other = new GameObject("other member").AddComponent<SocketIOComponent>();
             try
             {
+                GuildTests.AtHome();
                 Game.Type("tap WidgetHome.btnGuilds_Clicked", "wait 1", "tap WidgetGuilds.GotoCreateGuild_Clicked",
                     "type WidgetGuilds.txtGuilName Guild " + Guid.NewGuid().ToString("N").Substring(0, 8),
                     "tap WidgetGuilds.btnCreateGuild_Clicked", "wait 1");

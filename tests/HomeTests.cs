@@ -68,7 +68,7 @@ public class HomeTests
         var client = GameManager.Client;
         Slots((1, 0), (0, 0));
         client.gold = 1000;
-        Game.Type("wait 1");
+        Game.Type("wait 1.1");
         Assert.Contains("StartUnlock: Start unlock", Scene.Describe());
 
         Game.Type("tap WidgetHome.ChestSlots[0].OpenChest_Clicked");
