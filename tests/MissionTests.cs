@@ -45,16 +45,16 @@ public class MissionTests
         try
         {
             Game.Attack(SECTION.MissionAction);
+            // The AI's score full, so its first buys come at once whatever pace it plays.
+            AIManager.MissionScore = 1000 - AIManager.AIDiff;
             GameUnit Walker() => MissionManager.OpponentMovingUnits.FirstOrDefault(u => u.MyDbUnitData.UnitType != MissionManager.UnitType.Building);
             for (int i = 0; i < 60 && Walker() == null; i++) Game.Type("wait 0.5");
             var unit = Walker();
             Assert.NotNull(unit);
             float x = unit.transform.position.x;
-            Game.Type("wait 2");
+            // A dropped unit lands for 3 s before it walks.
+            Game.Type("wait 4");
             Assert.True(unit.transform.position.x < x);
-
-            for (int i = 0; i < 120 && MissionManager.PlayerLineCross == 5; i++) Game.Type("wait 0.5");
-            Assert.True(MissionManager.PlayerLineCross < 5);
 
             // Riflemen of the player's in every lane, as a dropped card spawns them: they meet the AI's units.
             for (int lane = 0; lane < 3; lane++)
@@ -72,6 +72,7 @@ public class MissionTests
             MissionManager.Me.SpawnMovingUnit(CommonDB.AllUnits[0], MissionManager.TotFrames, MissionManager.Team.Player, 1, Vector3.zero);
             Game.Type("wait 0.1");
             var hand = HomeTests.Get<int[]>(MissionManager.Me.AIPlayer, "BottomCardUIDs");
+            var cards = (int[])hand.Clone();
             void Draw(int uid)
             {
                 for (int i = 0; i < 4; i++) hand[i] = uid;
@@ -89,6 +90,13 @@ public class MissionTests
                 MissionManager.Me.SpawnMovingUnit(CommonDB.AllUnits[5], MissionManager.TotFrames, MissionManager.Team.Opponent, 0, pose.position);
             Game.Type("wait 0.1");
             Draw(5);
+
+            // Last, as a unit of several soldiers crossing may take every life and end the match.
+            DeployTests.Clear(5);
+            cards.CopyTo(hand, 0);
+            MissionManager.Me.AIPlayer.enabled = true;
+            for (int i = 0; i < 120 && MissionManager.PlayerLineCross == 5; i++) Game.Type("wait 0.5");
+            Assert.True(MissionManager.PlayerLineCross < 5);
         }
         finally { Game.Leave(); }
     }
