@@ -65,13 +65,13 @@ public static class Cipher
         var cipherTextBytes = cipherTextBytesWithSaltAndIv.Skip((Keysize / 8) * 2).Take(cipherTextBytesWithSaltAndIv.Length - ((Keysize / 8) * 2)).ToArray();
         var password = new Rfc2898DeriveBytes(passPhrase, saltStringBytes, DerivationIterations);
         var keyBytes = password.GetBytes(Keysize / 8);
-        var symmetricKey = new RijndaelManaged();
+        using var symmetricKey = new RijndaelManaged();
         symmetricKey.BlockSize = Keysize;
         symmetricKey.Mode = CipherMode.CBC;
         symmetricKey.Padding = PaddingMode.PKCS7;
-        var decryptor = symmetricKey.CreateDecryptor(keyBytes, ivStringBytes);
-        var memoryStream = new MemoryStream(cipherTextBytes);
-        var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
+        using var decryptor = symmetricKey.CreateDecryptor(keyBytes, ivStringBytes);
+        using var memoryStream = new MemoryStream(cipherTextBytes);
+        using var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read);
         // Ciphertext length is an upper bound for the plaintext because of padding.
         var plainTextBytes = new byte[cipherTextBytes.Length];
         // A single Read is relied on to return the whole plaintext; the count trims the
@@ -85,7 +85,7 @@ public static class Cipher
     private static byte[] Generate256BitsOfRandomEntropy()
     {
         var randomBytes = new byte[32];
-        var rngCsp = new RNGCryptoServiceProvider();
+        using var rngCsp = new RNGCryptoServiceProvider();
         rngCsp.GetBytes(randomBytes);
         return randomBytes;
     }

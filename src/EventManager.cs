@@ -98,7 +98,7 @@ public class EventManager : MonoBehaviour
         else {
             string url = string.Format("http://{0}/api/{1}/files/{2}?p={3}", ServerManager.IPAdress, ServerManager.ProjectName, image_path, ServerManager.PortNo); ;
 
-            WWW www = new WWW(url);
+            using WWW www = new WWW(url);
             while (!www.isDone) {
                 yield return null;
             }

@@ -45,7 +45,7 @@ public class ServerManager : MonoBehaviour
 
 	IEnumerator GET(string strCorrectRequest, Action<int, string> pmCallback)
 	{
-		UnityWebRequest www = UnityWebRequest.Get(strCorrectRequest);
+		using UnityWebRequest www = UnityWebRequest.Get(strCorrectRequest);
 		www.timeout = 10;
 		yield return www.SendWebRequest();
 
@@ -69,7 +69,7 @@ public class ServerManager : MonoBehaviour
 	IEnumerator PUT(string strCorrectRequest, string body, Action<int, string> pmCallback)
 	{
 
-		UnityWebRequest www = UnityWebRequest.Put(strCorrectRequest, body);
+		using UnityWebRequest www = UnityWebRequest.Put(strCorrectRequest, body);
 		www.chunkedTransfer = true;
 		www.timeout = 20;
 		www.SetRequestHeader("Content-Type", "application/json");
@@ -140,7 +140,7 @@ public class ServerManager : MonoBehaviour
 	IEnumerator RefreshIPAdress()
 	{
 		string url = string.Format("http://{0}/games/{1}.php", Website, ProjectName);
-		WWW www = new WWW(url);
+		using WWW www = new WWW(url);
 		while (!www.isDone)
 			yield return null;
 		try

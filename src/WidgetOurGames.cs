@@ -166,7 +166,7 @@ public class WidgetOurGames : MenuWidget
         else
         {
             string url = string.Format("http://{0}/api/{1}/files/{2}?p={3}", ServerManager.IPAdress, ServerManager.ProjectName, image_path, ServerManager.PortNo);
-            var www = new WWW(url);
+            using var www = new WWW(url);
             // Yields once per frame until the download ends, keeping the UI responsive.
             while (!www.isDone)
             {

@@ -12,7 +12,7 @@ namespace UnityEngine.Networking
         public string text => Encoding.UTF8.GetString(data);
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         readonly string url, method;
         readonly byte[] body;
@@ -29,6 +29,7 @@ namespace UnityEngine.Networking
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, "GET", null);
         public static UnityWebRequest Put(string uri, string bodyData) => new UnityWebRequest(uri, "PUT", Encoding.UTF8.GetBytes(bodyData));
         public void SetRequestHeader(string name, string value) => headers[name] = value;
+        public void Dispose() { }
 
         public AsyncOperation SendWebRequest()
         {
@@ -75,7 +76,7 @@ namespace UnityEngine.Networking
 
 namespace UnityEngine
 {
-    public class WWW : AsyncOperation
+    public class WWW : AsyncOperation, System.IDisposable
     {
         readonly Networking.UnityWebRequest request;
         public WWW(string url)
@@ -85,6 +86,7 @@ namespace UnityEngine
             isDone = true;
             progress = 1f;
         }
+        public void Dispose() => request.Dispose();
         public string error => request.error;
         public string text => request.downloadHandler.text;
         public byte[] bytes => request.downloadHandler.data;
