@@ -136,14 +136,14 @@ public class AndroidPlugin : MonoBehaviour
     /// Builds the full name from the enum member, e.g. CAMERA gives "android.permission.CAMERA", so
     /// members must keep the exact Android spelling.
     /// </summary>
-    private static string GetPermittionStr(AndroidPermission permittion)
+    private static string GetPermissionStr(AndroidPermission permission)
     {
-        return "android.permission." + permittion.ToString();
+        return "android.permission." + permission.ToString();
     }
 
     public static bool IsPermitted(AndroidPermission permission)
     {
-        return StaticClass.CallStatic<bool>("hasPermission", GetPermittionStr(permission));
+        return StaticClass.CallStatic<bool>("hasPermission", GetPermissionStr(permission));
     }
 
     public static void RequestPermission(AndroidPermission permission, Action<bool> callBack)
@@ -154,7 +154,7 @@ public class AndroidPlugin : MonoBehaviour
         else
         {
             AdPermissionCallBack = callBack;
-            StaticClass.CallStatic("requestPermission", GetPermittionStr(permission));
+            StaticClass.CallStatic("requestPermission", GetPermissionStr(permission));
         }
     }
 
