@@ -108,10 +108,10 @@ public class VideoADManager : MonoBehaviour
                 FinalizeAD(CurReason);
             ZenrilorDebug.Log("DeemaSDKLog–> OnUnityCallback -> OnComplete status : " + completed);
         },
-                                                     ecallback =>
+                                                     ex =>
                                                         {
                                                             DeemaAvailable = false;
-                                                            ZenrilorDebug.Log("DeemaSDKLog–> OnUnityCallback -> OnError: " + ecallback.Message);
+                                                            ZenrilorDebug.Log("DeemaSDKLog–> OnUnityCallback -> OnError: " + ex.Message);
                                                         },
                                                      () =>
                                                     {
