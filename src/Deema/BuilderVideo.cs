@@ -113,7 +113,7 @@ namespace Deema
         }
 
 
-        public delegate void OnVideoCompleteDelegate(bool onCompeleted);
+        public delegate void OnVideoCompleteDelegate(bool onCompleted);
         /// <summary>
         /// onCompleted arrives as text, and only the exact string "true" counts as completed.
         /// "True" or "1" give false.

@@ -44,11 +44,11 @@ namespace Deema
         /// Completion arrives here as a bool, while BuilderVideo.OnCompleteVideo parses it from a
         /// string.
         /// </summary>
-        private void videoComplete(bool onCompeleted)
+        private void videoComplete(bool onCompleted)
         {
             if (videoCompletecallback != null)
             {
-                videoCompletecallback(onCompeleted);
+                videoCompletecallback(onCompleted);
             }
         }
 
