@@ -53,7 +53,7 @@ public class GUILoadingAd : MonoBehaviour
             case ADSystem.Tapligh:
                 if (VideoADManager.TaplighAvailable)
                 {
-                    VideoADManager.Me.ShowTaplighAd(); ;
+                    VideoADManager.Me.ShowTaplighAd();
                     Hide();
                 }
                 break;
