@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 
 /// <summary>
 /// One chest slot. It shows start-unlock, speed-up or open-now according to the chest's timer.
@@ -113,7 +112,7 @@ public class GUISampleChestContainer : MonoBehaviour
         }
 
         int iTime = Mathf.FloorToInt(Timer);
-        float dTime = Timer - Convert.ToSingle(iTime);
+        float dTime = Timer - iTime;
 
         Gear1.localEulerAngles = new Vector3(0f, 0f, (curvGears.Evaluate(dTime) + iTime) * 60f);
         Gear2.localEulerAngles = new Vector3(0f, 0f, -1f * (curvGears.Evaluate(dTime) + iTime) * 60f);

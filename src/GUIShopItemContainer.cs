@@ -70,7 +70,7 @@ public class GUIShopItemContainer : MonoBehaviour
 
         // Reward multiplier for the player's current level, used only by the VideoGold and
         // VideoMoney labels.
-        float AD_Amount = CommonDB.LevelADPrizeMltplyr(CommonDB.XPToLevel((int)GameManager.Client.xp));
+        float AD_Amount = CommonDB.LevelADPrizeMltplyr(CommonDB.XPToLevel(GameManager.Client.xp));
 
         switch (MyType)
         {
@@ -144,7 +144,7 @@ public class GUIShopItemContainer : MonoBehaviour
                     iconMain.spriteName = string.Format("icon Gold ({0})", sprNo[ItemId]);
                     // Shown discount, e.g. 7000 from 10000 gives (1 - 0.7) * 100 = 30; an
                     // InitTomanAmount of 0 divides by zero.
-                    lblSalePercent.text = string.Format("{0:N0}", (1f - (float)item.TomanAmount / (float)item.InitTomanAmount) * 100f);
+                    lblSalePercent.text = string.Format("{0:N0}", (1f - (float)item.TomanAmount / item.InitTomanAmount) * 100f);
                     // The sale badge appears only when the price differs from its initial value.
                     if (item.TomanAmount != item.InitTomanAmount)
                     {
@@ -163,7 +163,7 @@ public class GUIShopItemContainer : MonoBehaviour
                     iconMain.spriteName = string.Format("icon Money ({0})", ItemId);
                     // The bonus is measured on the money received rather than the gold paid,
                     // e.g. 1200 of 1000 shows 20.
-                    lblSalePercent.text = string.Format("{0:N0}", ((float)xchItem.MoneyAmount / (float)xchItem.InitMoneyAmount - 1f) * 100f);
+                    lblSalePercent.text = string.Format("{0:N0}", ((float)xchItem.MoneyAmount / xchItem.InitMoneyAmount - 1f) * 100f);
                     if (xchItem.InitMoneyAmount != xchItem.MoneyAmount)
                     {
                         objSale.SetActive(true);

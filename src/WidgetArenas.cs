@@ -62,7 +62,7 @@ public class WidgetArenas : MenuWidget {
 		base.SetData(serializedData);
 		
 		// Each show starts from the player's current arena, dropping any arrow browsing.
-		ArenaNo = CommonDB.TrophyToArena((int)GameManager.Client.trophy);
+		ArenaNo = CommonDB.TrophyToArena(GameManager.Client.trophy);
 	}
 
 	public override void UpdateGUIInfo()

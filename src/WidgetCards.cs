@@ -219,7 +219,7 @@ public class WidgetCards : MenuWidget
         yield return new WaitForSeconds(0.3f);
         for (int i = 0; i < DeckCards.Length; i++)
         {
-			DeckCards[i].Initailize((int)GameManager.Client.deck_data[i].CardID, CardMain.Type.CardDeck);
+			DeckCards[i].Initailize(GameManager.Client.deck_data[i].CardID, CardMain.Type.CardDeck);
             yield return new WaitForSeconds(0.05f);
         }
         yield return null;

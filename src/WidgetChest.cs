@@ -54,9 +54,9 @@ public class WidgetChest : MenuWidget
         {
             ClientChest = Client.chestlist_data[SlotNo];
             // A negative ChestID leaves DbChest at its previous value.
-            if((int)ClientChest.ChestID >= 0)
+            if(ClientChest.ChestID >= 0)
             {
-                DbChest = CommonDB.Chests[(int)ClientChest.ChestID];
+                DbChest = CommonDB.Chests[ClientChest.ChestID];
             }
         }
         else

@@ -162,9 +162,7 @@ public class WidgetHome : MenuWidget
     {
         base.UpdateGUIInfo();
 
-        // The trophy count is cast to int before choosing the arena, so the arena index is
-        // whatever TrophyToArena returns for that int.
-        var currentArena = CommonDB.Arenas[CommonDB.TrophyToArena((int) GameManager.Client.trophy)];
+        var currentArena = CommonDB.Arenas[CommonDB.TrophyToArena(GameManager.Client.trophy)];
         lblArenaName.text = currentArena.Name + " ";
         lblArenaName.text = currentArena.Name;
         lbltrophy.text = $"{GameManager.Client.trophy:N0}";
