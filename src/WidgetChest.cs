@@ -47,12 +47,10 @@ public class WidgetChest : MenuWidget
 	{
 		base.SetData (serializedData);
 
-        GameClient Client = GameManager.Client;
-
         SlotNo = int.Parse(widgetData[0]);
         if(SlotNo >= 0)
         {
-            ClientChest = Client.chestlist_data[SlotNo];
+            ClientChest = GameManager.Client.chestlist_data[SlotNo];
             // A negative ChestID leaves DbChest at its previous value.
             if(ClientChest.ChestID >= 0)
             {

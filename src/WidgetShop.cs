@@ -78,8 +78,7 @@ public class WidgetShop : MenuWidget
         // repeat this language check.
         if(GameDic.CurEnumLang == EnumLangs.Fa)
         {
-            var moneyitems = CommonDB.BuyGoldItems;
-            GoldItems = new GUIShopItemContainer[moneyitems.Length];
+            GoldItems = new GUIShopItemContainer[CommonDB.BuyGoldItems.Length];
             for (int i = 0; i < GoldItems.Length; i++)
             {
                 var ShopItem = Instantiate(SampleShopItem.gameObject,
@@ -95,8 +94,7 @@ public class WidgetShop : MenuWidget
             }
         }
         {
-            var moneyitems = CommonDB.ExGold2MoneyItems;
-            MoneyItems = new GUIShopItemContainer[moneyitems.Length];
+            MoneyItems = new GUIShopItemContainer[CommonDB.ExGold2MoneyItems.Length];
             for (int i = 0; i < MoneyItems.Length; i++)
             {
                 var ShopItem = Instantiate(SampleShopItem.gameObject,
@@ -112,8 +110,7 @@ public class WidgetShop : MenuWidget
             }
         }
         {
-            var moneyitems = CommonDB.Chests;
-            ChestItems = new GUIShopItemContainer[moneyitems.Length];
+            ChestItems = new GUIShopItemContainer[CommonDB.Chests.Length];
             for (int i = 0; i < ChestItems.Length; i++)
             {
                 var ShopItem = Instantiate(SampleShopItem.gameObject,
