@@ -97,12 +97,12 @@ public class GUIOpeningChest : MonoBehaviour
         float startX = (-1f * 225f / 2.0f) * (CardIDs.Length - 1f);
         for (int i = 0; i < CardIDs.Length; i++)
         {
-            int no = CardIDs[i];
+            int unitId = CardIDs[i];
             Cards[i].transform.localPosition = new Vector3(startX + i * 225f, 23f, 0f);
-            Cards[i].lblName.text = CommonDB.AllUnits[no].Name;
+            Cards[i].lblName.text = CommonDB.AllUnits[unitId].Name;
             Cards[i].lblCount.text = string.Format("x{0:N0}", CardCnts[i]);
-            Cards[i].iconMain.spriteName = string.Format("Card ({0})", CommonDB.AllUnits[no].SprNo);
-            Cards[i].iconBack.spriteName = "Card Template " + CommonDB.AllUnits[no].UnitType.ToString();
+            Cards[i].iconMain.spriteName = string.Format("Card ({0})", CommonDB.AllUnits[unitId].SprNo);
+            Cards[i].iconBack.spriteName = "Card Template " + CommonDB.AllUnits[unitId].UnitType.ToString();
             Cards[i].gameObject.SetActive(true);
         }
 
@@ -165,14 +165,14 @@ public class GUIOpeningChest : MonoBehaviour
                 
         // The cards flip one after another, each over 11 frames, with Percent going from 0 to 1 in
         // steps of 0.1.
-        for (int id = 0; id < CardIDs.Length; id++)
+        for (int cardIndex = 0; cardIndex < CardIDs.Length; cardIndex++)
         {
             audCard.clip = clipOpenCard;
             audCard.Play();
 
             for (int i = 0; i <= 10; i++)
             {                
-                Cards[id].Percent = i * 0.1f;
+                Cards[cardIndex].Percent = i * 0.1f;
                 yield return null;
             }
         }

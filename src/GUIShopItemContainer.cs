@@ -70,7 +70,7 @@ public class GUIShopItemContainer : MonoBehaviour
 
         // Reward multiplier for the player's current level, used only by the VideoGold and
         // VideoMoney labels.
-        float AD_Amount = CommonDB.LevelADPrizeMltplyr(CommonDB.XPToLevel(GameManager.Client.xp));
+        float adPrizeMultiplier = CommonDB.LevelADPrizeMltplyr(CommonDB.XPToLevel(GameManager.Client.xp));
 
         switch (MyType)
         {
@@ -180,7 +180,7 @@ public class GUIShopItemContainer : MonoBehaviour
                 break;
             case Type.VideoGold:
                 lblDescription.text = GameDic.tr(Dic.vid_description);
-                lblAdAmount.text = string.Format(GameDic.tr(Dic.vid_gold_desc), CommonDB.VidGoldAmount * AD_Amount);
+                lblAdAmount.text = string.Format(GameDic.tr(Dic.vid_gold_desc), CommonDB.VidGoldAmount * adPrizeMultiplier);
                 iconMain.gameObject.SetActive(true);
                 iconMain.spriteName = "icon Gold (0)";
                 objFree.SetActive(true);
@@ -188,7 +188,7 @@ public class GUIShopItemContainer : MonoBehaviour
                 break;
             case Type.VideoMoney:
                 lblDescription.text = GameDic.tr(Dic.vid_description);
-                lblAdAmount.text = string.Format(GameDic.tr(Dic.vid_money_desc), CommonDB.VidMoneyAmount * AD_Amount);
+                lblAdAmount.text = string.Format(GameDic.tr(Dic.vid_money_desc), CommonDB.VidMoneyAmount * adPrizeMultiplier);
                 iconMain.gameObject.SetActive(true);
                 iconMain.spriteName = "icon Money (0)";
                 objFree.SetActive(true);

@@ -106,9 +106,9 @@ public class WidgetChest : MenuWidget
             else if(GameManager.CurrentTimeRough - ClientChest.FinishTime < 0)
             {
                 objOpenNow.SetActive(true);
-                int UpgradeSoonerCost = CommonDB.TimeToGold(ClientChest.FinishTime - GameManager.CurrentTimeRough);
-                lblHurryGold.text = UpgradeSoonerCost.ToString();
-                lblHurryGold.color = GUIManager.GoldColor(UpgradeSoonerCost);
+                int hurryGold = CommonDB.TimeToGold(ClientChest.FinishTime - GameManager.CurrentTimeRough);
+                lblHurryGold.text = hurryGold.ToString();
+                lblHurryGold.color = GUIManager.GoldColor(hurryGold);
             }
             else if(GameManager.CurrentTimeRough - ClientChest.FinishTime >= 0)
             {
@@ -117,9 +117,9 @@ public class WidgetChest : MenuWidget
         }
         else
         {
-            int UpgradeSoonerCost = DbChest.BuyGold;
-            lblHurryGold.text = UpgradeSoonerCost.ToString();
-            lblHurryGold.color = GUIManager.GoldColor(UpgradeSoonerCost);
+            int hurryGold = DbChest.BuyGold;
+            lblHurryGold.text = hurryGold.ToString();
+            lblHurryGold.color = GUIManager.GoldColor(hurryGold);
             objOpenNow.SetActive(true);
         }
     }
@@ -172,10 +172,10 @@ public class WidgetChest : MenuWidget
                 {
                     // Once the unlock time has passed, the difference is zero or negative, so the
                     // open cost comes from TimeToGold for that value.
-                    int UpgradeGold = CommonDB.TimeToGold(ClientChest.FinishTime - GameManager.CurrentTimeRough);
-                    if (GameManager.Client.gold >= UpgradeGold)
+                    int hurryGold = CommonDB.TimeToGold(ClientChest.FinishTime - GameManager.CurrentTimeRough);
+                    if (GameManager.Client.gold >= hurryGold)
                     {
-                        GameManager.Client.gold = GameManager.Client.gold - UpgradeGold;
+                        GameManager.Client.gold = GameManager.Client.gold - hurryGold;
 		                GUIManager.Me.OpeningChestEffect.StartOpening(GameManager.Client.chestlist_data[SlotNo].ChestID, SlotNo, false);
 		                GUIManager.GoBacK();
                     }

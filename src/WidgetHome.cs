@@ -236,10 +236,10 @@ public class WidgetHome : MenuWidget
                 lblUpgradeCards.text = cnt + "";
             }
 
-            var holeRemain = cl.dailysale_end_time - GameManager.CurrentTimeRough;
+            var saleRemainTime = cl.dailysale_end_time - GameManager.CurrentTimeRough;
 
             // The shop button shows only after the daily sale time has run out.
-            if (holeRemain <= 0)
+            if (saleRemainTime <= 0)
                 objShopButton.gameObject.SetActive(true);
 
             else
@@ -385,11 +385,11 @@ public class WidgetHome : MenuWidget
 
         if (UpdateOnSecond) UpdateGUIInfo();
 
-        var GC = GameManager.Client.chestlist_data;
+        var chestList = GameManager.Client.chestlist_data;
 
         // Arrows hide at the scroll margins, or when chest slot 0 or 3 is empty; this reads
         // indices 0 and 3, so chestlist_data needs at least four entries.
-        if (scrollBar.value <= ArrowUpMargin || GC[0].ChestID == -1)
+        if (scrollBar.value <= ArrowUpMargin || chestList[0].ChestID == -1)
         {
             if (iconArrowUp.isActiveAndEnabled) iconArrowUp.gameObject.SetActive(false);
         }
@@ -398,7 +398,7 @@ public class WidgetHome : MenuWidget
             if (!iconArrowUp.isActiveAndEnabled) iconArrowUp.gameObject.SetActive(true);
         }
 
-        if (scrollBar.value >= ArrowDownMargin || GC[3].ChestID == -1)
+        if (scrollBar.value >= ArrowDownMargin || chestList[3].ChestID == -1)
         {
             if (iconArrowDown.isActiveAndEnabled) iconArrowDown.gameObject.SetActive(false);
         }
