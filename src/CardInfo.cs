@@ -74,19 +74,19 @@ public class CardInfo : MonoBehaviour
 
 	void Update ()
 	{
-		Vector3 temp = btnUse.transform.localPosition;
+		Vector3 pos = btnUse.transform.localPosition;
 		// X is 100 minus the scaled curve value, so the curve sets how far each button has slid
 		// left of 100.
-		temp.x = 100 - (curvButtons.Evaluate (((Time.time - StartTime) * SpeedMlt))) * AmntMlt;
-		btnUse.transform.localPosition = temp;
+		pos.x = 100 - (curvButtons.Evaluate (((Time.time - StartTime) * SpeedMlt))) * AmntMlt;
+		btnUse.transform.localPosition = pos;
 
-		temp = btnInfo.transform.localPosition;
-		temp.x = 100 - ((curvButtons.Evaluate ((Time.time - StartTime - 0.1f) * SpeedMlt)) * AmntMlt);
-		btnInfo.transform.localPosition = temp;
+		pos = btnInfo.transform.localPosition;
+		pos.x = 100 - ((curvButtons.Evaluate ((Time.time - StartTime - 0.1f) * SpeedMlt)) * AmntMlt);
+		btnInfo.transform.localPosition = pos;
 
-		temp = btnUpgrade.transform.localPosition;
-		temp.x = 100 - ((curvButtons.Evaluate ((Time.time - StartTime - 0.2f) * SpeedMlt)) * AmntMlt);
-		btnUpgrade.transform.localPosition = temp;
+		pos = btnUpgrade.transform.localPosition;
+		pos.x = 100 - ((curvButtons.Evaluate ((Time.time - StartTime - 0.2f) * SpeedMlt)) * AmntMlt);
+		btnUpgrade.transform.localPosition = pos;
 
 		if (MyCard != null) {
 			MyCard.iconMain.transform.localScale = new Vector3 (1, 1, 1) * (1f + 0.05f * Mathf.Sin (Time.time));

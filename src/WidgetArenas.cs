@@ -80,19 +80,19 @@ public class WidgetArenas : MenuWidget {
 			Cards[i].gameObject.SetActive(false);
 		}
 
-		List<CommonDB.UnitData> list = new List<CommonDB.UnitData>();
+		List<CommonDB.UnitData> arenaUnits = new List<CommonDB.UnitData>();
 		foreach(CommonDB.UnitData unit in CommonDB.AllUnits)
 		{
 			// 若解鎖時間和現在的排位一樣，就秀出來
 			if(unit.UnlockArena == ArenaNo)
 			{
-				list.Add(unit);
+				arenaUnits.Add(unit);
 			}
 		}
 		// Only 16 slots exist, so an arena can list at most 16 units here.
-		for(i=0; i<list.Count; i++)
+		for(i=0; i<arenaUnits.Count; i++)
 		{
-			Cards[i].Initailize(list[i].UID, CardMain.Type.Arena);
+			Cards[i].Initailize(arenaUnits[i].UID, CardMain.Type.Arena);
 		}
 
 		// Arrows are hidden at the first and last arena; the clicks clamp to the same range.

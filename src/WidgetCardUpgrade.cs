@@ -50,7 +50,7 @@ public class WidgetCardUpgrade : MenuWidget
 	protected override void SetData (string serializedData)
 	{
 		base.SetData (serializedData);
-        string flag = widgetData[0];
+        string mode = widgetData[0];
         int unitID = int.Parse(widgetData[1]);
 
         MyDbUnitData = CommonDB.AllUnits[unitID];
@@ -76,7 +76,7 @@ public class WidgetCardUpgrade : MenuWidget
 
         sprMain.spriteName = string.Format("Card ({0})", MyDbUnitData.SprNo); 
         
-        if(flag == "Upgrade")
+        if(mode == "Upgrade")
 		{
             // Costs, XP and parts are for the next level, Level + 1.
             int UpgradeCost = CommonDB.LevelToUpgradeCost(MyClUnitData.Level + 1, MyDbUnitData.Rarity);
