@@ -70,7 +70,7 @@ public class GUIShopItemContainer : MonoBehaviour
 
         // Reward multiplier for the player's current level, used only by the VideoGold and
         // VideoMoney labels.
-        float AD_Amount = CommonDB.LevelADPrizeMltplyr(CommonDB.XPToLevel((int)GameManager.Client.xp));
+        float adPrizeMultiplier = CommonDB.LevelADPrizeMltplyr(CommonDB.XPToLevel(GameManager.Client.xp));
 
         switch (MyType)
         {
@@ -144,7 +144,7 @@ public class GUIShopItemContainer : MonoBehaviour
                     iconMain.spriteName = string.Format("icon Gold ({0})", sprNo[ItemId]);
                     // Shown discount, e.g. 7000 from 10000 gives (1 - 0.7) * 100 = 30; an
                     // InitTomanAmount of 0 divides by zero.
-                    lblSalePercent.text = string.Format("{0:N0}", (1f - (float)item.TomanAmount / (float)item.InitTomanAmount) * 100f);
+                    lblSalePercent.text = string.Format("{0:N0}", (1f - (float)item.TomanAmount / item.InitTomanAmount) * 100f);
                     // The sale badge appears only when the price differs from its initial value.
                     if (item.TomanAmount != item.InitTomanAmount)
                     {
@@ -163,7 +163,7 @@ public class GUIShopItemContainer : MonoBehaviour
                     iconMain.spriteName = string.Format("icon Money ({0})", ItemId);
                     // The bonus is measured on the money received rather than the gold paid,
                     // e.g. 1200 of 1000 shows 20.
-                    lblSalePercent.text = string.Format("{0:N0}", ((float)xchItem.MoneyAmount / (float)xchItem.InitMoneyAmount - 1f) * 100f);
+                    lblSalePercent.text = string.Format("{0:N0}", ((float)xchItem.MoneyAmount / xchItem.InitMoneyAmount - 1f) * 100f);
                     if (xchItem.InitMoneyAmount != xchItem.MoneyAmount)
                     {
                         objSale.SetActive(true);
@@ -180,7 +180,7 @@ public class GUIShopItemContainer : MonoBehaviour
                 break;
             case Type.VideoGold:
                 lblDescription.text = GameDic.tr(Dic.vid_description);
-                lblAdAmount.text = string.Format(GameDic.tr(Dic.vid_gold_desc), CommonDB.VidGoldAmount * AD_Amount);
+                lblAdAmount.text = string.Format(GameDic.tr(Dic.vid_gold_desc), CommonDB.VidGoldAmount * adPrizeMultiplier);
                 iconMain.gameObject.SetActive(true);
                 iconMain.spriteName = "icon Gold (0)";
                 objFree.SetActive(true);
@@ -188,7 +188,7 @@ public class GUIShopItemContainer : MonoBehaviour
                 break;
             case Type.VideoMoney:
                 lblDescription.text = GameDic.tr(Dic.vid_description);
-                lblAdAmount.text = string.Format(GameDic.tr(Dic.vid_money_desc), CommonDB.VidMoneyAmount * AD_Amount);
+                lblAdAmount.text = string.Format(GameDic.tr(Dic.vid_money_desc), CommonDB.VidMoneyAmount * adPrizeMultiplier);
                 iconMain.gameObject.SetActive(true);
                 iconMain.spriteName = "icon Money (0)";
                 objFree.SetActive(true);
