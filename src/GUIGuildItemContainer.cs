@@ -24,9 +24,9 @@ public class GUIGuildItemContainer : MonoBehaviour
         iconGuildAvatar.spriteName = string.Format("guild flag ({0})", avatar_no);
 
         // The spinners show while data is pending; hideWaitings hides them.
-        foreach (GUIWaiting waitting in Waitings)
+        foreach (GUIWaiting waiting in Waitings)
         {
-            waitting.gameObject.SetActive(!hideWaitings);
+            waiting.gameObject.SetActive(!hideWaitings);
         }
     }
 

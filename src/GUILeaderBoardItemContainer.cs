@@ -30,9 +30,9 @@ public class GUILeaderBoardItemContainer : MonoBehaviour
         lblClientScore.text = string.Format("{0:N0}", score);
         iconClientAvatar.spriteName = string.Format("avatar ({0})", avatar_no);
 
-        foreach (GUIWaiting waitting in Waitings)
+        foreach (GUIWaiting waiting in Waitings)
         {
-            waitting.gameObject.SetActive(!hideWaitings);
+            waiting.gameObject.SetActive(!hideWaitings);
         }
 
         // Not every row variant has an online icon. Rows always start showing the offline colour.

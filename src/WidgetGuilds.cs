@@ -245,7 +245,7 @@ public class WidgetGuilds : MenuWidget
 
             // On connect the guild data is loaded first. The chat, aid and exit buttons stay
             // disabled until that reply arrives.
-            PacketManager.GuildLoad(GameManager.Client.guildId, respondJason =>
+            PacketManager.GuildLoad(GameManager.Client.guildId, respondJson =>
             {
 
                 waitChat.gameObject.SetActive(false);
@@ -262,10 +262,10 @@ public class WidgetGuilds : MenuWidget
                 // This tells the other guild members that this player is now online.
                 socketIO.Emit("resOnlineStat", new JSONObject(statData));
 
-                RefreshMyGuild(respondJason);
-                RefreshChats(respondJason["messages"] as JArray);
-                RefreshAids(respondJason["aids"] as JArray);
-                RefreshMembers(respondJason["members"] as JArray);
+                RefreshMyGuild(respondJson);
+                RefreshChats(respondJson["messages"] as JArray);
+                RefreshAids(respondJson["aids"] as JArray);
+                RefreshMembers(respondJson["members"] as JArray);
 
             });
             
@@ -349,7 +349,7 @@ public class WidgetGuilds : MenuWidget
             string SenderName = aid.Length < 6 ? string.Empty : aid[1];
             string kind = aid.Length < 6 ? string.Empty : aid[2];
             string UnitIdx = aid.Length < 6 ? string.Empty : aid[3];
-            string recieveTime = aid.Length < 6 ? string.Empty : aid[4];
+            string receiveTime = aid.Length < 6 ? string.Empty : aid[4];
             string ReceivedCards = aid.Length < 6 ? string.Empty : aid[5];
 
             if (string.IsNullOrEmpty(senderid))
