@@ -78,9 +78,9 @@ public class GUIFreeTouch : MonoBehaviour
             {
                 // Zoom gets the change in squared finger distance since the last frame, not an
                 // absolute distance.
-                float _d = (Input.touches[0].position - Input.touches[1].position).sqrMagnitude;
-                GUIManager.Me.FreeTouch_Zoom(_d - initTouchSqrDist);
-                initTouchSqrDist = _d;
+                float touchSqrDist = (Input.touches[0].position - Input.touches[1].position).sqrMagnitude;
+                GUIManager.Me.FreeTouch_Zoom(touchSqrDist - initTouchSqrDist);
+                initTouchSqrDist = touchSqrDist;
             }
 
         }

@@ -253,9 +253,9 @@ public class GUIManager : MonoBehaviour
             if (popup.BackPopup != POPUP.None)
                 ShowPopupMessage(popup.BackPopup, string.Empty);
             else
-                foreach (PopupStruct item2 in Me.PopupStructs)
-                    if (item2 != popup && item2.PopupWidget.gameObject.activeInHierarchy)
-                        ShowPopupMessage(item2.Popup, string.Empty);
+                foreach (PopupStruct item in Me.PopupStructs)
+                    if (item != popup && item.PopupWidget.gameObject.activeInHierarchy)
+                        ShowPopupMessage(item.Popup, string.Empty);
         }
         else if (section.Section == SECTION.Home)
             ShowPopupMessage(POPUP.Exit, string.Empty);
@@ -466,7 +466,7 @@ public class GUIManager : MonoBehaviour
         }
     }
 
-    public void FreeTouch_Zoom(float sqrDistant)
+    public void FreeTouch_Zoom(float sqrDistance)
     {
 
     }

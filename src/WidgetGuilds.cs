@@ -592,12 +592,12 @@ public class WidgetGuilds : MenuWidget
 
     public void SendAidRequest(AidKind kind, int uid)
     {
-        Dictionary<string, string> chatData = new Dictionary<string, string>();
-        chatData["guild"] = GameManager.Client.guildId;
+        Dictionary<string, string> aidData = new Dictionary<string, string>();
+        aidData["guild"] = GameManager.Client.guildId;
         // The trailing time and cards fields start at 0, which keeps the six-part form that
         // RefreshAids expects.
-        chatData["request"] = string.Format("{0}:{1}:{2}:{3}:0:0", GameClient.MainId, GameManager.Client.name, kind.ToString(), uid);
-        socketIO.Emit("aidRequest", new JSONObject(chatData));
+        aidData["request"] = string.Format("{0}:{1}:{2}:{3}:0:0", GameClient.MainId, GameManager.Client.name, kind.ToString(), uid);
+        socketIO.Emit("aidRequest", new JSONObject(aidData));
     }
 
     public void ShowChatList()

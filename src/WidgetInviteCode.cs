@@ -47,11 +47,11 @@ public class WidgetInviteCode : MenuWidget
     public void btnRedeem_Clicked()
     {
         // The trimmed input is redeemed as a friend's invite code, then the screen closes.
-        var name = lblInput.text;
-        name = name.Replace("\n", "");
-        name = name.Trim();
+        var inviteCode = lblInput.text;
+        inviteCode = inviteCode.Replace("\n", "");
+        inviteCode = inviteCode.Trim();
 
-        PacketManager.ShopInvRedeem(GameClient.InvID2ClientNo(name));
+        PacketManager.ShopInvRedeem(GameClient.InvID2ClientNo(inviteCode));
         GUIManager.GoBacK();
     }
 
