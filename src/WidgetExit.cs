@@ -24,10 +24,10 @@ public class WidgetExit : MenuWidget
     public void btnExit_Clicked()
     {
         // Always quits the application; no logout step is attempted.
-        ExitIfLogoutWasUnseccussful();
+        ExitIfLogoutWasUnsuccessful();
     }
 
-    public void ExitIfLogoutWasUnseccussful()
+    public void ExitIfLogoutWasUnsuccessful()
     {
         Application.Quit();
     }
