@@ -20,8 +20,8 @@ public class GUIFiller : MonoBehaviour
 
      public static void UpdateClientLevel()
     {
-        GUIManager.Me.TopWidget.lblClientLevel.text= string.Format("{0:N0}", CommonDB.XPToLevel((int)GameManager.Client.xp));
-        GUIManager.Me.TopWidget.prgLevel.value = CommonDB.LevelPercent((int)GameManager.Client.xp);
+        GUIManager.Me.TopWidget.lblClientLevel.text= string.Format("{0:N0}", CommonDB.XPToLevel(GameManager.Client.xp));
+        GUIManager.Me.TopWidget.prgLevel.value = CommonDB.LevelPercent(GameManager.Client.xp);
     }
 
      public static void UpdateClientName()
@@ -48,18 +48,18 @@ public class GUIFiller : MonoBehaviour
     {
         // Moves about 10 * deltaTime of the remaining gap each frame, e.g. roughly a sixth of it
         // per frame at 60 fps.
-        MoneyAmount = Mathf.Lerp(MoneyAmount, (int)GameManager.Client.money, Time.deltaTime * 10);
-        GoldAmount = Mathf.Lerp(GoldAmount, (int)GameManager.Client.gold, Time.deltaTime * 10);
+        MoneyAmount = Mathf.Lerp(MoneyAmount, GameManager.Client.money, Time.deltaTime * 10);
+        GoldAmount = Mathf.Lerp(GoldAmount, GameManager.Client.gold, Time.deltaTime * 10);
 
         // Snaps once within 5 units, because the lerp alone would only approach the target without
         // ever landing on it.
-        if (Mathf.Abs(MoneyAmount - (int)GameManager.Client.money) < 5)
+        if (Mathf.Abs(MoneyAmount - GameManager.Client.money) < 5)
         {
-            MoneyAmount = (int)GameManager.Client.money;
+            MoneyAmount = GameManager.Client.money;
         }
-        if (Mathf.Abs(GoldAmount - (int)GameManager.Client.gold) < 5)
+        if (Mathf.Abs(GoldAmount - GameManager.Client.gold) < 5)
         {
-            GoldAmount = (int)GameManager.Client.gold;
+            GoldAmount = GameManager.Client.gold;
         }
 
         GUIManager.Me.TopWidget.lblMoney.text=  string.Format("{0:N0}", MoneyAmount);

@@ -505,7 +505,7 @@ public class GUIManager : MonoBehaviour
             //Fix diffrence
             for (int i = 0; i < str.Length; i++)
             {
-                if ((int)str[i] == 1705)
+                if (str[i] == 1705)
                 {
                     // The last character is never replaced, nor is one followed by a space; only
                     // one followed by another character is.
@@ -747,7 +747,7 @@ public class GUIManager : MonoBehaviour
 
             // A value of zero or less means the rewarded video is available again, so the shop
             // points at the video offer instead of the purchase offer.
-            int timeGold = (GameManager.Client.nxt_vid_gold_time - (int)GameManager.CurrentTimeRough);
+            int timeGold = (GameManager.Client.nxt_vid_gold_time - GameManager.CurrentTimeRough);
             // If the shop is already current, it only scrolls. Otherwise it opens with a tag
             // naming the section to focus.
             if (w != null && w.gameObject.activeInHierarchy)
@@ -768,7 +768,7 @@ public class GUIManager : MonoBehaviour
         case STANDARD_MSG.NotEnoughMoney:
             ShowToast(GameDic.tr(Dic.not_enogh_money), 1);
 
-            int timeMon = (GameManager.Client.nxt_vid_money_time - (int)GameManager.CurrentTimeRough);
+            int timeMon = (GameManager.Client.nxt_vid_money_time - GameManager.CurrentTimeRough);
             if (w != null && w.gameObject.activeInHierarchy)
             {
                 if (timeMon <= 0)

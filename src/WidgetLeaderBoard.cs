@@ -130,7 +130,7 @@ public class WidgetLeaderBoard : MenuWidget
 
         topPlayers.Clear();
         rank = MyRank;
-        score = (int) GameManager.Client.trophy;
+        score = GameManager.Client.trophy;
         topPlayers = TopPlayersOnline;
 
         // Before the online reply arrives there is nothing to show, so the labels keep their "-"
