@@ -14,8 +14,7 @@ public class GUIAvatar : MonoBehaviour
         Indicator = indic;
         
         // The translated commander_av entry is a format string that takes the index as {0}.
-        string assetName = string.Format(GameDic.tr(Dic.commander_av), Index);
-        GetComponent<UISprite>().spriteName = assetName;
+        GetComponent<UISprite>().spriteName = string.Format(GameDic.tr(Dic.commander_av), Index);
     }
 
     public void btnClicked()

@@ -15,7 +15,6 @@ public class GUIInput : MonoBehaviour
     /// </summary>
     public void ShowText()
     {
-        string InputValue = Input.value;
-        ShowLable.text = GUIManager.LangFix( InputValue);
+        ShowLable.text = GUIManager.LangFix(Input.value);
     }
 }

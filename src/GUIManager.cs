@@ -726,8 +726,7 @@ public class GUIManager : MonoBehaviour
         TimeToMsec(t, out mm, out ss, out ms);
 
         // The third field is hundredths, not milliseconds, so it always fits in two digits.
-        string str = string.Format("{0:D2}:{1:D2}.{2:D2}", mm, ss, ms);
-        return str;
+        return string.Format("{0:D2}:{1:D2}.{2:D2}", mm, ss, ms);
     }
     #endregion
 

@@ -116,8 +116,7 @@ public class WidgetOurGames : MenuWidget
         {
             if (ok)
             {
-                var c = GameManager.Client;
-                c.gold += dbOurGame.Prize;
+                GameManager.Client.gold += dbOurGame.Prize;
                 PacketManager.ClientUpdate("gold");
 
                 // Setting the tag to 1 marks the prize as paid, which hides the prize button on
