@@ -80,8 +80,8 @@ public class WidgetLeaderBoard : MenuWidget
             item.Initialize(i + 1, "", "", 0, 0, -1, false);
 
             TopPlayers[i] = item;
-            foreach (GUIWaiting wa in TopPlayers[i].Waitings)
-                wa.gameObject.SetActive(true);
+            foreach (GUIWaiting waiting in TopPlayers[i].Waitings)
+                waiting.gameObject.SetActive(true);
         }
 
         SampleLeaderBoardItem.gameObject.SetActive(false);
@@ -146,10 +146,10 @@ public class WidgetLeaderBoard : MenuWidget
         int i = 0;
         foreach (string clientStr in topPlayers)
         {
-            var s = clientStr.Split(',');
-            int n = s.Length;
+            var fields = clientStr.Split(',');
+            int n = fields.Length;
             // More than MaxTopPlayerCnt entries would overrun the TopPlayers array.
-            TopPlayers[i].Initialize(-1, "", string.Join(",", s, 0, n - 3), int.Parse(s[n - 3]), int.Parse(s[n - 2]), int.Parse(s[n - 1]), true);
+            TopPlayers[i].Initialize(-1, "", string.Join(",", fields, 0, n - 3), int.Parse(fields[n - 3]), int.Parse(fields[n - 2]), int.Parse(fields[n - 1]), true);
             i++;
         }
     }

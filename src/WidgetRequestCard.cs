@@ -24,14 +24,14 @@ public class WidgetRequestCard : MenuWidget
         Cards = new CardMain[CommonDB.AllUnits.Length];
         for (int i = 0; i < Cards.Length; i++)
         {
-            var obj = Instantiate(SampleCard.gameObject, scrollView.transform);
-            obj.transform.localScale = new Vector3(1, 1, 1);
+            var cardObject = Instantiate(SampleCard.gameObject, scrollView.transform);
+            cardObject.transform.localScale = new Vector3(1, 1, 1);
             // Index 5 lands in column 1 (5 % 4) of row 1 (5 / 4).
-            obj.transform.localPosition = new Vector3(ItemPos.x + i % 4 * ItemDist.x, ItemPos.y + i / 4 * ItemDist.y, 0);
-            obj.GetComponent<UIDragScrollView>().scrollView = scrollView;
-            Cards[i] = obj.GetComponent<CardMain>();
+            cardObject.transform.localPosition = new Vector3(ItemPos.x + i % 4 * ItemDist.x, ItemPos.y + i / 4 * ItemDist.y, 0);
+            cardObject.GetComponent<UIDragScrollView>().scrollView = scrollView;
+            Cards[i] = cardObject.GetComponent<CardMain>();
             Cards[i].Initailize(i, CardMain.Type.Request);
-            obj.SetActive(true);
+            cardObject.SetActive(true);
         }
     }
 

@@ -22,12 +22,12 @@ public class WidgetSelectAvatar : MenuWidget
             for (int i = 0; i < 5; i++)
             {
                 int Index = i + j * 5;
-                var obj = Instantiate(SampleAvatar, SampleAvatar.transform.parent);
-                obj.transform.localScale = new Vector3(1, 1, 1);
-                obj.transform.localPosition += new Vector3(i * 150, 20 + j * -150, 0);
-                Avatars[Index] = obj.GetComponent<GUIAvatar>();
+                var avatarObject = Instantiate(SampleAvatar, SampleAvatar.transform.parent);
+                avatarObject.transform.localScale = new Vector3(1, 1, 1);
+                avatarObject.transform.localPosition += new Vector3(i * 150, 20 + j * -150, 0);
+                Avatars[Index] = avatarObject.GetComponent<GUIAvatar>();
                 Avatars[Index].Initialize(Index, AvatarIndicator);
-                obj.SetActive(true);
+                avatarObject.SetActive(true);
             }
         }
     }
