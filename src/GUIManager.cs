@@ -253,9 +253,9 @@ public class GUIManager : MonoBehaviour
             if (popup.BackPopup != POPUP.None)
                 ShowPopupMessage(popup.BackPopup, string.Empty);
             else
-                foreach (PopupStruct item2 in Me.PopupStructs)
-                    if (item2 != popup && item2.PopupWidget.gameObject.activeInHierarchy)
-                        ShowPopupMessage(item2.Popup, string.Empty);
+                foreach (PopupStruct item in Me.PopupStructs)
+                    if (item != popup && item.PopupWidget.gameObject.activeInHierarchy)
+                        ShowPopupMessage(item.Popup, string.Empty);
         }
         else if (section.Section == SECTION.Home)
             ShowPopupMessage(POPUP.Exit, string.Empty);
@@ -466,7 +466,7 @@ public class GUIManager : MonoBehaviour
         }
     }
 
-    public void FreeTouch_Zoom(float sqrDistant)
+    public void FreeTouch_Zoom(float sqrDistance)
     {
 
     }
@@ -505,7 +505,7 @@ public class GUIManager : MonoBehaviour
             //Fix diffrence
             for (int i = 0; i < str.Length; i++)
             {
-                if ((int)str[i] == 1705)
+                if (str[i] == 1705)
                 {
                     // The last character is never replaced, nor is one followed by a space; only
                     // one followed by another character is.
@@ -726,8 +726,7 @@ public class GUIManager : MonoBehaviour
         TimeToMsec(t, out mm, out ss, out ms);
 
         // The third field is hundredths, not milliseconds, so it always fits in two digits.
-        string str = string.Format("{0:D2}:{1:D2}.{2:D2}", mm, ss, ms);
-        return str;
+        return string.Format("{0:D2}:{1:D2}.{2:D2}", mm, ss, ms);
     }
     #endregion
 
@@ -747,7 +746,7 @@ public class GUIManager : MonoBehaviour
 
             // A value of zero or less means the rewarded video is available again, so the shop
             // points at the video offer instead of the purchase offer.
-            int timeGold = (GameManager.Client.nxt_vid_gold_time - (int)GameManager.CurrentTimeRough);
+            int timeGold = (GameManager.Client.nxt_vid_gold_time - GameManager.CurrentTimeRough);
             // If the shop is already current, it only scrolls. Otherwise it opens with a tag
             // naming the section to focus.
             if (w != null && w.gameObject.activeInHierarchy)
@@ -768,7 +767,7 @@ public class GUIManager : MonoBehaviour
         case STANDARD_MSG.NotEnoughMoney:
             ShowToast(GameDic.tr(Dic.not_enogh_money), 1);
 
-            int timeMon = (GameManager.Client.nxt_vid_money_time - (int)GameManager.CurrentTimeRough);
+            int timeMon = (GameManager.Client.nxt_vid_money_time - GameManager.CurrentTimeRough);
             if (w != null && w.gameObject.activeInHierarchy)
             {
                 if (timeMon <= 0)
