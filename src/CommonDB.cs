@@ -99,7 +99,7 @@ public static class CommonDB
 
     public static int MultiKillMoney = 0;
 
-    public static DateTime BeginingOfTime = new DateTime(2016, 1, 1);
+    public static DateTime BeginningOfTime = new DateTime(2016, 1, 1);
 
     // Patch 1.11
     public static string InstagramID = null;

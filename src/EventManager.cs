@@ -73,7 +73,7 @@ public class EventManager : MonoBehaviour
                 ZenrilorDebug.Log("Event Added : " + ev.Type +" "+ev.Title);
 
                 // Counted before the coroutine starts; the loads wait a frame, so every event is in
-                // the total before TexrureLoaded can compare.
+                // the total before TextureLoaded can compare.
                 AllTextures++;
                 StartCoroutine(LoadEventTexture(Row[5].Trim(), ev));
             }
@@ -93,7 +93,7 @@ public class EventManager : MonoBehaviour
             Texture2D tx = new Texture2D(666, 512);
             tx.LoadImage(System.IO.File.ReadAllBytes(localPath));
             ev.Image = tx;
-            TexrureLoaded();
+            TextureLoaded();
         }
         else {
             string url = string.Format("http://{0}/api/{1}/files/{2}?p={3}", ServerManager.IPAdress, ServerManager.ProjectName, image_path, ServerManager.PortNo); ;
@@ -120,7 +120,7 @@ public class EventManager : MonoBehaviour
             }
             // A failed download or cache write still counts, so the popup still opens; an event
             // whose download failed shows without its image.
-            TexrureLoaded();
+            TextureLoaded();
         }
     }
 
@@ -147,9 +147,9 @@ public class EventManager : MonoBehaviour
     }
 
     //*****************************************************************************
-    // TexrureLoaded
+    // TextureLoaded
     //*****************************************************************************
-    void TexrureLoaded() {
+    void TextureLoaded() {
         LoadTextures++;
         // The start popup opens only once every counted texture is in or has failed, and it shows
         // only the first active event. With no active events nothing is counted, so this never runs.

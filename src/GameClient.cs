@@ -411,8 +411,8 @@ public class GameClient {
     bool BoolColumn(string column, bool defaultValue)
     {
         bool newValue = defaultValue;
-        bool isFinded = (MongoClient.ContainsKey(column)) && bool.TryParse(MongoClient[column].ToString(), out newValue);
-        return (!isFinded) ? defaultValue : newValue;
+        bool found = (MongoClient.ContainsKey(column)) && bool.TryParse(MongoClient[column].ToString(), out newValue);
+        return (!found) ? defaultValue : newValue;
     }
 
     /// <summary>
@@ -422,14 +422,14 @@ public class GameClient {
     int IntColumn(string column, int defaultValue)
     {
         int newValue = defaultValue;
-        bool isFinded = (MongoClient.ContainsKey(column)) && int.TryParse(MongoClient[column].ToString(), out newValue);
-        return (!isFinded) ? defaultValue : newValue;
+        bool found = (MongoClient.ContainsKey(column)) && int.TryParse(MongoClient[column].ToString(), out newValue);
+        return (!found) ? defaultValue : newValue;
     }
 	float FloatColumn(string column, float defaultValue)
     {
         float newValue = defaultValue;
-        bool isFinded = (MongoClient.ContainsKey(column)) && float.TryParse(MongoClient[column].ToString(), out newValue);
-        return (!isFinded) ? defaultValue : newValue;
+        bool found = (MongoClient.ContainsKey(column)) && float.TryParse(MongoClient[column].ToString(), out newValue);
+        return (!found) ? defaultValue : newValue;
     }
 
     

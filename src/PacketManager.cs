@@ -125,7 +125,7 @@ public class PacketManager : MonoBehaviour
 		PacketQueue.Enqueue(packet);
 	}
 
-	public static void ChestOpen(int chestUID, bool buyChest, out int Money, out int Gold, out int[] CardIDs, out int[] CardCnts, int cientChestSlot)
+	public static void ChestOpen(int chestUID, bool buyChest, out int Money, out int Gold, out int[] CardIDs, out int[] CardCnts, int clientChestSlot)
 	{
 		GameClient client = GameManager.Client;
 		CommonDB.ChestData Chest = CommonDB.Chests[chestUID];
@@ -199,13 +199,13 @@ public class PacketManager : MonoBehaviour
 		}
 
 		//To Clear Prize Chest
-		if (cientChestSlot >= 0)
+		if (clientChestSlot >= 0)
 		{
-			client.chestlist_data[cientChestSlot].ChestID = -1;
-			client.chestlist_data[cientChestSlot].FinishTime = -1;
+			client.chestlist_data[clientChestSlot].ChestID = -1;
+			client.chestlist_data[clientChestSlot].FinishTime = -1;
 		}
 
-		if (cientChestSlot >= 0)
+		if (clientChestSlot >= 0)
 		{
 			for (int i = 1; i < client.chestlist_data.Length; i++)
 			{
@@ -674,7 +674,7 @@ public class PacketManager : MonoBehaviour
 
 				if (body == null || body == "none" || body == GameClient.MainId)
 				{
-					CreateAnonymousOponent();
+					CreateAnonymousOpponent();
 					GotoArena();
 				}
 				else
@@ -682,7 +682,7 @@ public class PacketManager : MonoBehaviour
 					ClientLoad(body, GameManager.Opponent, delegate(string body2)
 					{
 						if (body2 == null || body2.StartsWith("locked"))
-							CreateAnonymousOponent();
+							CreateAnonymousOpponent();
 
 						GotoArena();
 					});
@@ -695,7 +695,7 @@ public class PacketManager : MonoBehaviour
 		}));
 	}
 
-	static void CreateAnonymousOponent()
+	static void CreateAnonymousOpponent()
 	{
 		GameManager.Opponent.MongoClient = GameManager.Client.MongoClient;
 		GameManager.Opponent.UpdateLocalClient();
@@ -835,7 +835,7 @@ public class PacketManager : MonoBehaviour
 			TimeSpan timeDiff = DateTime.Now - serverTime;
 
 			GameManager.ServerClientTimeDifference = (int)(timeDiff.TotalSeconds - timer.ElapsedMilliseconds * 0.0005f);
-			GameManager.ServerClientTimeDifference -= (int)((DateTime.UtcNow - CommonDB.BeginingOfTime).TotalSeconds - timer.ElapsedMilliseconds * 0.001f);
+			GameManager.ServerClientTimeDifference -= (int)((DateTime.UtcNow - CommonDB.BeginningOfTime).TotalSeconds - timer.ElapsedMilliseconds * 0.001f);
 
 			if (callBack != null)
 				callBack(body != null);
