@@ -29,9 +29,9 @@ public class GameClient {
             // ClientUnit.
             string[] dataPairs = strSerial.Split(',');
             if (dataPairs.Length == 0) return;
-            ClientUnit ret = defaultAsset as ClientUnit;
-            Parts = IntFindProperty("P", ret.Parts, dataPairs);
-            Level = IntFindProperty("L", ret.Level, dataPairs);
+            ClientUnit defaultUnit = defaultAsset as ClientUnit;
+            Parts = IntFindProperty("P", defaultUnit.Parts, dataPairs);
+            Level = IntFindProperty("L", defaultUnit.Level, dataPairs);
         }
 
     }//CLASS
@@ -55,20 +55,20 @@ public class GameClient {
         public override void DeSerialize(string strSerial, GameClientAsset defaultAsset) {
             string[] dataPairs = strSerial.Split(',');
             if (dataPairs.Length == 0) return;
-            ClientChest ret = defaultAsset as ClientChest;
-            ChestID = IntFindProperty("I", ret.ChestID, dataPairs);
-            FinishTime = IntFindProperty("T", ret.FinishTime, dataPairs);
+            ClientChest defaultChest = defaultAsset as ClientChest;
+            ChestID = IntFindProperty("I", defaultChest.ChestID, dataPairs);
+            FinishTime = IntFindProperty("T", defaultChest.FinishTime, dataPairs);
         }
 
         int System.IComparable<ClientChest>.CompareTo(ClientChest other)
         {
-            int val1 = FinishTime;
-            int val2 = other.FinishTime;
+            int finishTime = FinishTime;
+            int otherFinishTime = other.FinishTime;
             // An empty slot, on either side, counts as finishing 100000 after the current time, so
             // it sorts behind chests that finish before then.
-            if (ChestID == -1) val1 = GameManager.CurrentTimeRough + 100000;
-            if (other.ChestID == -1) val2 = GameManager.CurrentTimeRough + 100000;
-            return val1 - val2;
+            if (ChestID == -1) finishTime = GameManager.CurrentTimeRough + 100000;
+            if (other.ChestID == -1) otherFinishTime = GameManager.CurrentTimeRough + 100000;
+            return finishTime - otherFinishTime;
         }
     }//CLASS
 
@@ -89,8 +89,8 @@ public class GameClient {
         public override void DeSerialize(string strSerial, GameClientAsset defaultAsset) {
             string[] dataPairs = strSerial.Split(',');
             if (dataPairs.Length == 0) return;
-            ClientDeckCard ret = defaultAsset as ClientDeckCard;
-            CardID = IntFindProperty("I", ret.CardID, dataPairs);
+            ClientDeckCard defaultCard = defaultAsset as ClientDeckCard;
+            CardID = IntFindProperty("I", defaultCard.CardID, dataPairs);
         }
     }//CLASS
 
@@ -278,14 +278,14 @@ public class GameClient {
 
         // Initial Player's Cards
         int unitID = 0;
-        int cardID = 0;
+        int deckSlot = 0;
         foreach (var unit in CommonDB.AllUnits) {
             // Units unlocked at arena 0 start at level 1, and the first eight of them fill the
             // deck in list order.
             if (unit.UnlockArena == 0) {
-                if (cardID < 8)  DefaultClient.deck_data[cardID].CardID = unitID;
+                if (deckSlot < 8)  DefaultClient.deck_data[deckSlot].CardID = unitID;
                 DefaultClient.units_data[unitID].Level = 1;
-                cardID++;
+                deckSlot++;
             }
             unitID++;
         }
@@ -342,12 +342,12 @@ public class GameClient {
     //*****************************************************************************
     public void LoadFromPrefs() {       
         if (PlayerPrefs.HasKey("ClientData")) {
-            Dictionary<string, object> tempData = JsonConvert.DeserializeObject<Dictionary<string, object>>( Cipher.Decrypt(PlayerPrefs.GetString("ClientData")));
+            Dictionary<string, object> savedData = JsonConvert.DeserializeObject<Dictionary<string, object>>( Cipher.Decrypt(PlayerPrefs.GetString("ClientData")));
             // Only keys MongoClient already has are copied. Stored keys the client does not know
             // are dropped.
-            foreach (var key in tempData.Keys) {
+            foreach (var key in savedData.Keys) {
                 if( MongoClient.ContainsKey(key))
-                    MongoClient[key] = tempData[key];
+                    MongoClient[key] = savedData[key];
             }
         } else {
             // On first run, the current state is written out as the saved profile.
@@ -372,23 +372,23 @@ public class GameClient {
     //*****************************************************************************
     // SerializeData
     //*****************************************************************************
-    public static string SerializeData(GameClientAsset[] unitsData) {
+    public static string SerializeData(GameClientAsset[] assets) {
         string ret = string.Empty;
         // Every slot, empty or not, is followed by ';', so a slot's position in the string is its
         // index. Example: an 8-slot deck with cards 0 and 3 in the first two slots gives
         // "I0;I3;;;;;;;".
-        foreach(GameClientAsset s in unitsData)    ret += s.Serialize() + ";";
+        foreach(GameClientAsset s in assets)    ret += s.Serialize() + ";";
         return ret;
     }
 
-    void DeserializeData(GameClientAsset[] unitsData, string serName, GameClientAsset[] defUnitsData) {
+    void DeserializeData(GameClientAsset[] assets, string column, GameClientAsset[] defaultAssets) {
         // A missing column falls back to the defaults' serialized form. Slots beyond the string
-        // get an empty entry and so take the default asset. defUnitsData must be at least as long
-        // as unitsData.
-        string[] allUnitData = StringColumn(serName, SerializeData( defUnitsData)).Split(';');
-        for (int k = 0; k < unitsData.Length; k++) {
-            string strSerial = (k < allUnitData.Length) ? allUnitData[k]: string.Empty;
-            unitsData[k].DeSerialize(strSerial, defUnitsData[k]);
+        // get an empty entry and so take the default asset. defaultAssets must be at least as long
+        // as assets.
+        string[] serials = StringColumn(column, SerializeData( defaultAssets)).Split(';');
+        for (int k = 0; k < assets.Length; k++) {
+            string strSerial = (k < serials.Length) ? serials[k]: string.Empty;
+            assets[k].DeSerialize(strSerial, defaultAssets[k]);
         }
     }
 
@@ -447,34 +447,34 @@ public class GameClient {
         int[] coeffs = new int[6];
         int numBase = 36;
 
-        int _id = id;
+        int remainder = id;
         int pow;
 
         // Splits id into six base-36 digits, most significant first. 36^6 exceeds int.MaxValue, so
         // every non-negative int fits. Example: 100 gives 0,0,0,0,2,28.
         for (int k = 0; k < coeffs.Length; k++) {
             pow = PowerInt(numBase, coeffs.Length - k - 1);
-            coeffs[k] = _id / pow;
-            _id = _id % pow;
+            coeffs[k] = remainder / pow;
+            remainder = remainder % pow;
         }
 
-        int[] coeffsWithChe = new int[coeffs.Length + 1];
+        int[] coeffsWithCheck = new int[coeffs.Length + 1];
         // coeffs[5] and coeffs[4] each map to a single output digit, and output 2 adds only
         // coeffs[3]. Decoding unwinds this chain.
-        coeffsWithChe[0] = (coeffs[5] +  2)                              %numBase;
-        coeffsWithChe[1] = (coeffs[4] +  5)                              %numBase;
-        coeffsWithChe[2] = (coeffs[4] *  7 + coeffs[3]       +20)        %numBase;
-        coeffsWithChe[3] = (coeffs[3] *  2 + coeffs[1] + coeffs[4] *7+16)%numBase;
-        coeffsWithChe[4] = (coeffs[4]      + coeffs[3] + coeffs[2] + 8)  %numBase;
-        coeffsWithChe[5] = (coeffs[0] + coeffs[3] + coeffs[4] *2   + 51)                                 %numBase;
+        coeffsWithCheck[0] = (coeffs[5] +  2)                              %numBase;
+        coeffsWithCheck[1] = (coeffs[4] +  5)                              %numBase;
+        coeffsWithCheck[2] = (coeffs[4] *  7 + coeffs[3]       +20)        %numBase;
+        coeffsWithCheck[3] = (coeffs[3] *  2 + coeffs[1] + coeffs[4] *7+16)%numBase;
+        coeffsWithCheck[4] = (coeffs[4]      + coeffs[3] + coeffs[2] + 8)  %numBase;
+        coeffsWithCheck[5] = (coeffs[0] + coeffs[3] + coeffs[4] *2   + 51)                                 %numBase;
         // A weighted check digit over the six outputs. InvID2ClientNo rejects codes where it does
         // not match.
-        coeffsWithChe[6] = (coeffsWithChe[5] + coeffsWithChe[0] + 4 * coeffsWithChe[1] + coeffsWithChe[2] + 3 * coeffsWithChe[3] + 6 * coeffsWithChe[4] )%  numBase;
+        coeffsWithCheck[6] = (coeffsWithCheck[5] + coeffsWithCheck[0] + 4 * coeffsWithCheck[1] + coeffsWithCheck[2] + 3 * coeffsWithCheck[3] + 6 * coeffsWithCheck[4] )%  numBase;
            
         // Example: id 0 gives digits 2,5,20,16,8,15,9, which is "25kg8f9".
         string result = string.Empty;
-        for (int k = 0; k < coeffsWithChe.Length; k++)
-            result += CodeToChar(coeffsWithChe[k]);
+        for (int k = 0; k < coeffsWithCheck.Length; k++)
+            result += CodeToChar(coeffsWithCheck[k]);
 
         return result;
     }
@@ -486,24 +486,24 @@ public class GameClient {
         int[] coeffs = new int[6];
         int numBase = 36;
         int pow;
-        int[] coeffsWithChe = new int[coeffs.Length+1];
+        int[] coeffsWithCheck = new int[coeffs.Length+1];
         // Any length other than seven returns -1, and so does a wrong check digit.
         if (invCode.Length != coeffs.Length + 1) return -1;
         for (int k = 0; k < invCode.Length; k++)
-            coeffsWithChe[k] = CharToCode(invCode[k]);
+            coeffsWithCheck[k] = CharToCode(invCode[k]);
 
-        if (coeffsWithChe[6] != (coeffsWithChe[5] + coeffsWithChe[0] + 4 * coeffsWithChe[1] + coeffsWithChe[2] + 3 * coeffsWithChe[3] + 6 * coeffsWithChe[4])% numBase)
+        if (coeffsWithCheck[6] != (coeffsWithCheck[5] + coeffsWithCheck[0] + 4 * coeffsWithCheck[1] + coeffsWithCheck[2] + 3 * coeffsWithCheck[3] + 6 * coeffsWithCheck[4])% numBase)
             return -1;
       
         // coeffs[5], coeffs[4] and then coeffs[3] come back first, because the others subtract
         // them. C# % keeps the dividend's sign, so values here can be negative. They stay correct
         // mod 36, and the loop below moves each into 0..35.
-        coeffs[5] = (coeffsWithChe[0] -2)                           %numBase;
-        coeffs[4] = (coeffsWithChe[1] -5)                           %numBase;
-        coeffs[3] = (coeffsWithChe[2]  - coeffs[4] *  7-20)         %numBase;
-        coeffs[1] = (coeffsWithChe[3]  - coeffs[3] *  2- coeffs[4] *7-16)         %numBase;
-        coeffs[2] = (coeffsWithChe[4]  - coeffs[4]-  coeffs[3] -8)  %numBase;
-        coeffs[0] = (coeffsWithChe[5] - coeffs[3] - coeffs[4] * 2 -51)     %numBase;
+        coeffs[5] = (coeffsWithCheck[0] -2)                           %numBase;
+        coeffs[4] = (coeffsWithCheck[1] -5)                           %numBase;
+        coeffs[3] = (coeffsWithCheck[2]  - coeffs[4] *  7-20)         %numBase;
+        coeffs[1] = (coeffsWithCheck[3]  - coeffs[3] *  2- coeffs[4] *7-16)         %numBase;
+        coeffs[2] = (coeffsWithCheck[4]  - coeffs[4]-  coeffs[3] -8)  %numBase;
+        coeffs[0] = (coeffsWithCheck[5] - coeffs[3] - coeffs[4] * 2 -51)     %numBase;
         for (int k = 0; k < coeffs.Length; k++)
             coeffs[k] = (coeffs[k] + numBase) % numBase;
 
@@ -543,13 +543,13 @@ public class GameClient {
     /// The inverse of CodeToChar for lowercase input. Other characters give codes outside 0..35.
     /// </summary>
     static int CharToCode(char ch) {
-        int a = (int)ch;
-        if (a <= 57)
-            a -= 48;
+        int code = (int)ch;
+        if (code <= 57)
+            code -= 48;
         else
-            a -= 87;
+            code -= 87;
 
-        return a;
+        return code;
     }
     //*****************************************************************************
     //*****************************************************************************

@@ -10,8 +10,8 @@ public abstract class GameClientAsset {
     /// asset must not be prefixes of each other.
     /// </summary>
     public string StrFindProperty(string propName, string defaultValue, string[] dataPairs) {
-        foreach (string k in dataPairs) {
-			if (k.StartsWith(propName)) return k.Substring(propName.Length);
+        foreach (string pair in dataPairs) {
+			if (pair.StartsWith(propName)) return pair.Substring(propName.Length);
 			}
         return defaultValue;
     }
