@@ -268,12 +268,12 @@ public class PacketManager : MonoBehaviour
 
 	static void LaterCalc(string set, bool relative)
 	{
-		var mult = JsonConvert.DeserializeObject<Dictionary<string, string>>(set);
+		var changes = JsonConvert.DeserializeObject<Dictionary<string, string>>(set);
 
-		if (mult == null)
+		if (changes == null)
 			return;
 
-		foreach (KeyValuePair<string, string> entry in mult)
+		foreach (KeyValuePair<string, string> entry in changes)
 		{
 			string laterTag = entry.Key;
 			string laterType = entry.Value.Replace("\"", string.Empty).Split('$')[0];
@@ -327,11 +327,11 @@ public class PacketManager : MonoBehaviour
 					return;
                 }
 
-				var testD = JsonConvert.DeserializeObject<Dictionary<string, object>>(body);
-                foreach (string key in testD.Keys)
+				var clientData = JsonConvert.DeserializeObject<Dictionary<string, object>>(body);
+                foreach (string key in clientData.Keys)
                 {
                     if (loadedClient.MongoClient.ContainsKey(key))
-                        loadedClient.MongoClient[key] = testD[key];
+                        loadedClient.MongoClient[key] = clientData[key];
                 }
 				loadedClient.UpdateLocalClient();
 
@@ -402,20 +402,20 @@ public class PacketManager : MonoBehaviour
 				return;
 			}
 
-			var dicput = JsonConvert.DeserializeObject<Dictionary<string, string>>(body);
+			var restoredData = JsonConvert.DeserializeObject<Dictionary<string, string>>(body);
             GameClient tempClient = new GameClient(false);
-            foreach (string key in dicput.Keys)
+            foreach (string key in restoredData.Keys)
                 if (tempClient.MongoClient.ContainsKey(key))
-                    tempClient.MongoClient[key] = dicput[key];
+                    tempClient.MongoClient[key] = restoredData[key];
             tempClient.UpdateLocalClient();
 
             GameManager.Client.MongoClient = tempClient.MongoClient;
             GameManager.Client.UpdateLocalClient();
             GameManager.Client.SaveToPrefs();
 
-            GameClient.MainId = dicput["_id"];
-            GameClient.MainUsername = dicput["client_un"];
-            GameClient.MainNo = int.Parse(dicput["client_no"]);
+            GameClient.MainId = restoredData["_id"];
+            GameClient.MainUsername = restoredData["client_un"];
+            GameClient.MainNo = int.Parse(restoredData["client_no"]);
 			GameManager.Me.MainClientLoadFinished();
 
 			GUIManager.Me.GoBack();
@@ -513,12 +513,12 @@ public class PacketManager : MonoBehaviour
 		{
 			try
 			{
-				string[] cntLines = body.Split('\n');
-				string[] dta = new string[cntLines.Length - 2];
-				for (int i = 2; i < cntLines.Length; i++)
-					dta[i - 2] = cntLines[i];
+				string[] lines = body.Split('\n');
+				string[] eventRows = new string[lines.Length - 2];
+				for (int i = 2; i < lines.Length; i++)
+					eventRows[i - 2] = lines[i];
 
-				EventManager.Me.ResetFromDB(dta);
+				EventManager.Me.ResetFromDB(eventRows);
 			}
 			catch (Exception e)
 			{
@@ -747,19 +747,19 @@ public class PacketManager : MonoBehaviour
 				if (chest.ChestID == -1)
 				{
 					int chance = UnityEngine.Random.Range(0,101);
-					int dividedPercent = 0;//Bronz
+					int chestID = 0;//Bronz
 					if (chance <= 70)
-						dividedPercent = 1;//Silver
+						chestID = 1;//Silver
 					else if (chance <= 90)
-						dividedPercent = 2;//Gold
+						chestID = 2;//Gold
 					else if (chance <= 95)
-						dividedPercent = 3;//Diamond
+						chestID = 3;//Diamond
 					else if (chance <= 100)
-						dividedPercent = 4;//Emerald
+						chestID = 4;//Emerald
 
-					missionChest = CommonDB.Chests[dividedPercent];
+					missionChest = CommonDB.Chests[chestID];
 					//Assign Something That Mission Will Win!
-					chest.ChestID = dividedPercent;
+					chest.ChestID = chestID;
 					chest.FinishTime = 0;
 
 					break;
@@ -1063,16 +1063,16 @@ public class PacketManager : MonoBehaviour
 
 			for (int i = 0; i < 5; i++)
 			{
-				int cregMin = 0;
+				int cardPartsCnt = 0;
 
 				if (FilteredSaleCards[i].Rarity == CardMain.Rarity.Common)
-					cregMin = UnityEngine.Random.Range(2, 5) * CommonDB.CommonMinCard;
+					cardPartsCnt = UnityEngine.Random.Range(2, 5) * CommonDB.CommonMinCard;
 				else if (FilteredSaleCards[i].Rarity == CardMain.Rarity.Rare)
-					cregMin = UnityEngine.Random.Range(2, 5) * CommonDB.RareMinCard;
+					cardPartsCnt = UnityEngine.Random.Range(2, 5) * CommonDB.RareMinCard;
 				else if (FilteredSaleCards[i].Rarity == CardMain.Rarity.Epic)
-					cregMin = UnityEngine.Random.Range(2, 5) * CommonDB.EpicMinCard;
+					cardPartsCnt = UnityEngine.Random.Range(2, 5) * CommonDB.EpicMinCard;
 
-				PlayerPrefs.SetString("Card" + i + "Prop", FilteredSaleCards[i].UID + ";" + cregMin + ";" + 0);
+				PlayerPrefs.SetString("Card" + i + "Prop", FilteredSaleCards[i].UID + ";" + cardPartsCnt + ";" + 0);
 			}
 
 			client.dailysale_end_time = GameManager.CurrentTimeRough + CommonDB.DailyChestTime;
