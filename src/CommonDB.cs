@@ -762,13 +762,13 @@ public static class CommonDB
     /// </summary>
     public static float LeaguePercent(int trophy)
     {
-        int Level = TrophyToLeague(trophy);
+        int League = TrophyToLeague(trophy);
 
-        // The index is clamped to Length-2 so that Level+1 is always a valid index. In the top
+        // The index is clamped to Length-2 so that League+1 is always a valid index. In the top
         // league the value is measured against the last band.
-        Level = Level < Leagues.Length - 2 ? Level : Leagues.Length - 2;
-        return (float)(trophy - Leagues[Level].MinTrophy) /
-            (Leagues[Level + 1].MinTrophy - Leagues[Level].MinTrophy);
+        League = League < Leagues.Length - 2 ? League : Leagues.Length - 2;
+        return (float)(trophy - Leagues[League].MinTrophy) /
+            (Leagues[League + 1].MinTrophy - Leagues[League].MinTrophy);
     }
 
     /// <summary>
@@ -916,25 +916,25 @@ public static class CommonDB
     /// </summary>
     public static UnitData FindRandomCard(CardMain.Rarity rarity)
     {
-        List<UnitData> Dks = new List<UnitData>();
-        int Lvl = CommonDB.TrophyToArena((int)GameManager.Client.trophy);
+        List<UnitData> Pool = new List<UnitData>();
+        int Arena = CommonDB.TrophyToArena((int)GameManager.Client.trophy);
         switch (rarity)
         {
             case CardMain.Rarity.Common:
                 foreach (UnitData ud in CommonUnits)
-                    if (ud.UnlockArena <= Lvl) Dks.Add(ud);
+                    if (ud.UnlockArena <= Arena) Pool.Add(ud);
                 break;
             case CardMain.Rarity.Rare:
                 foreach (UnitData ud in RareUnits)
-                    if (ud.UnlockArena <= Lvl) Dks.Add(ud);
+                    if (ud.UnlockArena <= Arena) Pool.Add(ud);
                 break;
             case CardMain.Rarity.Epic:
                 foreach (UnitData ud in EpicUnits)
-                    if (ud.UnlockArena <= Lvl) Dks.Add(ud);
+                    if (ud.UnlockArena <= Arena) Pool.Add(ud);
                 break;
         }
 
-        return Dks[UnityEngine.Random.Range(0, Dks.Count)];
+        return Pool[UnityEngine.Random.Range(0, Pool.Count)];
     }
 
     /// <summary>

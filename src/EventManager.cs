@@ -23,7 +23,7 @@ public class EventManager : MonoBehaviour
 
     //*****************************************************************************
 
-    int LoadTextures = 0;
+    int LoadedTextures = 0;
     int AllTextures = 0;
  
 
@@ -42,7 +42,7 @@ public class EventManager : MonoBehaviour
     public void ResetFromDB(string[] events) {
         gameObject.SetActive(true);
         ActiveGameEvents.Clear();
-        LoadTextures = 0;
+        LoadedTextures = 0;
         AllTextures = 0;
 
         // Each row is comma separated: [1] show flag, [2] criteria key, [3] type, [4] title, [5]
@@ -150,10 +150,10 @@ public class EventManager : MonoBehaviour
     // TextureLoaded
     //*****************************************************************************
     void TextureLoaded() {
-        LoadTextures++;
+        LoadedTextures++;
         // The start popup opens only once every counted texture is in or has failed, and it shows
         // only the first active event. With no active events nothing is counted, so this never runs.
-        if (LoadTextures == AllTextures) {
+        if (LoadedTextures == AllTextures) {
             ZenrilorDebug.Log("All Event Textures Loaded");
             GUIManager.ShowPopupMessage(POPUP.StartPopup, string.Empty);
             if (ActiveGameEvents.Count > 0) {

@@ -101,10 +101,10 @@ public class GameManager : MonoBehaviour
 			// parse only logs and leaves the id unset.
 			PacketManager.ClientNew (delegate(string body) {
 				try {
-					Dictionary<string,string> temp = JsonConvert.DeserializeObject<Dictionary<string, string>> (body);
-					GameClient.MainId = temp ["client_id"];
-					GameClient.MainUsername = temp ["client_un"];
-					GameClient.MainNo = int.Parse (temp ["client_no"].ToString ());
+					Dictionary<string,string> reply = JsonConvert.DeserializeObject<Dictionary<string, string>> (body);
+					GameClient.MainId = reply ["client_id"];
+					GameClient.MainUsername = reply ["client_un"];
+					GameClient.MainNo = int.Parse (reply ["client_no"].ToString ());
 
 				} catch (System.Exception e) {
 					ZenrilorDebug.Log ("Can not Create New Client: " + e.Message);

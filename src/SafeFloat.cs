@@ -45,9 +45,9 @@ public class SafeFloat
         }
     }
 
-    byte MakeCRC(float myInt)
+    byte MakeCRC(float myFloat)
     {
-        byte[] M = BitConverter.GetBytes(myInt);
+        byte[] M = BitConverter.GetBytes(myFloat);
         // Here the first byte also has weight 2; 1.0f is bytes 0,0,128,63, giving 128+63 = 191.
         return (byte)((2 * M[0] + 2 * M[1] + M[2] + M[3]) % 255);
     }

@@ -44,9 +44,9 @@ public class SafeUint
         }
     }
 
-    byte MakeCRC(uint myInt)
+    byte MakeCRC(uint myUint)
     {
-        byte[] M = BitConverter.GetBytes(myInt);
+        byte[] M = BitConverter.GetBytes(myUint);
         // Example: 256 has bytes 0,1,0,0, so the checksum is 2.
         return (byte)((M[0] + 2 * M[1] + M[2] + M[3]) % 255);
     }

@@ -18,15 +18,15 @@ public class ShowUnicode : MonoBehaviour
 
 		if (input.value.Length > 0)
 		{
-			char tempChar;
-			string tempString = input.value;
+			char ch;
+			string text = input.value;
 
-			for (int i = 0; i < tempString.Length; i++)
+			for (int i = 0; i < text.Length; i++)
 			{
-				tempChar = tempString.ToCharArray () [i];
+				ch = text.ToCharArray () [i];
 				// Each UTF-16 unit as four hex digits, e.g. "A" gives "0041 "; a surrogate pair
 				// shows two units.
-				UnicodeLable.text += string.Format ("{0:X4} ", (int)tempChar);
+				UnicodeLable.text += string.Format ("{0:X4} ", (int)ch);
 			}
 		}
 		else
