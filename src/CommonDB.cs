@@ -778,7 +778,7 @@ public static class CommonDB
     {
         return Mathf.Max(1, (int)(
             0.5 +
-            (0.02 * Math.Sqrt((double)(625f + 100f * score)))));
+            (0.02 * Math.Sqrt(625f + 100f * score))));
     }
 
     /// <summary>
@@ -842,7 +842,7 @@ public static class CommonDB
     public static int TimeToGold(int time)
     {
         return Mathf.Max(0, Mathf.CeilToInt(TimeToGoldMultiplyer * TimeToGoldBase *
-            Mathf.Pow((float)time, TimeToGoldPow)));
+            Mathf.Pow(time, TimeToGoldPow)));
     }
 
     public static int LevelToParts(int level)
@@ -905,7 +905,7 @@ public static class CommonDB
     {
         // Levels are capped at MaxLevel and grouped per ChangeEveryLvl. For example, with 5 and a
         // cap of 50, level 23 gives step 4.
-        int MltplyrLvl = Mathf.FloorToInt((float)Mathf.Min(lvl, (int)MaxLevel) / (int)ChangeEveryLvl);
+        int MltplyrLvl = Mathf.FloorToInt((float)Mathf.Min(lvl, MaxLevel) / ChangeEveryLvl);
         // The result is truncated to a whole number before it is returned as a float.
         return (int)(InitADMltplyrPerLevel * (1.0f + ChangeADMltplyrPerLevel * MltplyrLvl));
     }
@@ -917,7 +917,7 @@ public static class CommonDB
     public static UnitData FindRandomCard(CardMain.Rarity rarity)
     {
         List<UnitData> Pool = new List<UnitData>();
-        int Arena = CommonDB.TrophyToArena((int)GameManager.Client.trophy);
+        int Arena = CommonDB.TrophyToArena(GameManager.Client.trophy);
         switch (rarity)
         {
             case CardMain.Rarity.Common:

@@ -543,7 +543,7 @@ public class GameClient {
     /// The inverse of CodeToChar for lowercase input. Other characters give codes outside 0..35.
     /// </summary>
     static int CharToCode(char ch) {
-        int code = (int)ch;
+        int code = ch;
         if (code <= 57)
             code -= 48;
         else
