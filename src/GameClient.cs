@@ -328,11 +328,9 @@ public class GameClient {
         // SafeInt and SafeFloat are unwrapped so the JSON holds plain numbers. value must not be
         // null, because GetType is called on it.
         if (value.GetType() == typeof(SafeInt)) {
-            int ret = (value as SafeInt).Val;
-            MongoClient[key] = ret;
+            MongoClient[key] = (value as SafeInt).Val;
         } else if (value.GetType() == typeof(SafeFloat)) {
-            float ret = (value as SafeFloat).Val;
-            MongoClient[key] = ret;
+            MongoClient[key] = (value as SafeFloat).Val;
         } else {
             MongoClient[key] = value;
         }

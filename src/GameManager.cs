@@ -272,7 +272,6 @@ public class GameManager : MonoBehaviour
 	public void RefreshGraphicsQuality ()
 	{
 		// Defaults to quality level 0 when the key was never saved.
-		int QLevel = PlayerPrefs.GetInt ("Graphics");
-		QualitySettings.SetQualityLevel (QLevel, true);
+		QualitySettings.SetQualityLevel (PlayerPrefs.GetInt ("Graphics"), true);
 	}
 }

@@ -238,11 +238,7 @@ public class PacketManager : MonoBehaviour
 
 	public static void ClientLaterUpdate()
 	{
-		string kind = "GET";
-		PacketType ptype = PacketType.Offline;
-		string url = "later/" + GameClient.MainId;
-
-		AddPacket(new Packet(kind, ptype, url, null, null, delegate(string body)
+		AddPacket(new Packet("GET", PacketType.Offline, "later/" + GameClient.MainId, null, null, delegate(string body)
 		{
 			if (body == null || body == "none")
 				return;
@@ -505,11 +501,7 @@ public class PacketManager : MonoBehaviour
 
 	public static void EventLoad()
 	{
-		string kind = "GET";
-		PacketType ptype = PacketType.Offline;
-		string url = "files/Events.info";
-
-		AddPacket(new Packet(kind, ptype, url, null, null, delegate(string body)
+		AddPacket(new Packet("GET", PacketType.Offline, "files/Events.info", null, null, delegate(string body)
 		{
 			try
 			{
@@ -662,11 +654,7 @@ public class PacketManager : MonoBehaviour
 
 	public static void MissionOnlineFindOpp()
 	{
-		string kind = "GET";
-		PacketType ptype = PacketType.Online;
-		string url = "find_opp/" + GameManager.Client.trophy;
-
-		AddPacket(new Packet(kind, ptype, url, null, null, delegate(string body)
+		AddPacket(new Packet("GET", PacketType.Online, "find_opp/" + GameManager.Client.trophy, null, null, delegate(string body)
 		{
 			try
 			{
@@ -915,8 +903,7 @@ public class PacketManager : MonoBehaviour
 	{
 		GameClient client = GameManager.Client;
 
-		string propString = PlayerPrefs.GetString("Card" + itemId + "Prop");
-		var props = propString.Split(';');
+		var props = PlayerPrefs.GetString("Card" + itemId + "Prop").Split(';');
 
 		int CardUID = int.Parse(props[0]);
 		int cardPartsCnt = int.Parse(props[1]);
