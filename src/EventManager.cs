@@ -96,7 +96,7 @@ public class EventManager : MonoBehaviour
             TextureLoaded();
         }
         else {
-            string url = string.Format("http://{0}/api/{1}/files/{2}?p={3}", ServerManager.IPAdress, ServerManager.ProjectName, image_path, ServerManager.PortNo); ;
+            string url = string.Format("http://{0}/api/{1}/files/{2}?p={3}", ServerManager.IPAdress, ServerManager.ProjectName, image_path, ServerManager.PortNo);
 
             using WWW www = new WWW(url);
             while (!www.isDone) {
