@@ -99,7 +99,7 @@ public static class CommonDB
 
     public static int MultiKillMoney = 0;
 
-    public static DateTime BeginingOfTime = new DateTime(2016, 1, 1);
+    public static DateTime BeginningOfTime = new DateTime(2016, 1, 1);
 
     // Patch 1.11
     public static string InstagramID = null;
@@ -762,13 +762,13 @@ public static class CommonDB
     /// </summary>
     public static float LeaguePercent(int trophy)
     {
-        int Level = TrophyToLeague(trophy);
+        int League = TrophyToLeague(trophy);
 
-        // The index is clamped to Length-2 so that Level+1 is always a valid index. In the top
+        // The index is clamped to Length-2 so that League+1 is always a valid index. In the top
         // league the value is measured against the last band.
-        Level = Level < Leagues.Length - 2 ? Level : Leagues.Length - 2;
-        return (float)(trophy - Leagues[Level].MinTrophy) /
-            (Leagues[Level + 1].MinTrophy - Leagues[Level].MinTrophy);
+        League = League < Leagues.Length - 2 ? League : Leagues.Length - 2;
+        return (float)(trophy - Leagues[League].MinTrophy) /
+            (Leagues[League + 1].MinTrophy - Leagues[League].MinTrophy);
     }
 
     /// <summary>
@@ -778,7 +778,7 @@ public static class CommonDB
     {
         return Mathf.Max(1, (int)(
             0.5 +
-            (0.02 * Math.Sqrt((double)(625f + 100f * score)))));
+            (0.02 * Math.Sqrt(625f + 100f * score))));
     }
 
     /// <summary>
@@ -842,7 +842,7 @@ public static class CommonDB
     public static int TimeToGold(int time)
     {
         return Mathf.Max(0, Mathf.CeilToInt(TimeToGoldMultiplyer * TimeToGoldBase *
-            Mathf.Pow((float)time, TimeToGoldPow)));
+            Mathf.Pow(time, TimeToGoldPow)));
     }
 
     public static int LevelToParts(int level)
@@ -905,7 +905,7 @@ public static class CommonDB
     {
         // Levels are capped at MaxLevel and grouped per ChangeEveryLvl. For example, with 5 and a
         // cap of 50, level 23 gives step 4.
-        int MltplyrLvl = Mathf.FloorToInt((float)Mathf.Min(lvl, (int)MaxLevel) / (int)ChangeEveryLvl);
+        int MltplyrLvl = Mathf.FloorToInt((float)Mathf.Min(lvl, MaxLevel) / ChangeEveryLvl);
         // The result is truncated to a whole number before it is returned as a float.
         return (int)(InitADMltplyrPerLevel * (1.0f + ChangeADMltplyrPerLevel * MltplyrLvl));
     }
@@ -916,25 +916,25 @@ public static class CommonDB
     /// </summary>
     public static UnitData FindRandomCard(CardMain.Rarity rarity)
     {
-        List<UnitData> Dks = new List<UnitData>();
-        int Lvl = CommonDB.TrophyToArena((int)GameManager.Client.trophy);
+        List<UnitData> Pool = new List<UnitData>();
+        int Arena = CommonDB.TrophyToArena(GameManager.Client.trophy);
         switch (rarity)
         {
             case CardMain.Rarity.Common:
                 foreach (UnitData ud in CommonUnits)
-                    if (ud.UnlockArena <= Lvl) Dks.Add(ud);
+                    if (ud.UnlockArena <= Arena) Pool.Add(ud);
                 break;
             case CardMain.Rarity.Rare:
                 foreach (UnitData ud in RareUnits)
-                    if (ud.UnlockArena <= Lvl) Dks.Add(ud);
+                    if (ud.UnlockArena <= Arena) Pool.Add(ud);
                 break;
             case CardMain.Rarity.Epic:
                 foreach (UnitData ud in EpicUnits)
-                    if (ud.UnlockArena <= Lvl) Dks.Add(ud);
+                    if (ud.UnlockArena <= Arena) Pool.Add(ud);
                 break;
         }
 
-        return Dks[UnityEngine.Random.Range(0, Dks.Count)];
+        return Pool[UnityEngine.Random.Range(0, Pool.Count)];
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ public class EventManager : MonoBehaviour
 
     //*****************************************************************************
 
-    int LoadTextures = 0;
+    int LoadedTextures = 0;
     int AllTextures = 0;
  
 
@@ -42,7 +42,7 @@ public class EventManager : MonoBehaviour
     public void ResetFromDB(string[] events) {
         gameObject.SetActive(true);
         ActiveGameEvents.Clear();
-        LoadTextures = 0;
+        LoadedTextures = 0;
         AllTextures = 0;
 
         // Each row is comma separated: [1] show flag, [2] criteria key, [3] type, [4] title, [5]
@@ -73,7 +73,7 @@ public class EventManager : MonoBehaviour
                 ZenrilorDebug.Log("Event Added : " + ev.Type +" "+ev.Title);
 
                 // Counted before the coroutine starts; the loads wait a frame, so every event is in
-                // the total before TexrureLoaded can compare.
+                // the total before TextureLoaded can compare.
                 AllTextures++;
                 StartCoroutine(LoadEventTexture(Row[5].Trim(), ev));
             }
@@ -93,10 +93,10 @@ public class EventManager : MonoBehaviour
             Texture2D tx = new Texture2D(666, 512);
             tx.LoadImage(System.IO.File.ReadAllBytes(localPath));
             ev.Image = tx;
-            TexrureLoaded();
+            TextureLoaded();
         }
         else {
-            string url = string.Format("http://{0}/api/{1}/files/{2}?p={3}", ServerManager.IPAdress, ServerManager.ProjectName, image_path, ServerManager.PortNo); ;
+            string url = string.Format("http://{0}/api/{1}/files/{2}?p={3}", ServerManager.IPAdress, ServerManager.ProjectName, image_path, ServerManager.PortNo);
 
             using WWW www = new WWW(url);
             while (!www.isDone) {
@@ -120,7 +120,7 @@ public class EventManager : MonoBehaviour
             }
             // A failed download or cache write still counts, so the popup still opens; an event
             // whose download failed shows without its image.
-            TexrureLoaded();
+            TextureLoaded();
         }
     }
 
@@ -147,13 +147,13 @@ public class EventManager : MonoBehaviour
     }
 
     //*****************************************************************************
-    // TexrureLoaded
+    // TextureLoaded
     //*****************************************************************************
-    void TexrureLoaded() {
-        LoadTextures++;
+    void TextureLoaded() {
+        LoadedTextures++;
         // The start popup opens only once every counted texture is in or has failed, and it shows
         // only the first active event. With no active events nothing is counted, so this never runs.
-        if (LoadTextures == AllTextures) {
+        if (LoadedTextures == AllTextures) {
             ZenrilorDebug.Log("All Event Textures Loaded");
             GUIManager.ShowPopupMessage(POPUP.StartPopup, string.Empty);
             if (ActiveGameEvents.Count > 0) {

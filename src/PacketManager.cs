@@ -125,7 +125,7 @@ public class PacketManager : MonoBehaviour
 		PacketQueue.Enqueue(packet);
 	}
 
-	public static void ChestOpen(int chestUID, bool buyChest, out int Money, out int Gold, out int[] CardIDs, out int[] CardCnts, int cientChestSlot)
+	public static void ChestOpen(int chestUID, bool buyChest, out int Money, out int Gold, out int[] CardIDs, out int[] CardCnts, int clientChestSlot)
 	{
 		GameClient client = GameManager.Client;
 		CommonDB.ChestData Chest = CommonDB.Chests[chestUID];
@@ -199,13 +199,13 @@ public class PacketManager : MonoBehaviour
 		}
 
 		//To Clear Prize Chest
-		if (cientChestSlot >= 0)
+		if (clientChestSlot >= 0)
 		{
-			client.chestlist_data[cientChestSlot].ChestID = -1;
-			client.chestlist_data[cientChestSlot].FinishTime = -1;
+			client.chestlist_data[clientChestSlot].ChestID = -1;
+			client.chestlist_data[clientChestSlot].FinishTime = -1;
 		}
 
-		if (cientChestSlot >= 0)
+		if (clientChestSlot >= 0)
 		{
 			for (int i = 1; i < client.chestlist_data.Length; i++)
 			{
@@ -238,11 +238,7 @@ public class PacketManager : MonoBehaviour
 
 	public static void ClientLaterUpdate()
 	{
-		string kind = "GET";
-		PacketType ptype = PacketType.Offline;
-		string url = "later/" + GameClient.MainId;
-
-		AddPacket(new Packet(kind, ptype, url, null, null, delegate(string body)
+		AddPacket(new Packet("GET", PacketType.Offline, "later/" + GameClient.MainId, null, null, delegate(string body)
 		{
 			if (body == null || body == "none")
 				return;
@@ -268,12 +264,12 @@ public class PacketManager : MonoBehaviour
 
 	static void LaterCalc(string set, bool relative)
 	{
-		var mult = JsonConvert.DeserializeObject<Dictionary<string, string>>(set);
+		var changes = JsonConvert.DeserializeObject<Dictionary<string, string>>(set);
 
-		if (mult == null)
+		if (changes == null)
 			return;
 
-		foreach (KeyValuePair<string, string> entry in mult)
+		foreach (KeyValuePair<string, string> entry in changes)
 		{
 			string laterTag = entry.Key;
 			string laterType = entry.Value.Replace("\"", string.Empty).Split('$')[0];
@@ -327,11 +323,11 @@ public class PacketManager : MonoBehaviour
 					return;
                 }
 
-				var testD = JsonConvert.DeserializeObject<Dictionary<string, object>>(body);
-                foreach (string key in testD.Keys)
+				var clientData = JsonConvert.DeserializeObject<Dictionary<string, object>>(body);
+                foreach (string key in clientData.Keys)
                 {
                     if (loadedClient.MongoClient.ContainsKey(key))
-                        loadedClient.MongoClient[key] = testD[key];
+                        loadedClient.MongoClient[key] = clientData[key];
                 }
 				loadedClient.UpdateLocalClient();
 
@@ -402,20 +398,20 @@ public class PacketManager : MonoBehaviour
 				return;
 			}
 
-			var dicput = JsonConvert.DeserializeObject<Dictionary<string, string>>(body);
+			var restoredData = JsonConvert.DeserializeObject<Dictionary<string, string>>(body);
             GameClient tempClient = new GameClient(false);
-            foreach (string key in dicput.Keys)
+            foreach (string key in restoredData.Keys)
                 if (tempClient.MongoClient.ContainsKey(key))
-                    tempClient.MongoClient[key] = dicput[key];
+                    tempClient.MongoClient[key] = restoredData[key];
             tempClient.UpdateLocalClient();
 
             GameManager.Client.MongoClient = tempClient.MongoClient;
             GameManager.Client.UpdateLocalClient();
             GameManager.Client.SaveToPrefs();
 
-            GameClient.MainId = dicput["_id"];
-            GameClient.MainUsername = dicput["client_un"];
-            GameClient.MainNo = int.Parse(dicput["client_no"]);
+            GameClient.MainId = restoredData["_id"];
+            GameClient.MainUsername = restoredData["client_un"];
+            GameClient.MainNo = int.Parse(restoredData["client_no"]);
 			GameManager.Me.MainClientLoadFinished();
 
 			GUIManager.Me.GoBack();
@@ -505,20 +501,16 @@ public class PacketManager : MonoBehaviour
 
 	public static void EventLoad()
 	{
-		string kind = "GET";
-		PacketType ptype = PacketType.Offline;
-		string url = "files/Events.info";
-
-		AddPacket(new Packet(kind, ptype, url, null, null, delegate(string body)
+		AddPacket(new Packet("GET", PacketType.Offline, "files/Events.info", null, null, delegate(string body)
 		{
 			try
 			{
-				string[] cntLines = body.Split('\n');
-				string[] dta = new string[cntLines.Length - 2];
-				for (int i = 2; i < cntLines.Length; i++)
-					dta[i - 2] = cntLines[i];
+				string[] lines = body.Split('\n');
+				string[] eventRows = new string[lines.Length - 2];
+				for (int i = 2; i < lines.Length; i++)
+					eventRows[i - 2] = lines[i];
 
-				EventManager.Me.ResetFromDB(dta);
+				EventManager.Me.ResetFromDB(eventRows);
 			}
 			catch (Exception e)
 			{
@@ -662,11 +654,7 @@ public class PacketManager : MonoBehaviour
 
 	public static void MissionOnlineFindOpp()
 	{
-		string kind = "GET";
-		PacketType ptype = PacketType.Online;
-		string url = "find_opp/" + GameManager.Client.trophy;
-
-		AddPacket(new Packet(kind, ptype, url, null, null, delegate(string body)
+		AddPacket(new Packet("GET", PacketType.Online, "find_opp/" + GameManager.Client.trophy, null, null, delegate(string body)
 		{
 			try
 			{
@@ -674,7 +662,7 @@ public class PacketManager : MonoBehaviour
 
 				if (body == null || body == "none" || body == GameClient.MainId)
 				{
-					CreateAnonymousOponent();
+					CreateAnonymousOpponent();
 					GotoArena();
 				}
 				else
@@ -682,7 +670,7 @@ public class PacketManager : MonoBehaviour
 					ClientLoad(body, GameManager.Opponent, delegate(string body2)
 					{
 						if (body2 == null || body2.StartsWith("locked"))
-							CreateAnonymousOponent();
+							CreateAnonymousOpponent();
 
 						GotoArena();
 					});
@@ -695,7 +683,7 @@ public class PacketManager : MonoBehaviour
 		}));
 	}
 
-	static void CreateAnonymousOponent()
+	static void CreateAnonymousOpponent()
 	{
 		GameManager.Opponent.MongoClient = GameManager.Client.MongoClient;
 		GameManager.Opponent.UpdateLocalClient();
@@ -747,19 +735,19 @@ public class PacketManager : MonoBehaviour
 				if (chest.ChestID == -1)
 				{
 					int chance = UnityEngine.Random.Range(0,101);
-					int dividedPercent = 0;//Bronz
+					int chestID = 0;//Bronz
 					if (chance <= 70)
-						dividedPercent = 1;//Silver
+						chestID = 1;//Silver
 					else if (chance <= 90)
-						dividedPercent = 2;//Gold
+						chestID = 2;//Gold
 					else if (chance <= 95)
-						dividedPercent = 3;//Diamond
+						chestID = 3;//Diamond
 					else if (chance <= 100)
-						dividedPercent = 4;//Emerald
+						chestID = 4;//Emerald
 
-					missionChest = CommonDB.Chests[dividedPercent];
+					missionChest = CommonDB.Chests[chestID];
 					//Assign Something That Mission Will Win!
-					chest.ChestID = dividedPercent;
+					chest.ChestID = chestID;
 					chest.FinishTime = 0;
 
 					break;
@@ -835,7 +823,7 @@ public class PacketManager : MonoBehaviour
 			TimeSpan timeDiff = DateTime.Now - serverTime;
 
 			GameManager.ServerClientTimeDifference = (int)(timeDiff.TotalSeconds - timer.ElapsedMilliseconds * 0.0005f);
-			GameManager.ServerClientTimeDifference -= (int)((DateTime.UtcNow - CommonDB.BeginingOfTime).TotalSeconds - timer.ElapsedMilliseconds * 0.001f);
+			GameManager.ServerClientTimeDifference -= (int)((DateTime.UtcNow - CommonDB.BeginningOfTime).TotalSeconds - timer.ElapsedMilliseconds * 0.001f);
 
 			if (callBack != null)
 				callBack(body != null);
@@ -915,8 +903,7 @@ public class PacketManager : MonoBehaviour
 	{
 		GameClient client = GameManager.Client;
 
-		string propString = PlayerPrefs.GetString("Card" + itemId + "Prop");
-		var props = propString.Split(';');
+		var props = PlayerPrefs.GetString("Card" + itemId + "Prop").Split(';');
 
 		int CardUID = int.Parse(props[0]);
 		int cardPartsCnt = int.Parse(props[1]);
@@ -1063,16 +1050,16 @@ public class PacketManager : MonoBehaviour
 
 			for (int i = 0; i < 5; i++)
 			{
-				int cregMin = 0;
+				int cardPartsCnt = 0;
 
 				if (FilteredSaleCards[i].Rarity == CardMain.Rarity.Common)
-					cregMin = UnityEngine.Random.Range(2, 5) * CommonDB.CommonMinCard;
+					cardPartsCnt = UnityEngine.Random.Range(2, 5) * CommonDB.CommonMinCard;
 				else if (FilteredSaleCards[i].Rarity == CardMain.Rarity.Rare)
-					cregMin = UnityEngine.Random.Range(2, 5) * CommonDB.RareMinCard;
+					cardPartsCnt = UnityEngine.Random.Range(2, 5) * CommonDB.RareMinCard;
 				else if (FilteredSaleCards[i].Rarity == CardMain.Rarity.Epic)
-					cregMin = UnityEngine.Random.Range(2, 5) * CommonDB.EpicMinCard;
+					cardPartsCnt = UnityEngine.Random.Range(2, 5) * CommonDB.EpicMinCard;
 
-				PlayerPrefs.SetString("Card" + i + "Prop", FilteredSaleCards[i].UID + ";" + cregMin + ";" + 0);
+				PlayerPrefs.SetString("Card" + i + "Prop", FilteredSaleCards[i].UID + ";" + cardPartsCnt + ";" + 0);
 			}
 
 			client.dailysale_end_time = GameManager.CurrentTimeRough + CommonDB.DailyChestTime;
