@@ -108,7 +108,7 @@ public class CardMain : MonoBehaviour
     /// exist in both CommonDB.AllUnits and the client's units_data. The card starts at scale zero
     /// and grows in through ShowCard.
     /// </summary>
-    public void Initailize(int uid, Type myType, int slot = -1)
+    public void Initialize(int uid, Type myType, int slot = -1)
     {
         MyType = myType;
         UID = uid;
@@ -288,7 +288,7 @@ public class CardMain : MonoBehaviour
             case Type.AwaitingForClick:
                 // The waiting card takes on the unit shown in the info panel and becomes a deck
                 // card; the deck is then sent with the new card in it.
-                Initailize(wdgCard.MyCardInfo.MyCard.UID, Type.CardDeck, -1);
+                Initialize(wdgCard.MyCardInfo.MyCard.UID, Type.CardDeck, -1);
                 wdgCard.MyCardInfo.Hide();
                 PacketManager.UpdateDeck(wdgCard.DeckCards);
                 break;

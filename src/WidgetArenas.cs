@@ -92,7 +92,7 @@ public class WidgetArenas : MenuWidget {
 		// Only 16 slots exist, so an arena can list at most 16 units here.
 		for(i=0; i<list.Count; i++)
 		{
-			Cards[i].Initailize(list[i].UID, CardMain.Type.Arena);
+			Cards[i].Initialize(list[i].UID, CardMain.Type.Arena);
 		}
 
 		// Arrows are hidden at the first and last arena; the clicks clamp to the same range.

@@ -173,7 +173,7 @@ public class WidgetCards : MenuWidget
 			{
 				if(SortedUnits[i].Rarity != CardMain.Rarity.NotUsed)
 				{
-					StoreCards[cursor].Initailize(SortedUnits[i].UID, CardMain.Type.CardStore);
+					StoreCards[cursor].Initialize(SortedUnits[i].UID, CardMain.Type.CardStore);
 					cursor++;
 					// Only the first several cards are staggered on first show; the rest appear at
 					// once.
@@ -219,7 +219,7 @@ public class WidgetCards : MenuWidget
         yield return new WaitForSeconds(0.3f);
         for (int i = 0; i < DeckCards.Length; i++)
         {
-			DeckCards[i].Initailize((int)GameManager.Client.deck_data[i].CardID, CardMain.Type.CardDeck);
+			DeckCards[i].Initialize((int)GameManager.Client.deck_data[i].CardID, CardMain.Type.CardDeck);
             yield return new WaitForSeconds(0.05f);
         }
         yield return null;
@@ -242,7 +242,7 @@ public class WidgetCards : MenuWidget
     {
 		for (int i = 0; i < StoreCards.Length; ++i)
 		{
-			StoreCards[i].Initailize(StoreCards[i].UID, CardMain.Type.CardStore);
+			StoreCards[i].Initialize(StoreCards[i].UID, CardMain.Type.CardStore);
 		}
 	}
 

@@ -130,7 +130,7 @@ public class WidgetMissionAction : MenuWidget
     // ================================================================================
     public void ShowNextCard(int oldCardSlot)
     {
-        BottomCards[oldCardSlot].Initailize(RandomDeck[BottomCardNo], CardMain.Type.MissionAction, oldCardSlot);
+        BottomCards[oldCardSlot].Initialize(RandomDeck[BottomCardNo], CardMain.Type.MissionAction, oldCardSlot);
         // At most eight steps, one full lap of the deck; if every card were in the hand the
         // preview would stay unchanged.
         for (int i = 0; i < RandomDeck.Length; i++)
@@ -156,7 +156,7 @@ public class WidgetMissionAction : MenuWidget
             }
             if (foundHere == true)
             {
-                NextCard.Initailize(RandomDeck[BottomCardNo], CardMain.Type.MissionActionNext, -1);
+                NextCard.Initialize(RandomDeck[BottomCardNo], CardMain.Type.MissionActionNext, -1);
                 break;
             }
         }

@@ -30,7 +30,7 @@ public class WidgetRequestCard : MenuWidget
             obj.transform.localPosition = new Vector3(ItemPos.x + i % 4 * ItemDist.x, ItemPos.y + i / 4 * ItemDist.y, 0);
             obj.GetComponent<UIDragScrollView>().scrollView = scrollView;
             Cards[i] = obj.GetComponent<CardMain>();
-            Cards[i].Initailize(i, CardMain.Type.Request);
+            Cards[i].Initialize(i, CardMain.Type.Request);
             obj.SetActive(true);
         }
     }
@@ -43,7 +43,7 @@ public class WidgetRequestCard : MenuWidget
         RequestCardUID = -1;
         for (int i = 0; i < Cards.Length; i++)
         {
-            Cards[i].Initailize(i, CardMain.Type.Request);
+            Cards[i].Initialize(i, CardMain.Type.Request);
         }
     }
 
