@@ -16,7 +16,7 @@ public class MissionManager : MonoBehaviour {
     internal Transform OppArrow;
 
     private GameSettings.SettingState Graphics;
-    private Coroutine lastStartCoroutin;
+    private Coroutine lastStartCoroutine;
 
     #region Misson & Card Params
     //Mission Settings
@@ -190,8 +190,8 @@ public class MissionManager : MonoBehaviour {
 
         // Stops a start sequence left over from a previous run so it cannot switch modes during
         // this one.
-        if (Me.lastStartCoroutin != null) {
-            Me.StopCoroutine(Me.lastStartCoroutin);
+        if (Me.lastStartCoroutine != null) {
+            Me.StopCoroutine(Me.lastStartCoroutine);
         }
 
         GameManager.GameMode = Game_MODE.MissionStarting;
@@ -292,7 +292,7 @@ public class MissionManager : MonoBehaviour {
     /// <summary>
     /// Alternates sides on each call and picks a random lane 1-3. Range(1,4) excludes 4.
     /// </summary>
-    public void InstanciateBonusObject() {
+    public void InstantiateBonusObject() {
         if (BonusLine > 0) {
             BonusLine = -UnityEngine.Random.Range(1, 4);
 
@@ -366,12 +366,12 @@ public class MissionManager : MonoBehaviour {
 
             // A bonus appears every 600 frames (15 s).
             if (TotFrames % 600 == 0) {
-                InstanciateBonusObject();
+                InstantiateBonusObject();
             }
         } else if (GameManager.GameMode == Game_MODE.MissionStarting) {
             // Both flags are cleared so the start coroutine runs once per mission.
             if (PlayerReady && OpponentReady) {
-                Me.lastStartCoroutin = Me.StartCoroutine(Me.StartingCoroutine());
+                Me.lastStartCoroutine = Me.StartCoroutine(Me.StartingCoroutine());
                 PlayerReady = false;
                 OpponentReady = false;
             }

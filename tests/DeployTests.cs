@@ -248,7 +248,7 @@ public class DeployTests
             Clear();
             BonusObject[] Crates() => Resources.FindObjectsOfTypeAll(typeof(BonusObject)).Cast<BonusObject>().Where(b => b.gameObject.activeInHierarchy).ToArray();
             var earlier = Crates();
-            MissionManager.Me.InstanciateBonusObject();
+            MissionManager.Me.InstantiateBonusObject();
             var crate = Crates().Except(earlier).Single();
             Game.WaitFor(() => crate.transform.position.y < 30, 10);
             MissionManager.MissionScore = 0;
