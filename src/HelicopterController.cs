@@ -62,7 +62,7 @@ public class HelicopterController : GameUnit
 		foreach (MovingUnitParticle particle in CurrentHelicopter.Particles)
 		{
 			// Exhaust emission scales with throttle: 0 when hovering, 1 at MaxSpeed.
-			particle.Emition = Speed / MaxSpeed ;
+			particle.Emission = Speed / MaxSpeed ;
 		}
 		
 		foreach (Transform blade in CurrentHelicopter.Blades)

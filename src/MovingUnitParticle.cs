@@ -10,7 +10,7 @@ public class MovingUnitParticle : MonoBehaviour {
     float InitCount = 0.0f;
 
     /// <summary>
-    /// Must run before Emition is set, since it reads the base rate.
+    /// Must run before Emission is set, since it reads the base rate.
     /// </summary>
     public void  Initialize()
     {
@@ -19,7 +19,7 @@ public class MovingUnitParticle : MonoBehaviour {
         InitCount = Emitter.rateOverTime.constant;
     }
 
-    public float Emition
+    public float Emission
     {
         // The rate scales from the rate seen at Initialize. For example, a base of 20 with value
         // 0.5 gives 10.

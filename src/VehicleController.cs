@@ -121,7 +121,7 @@ public class VehicleController : GameUnit {
 
 		foreach (MovingUnitParticle par in CurrentVehicle.Particles)
 		{
-			par.Emition = Speed / MaxSpeed;
+			par.Emission = Speed / MaxSpeed;
 		}
 	}
 
