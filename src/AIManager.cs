@@ -176,7 +176,7 @@ public class AIManager : MonoBehaviour
 					}
 				}
 				int PlayerMax = Mathf.Max (PlayerInZoneList);
-				int OppontMax = Mathf.Max (OpponentInZoneList);
+				int OpponentMax = Mathf.Max (OpponentInZoneList);
 
 				int Idx = UnityEngine.Random.Range (0, 4);
 
@@ -228,7 +228,7 @@ public class AIManager : MonoBehaviour
 								}
 							}
 							//Choosing Specified HA
-							if (OppontMax != 0 && OppontMax == OpponentInZoneList [0]) {
+							if (OpponentMax != 0 && OpponentMax == OpponentInZoneList [0]) {
 								if (TempData.AIType == MissionManager.AIType.HAll || TempData.AIType == MissionManager.AIType.HP) {
 									NewBestIdx = i;
 									BestData = TempData;
@@ -236,7 +236,7 @@ public class AIManager : MonoBehaviour
 									continue;
 								}
 							}
-							if (OppontMax != 0 && OppontMax == OpponentInZoneList [1]) {
+							if (OpponentMax != 0 && OpponentMax == OpponentInZoneList [1]) {
 								if (TempData.AIType == MissionManager.AIType.HAll || TempData.AIType == MissionManager.AIType.HV) {
 									NewBestIdx = i;
 									BestData = TempData;

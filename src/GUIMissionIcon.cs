@@ -24,9 +24,9 @@ public class GUIMissionIcon : MonoBehaviour {
 
 	internal int MissionNo = 1;
 
-	public void Initialize(int missonNo)
+	public void Initialize(int missionNo)
 	{
-		MissionNo = missonNo;
+		MissionNo = missionNo;
 	}
 
 }
