@@ -174,11 +174,11 @@ public class HelicopterController : GameUnit
 		// gap passes Min unchanged.
 		Speed += Mathf.Min (5,(DesSpeed - Speed)) * deltaTime ;
 		
-		Vector3 cehsEuler = CurrentHelicopter.MainBody.localEulerAngles ;
+		Vector3 bodyEuler = CurrentHelicopter.MainBody.localEulerAngles ;
 		
 		//Pitch
-		cehsEuler.x = Speed * 0.5f ;
-		cehsEuler.z = CurrentHelicopter.curvRoll.Evaluate (MissionManager.TotFrames * 0.025f * CurrentHelicopter.RollAdjust.x) * CurrentHelicopter.RollAdjust.y ;
+		bodyEuler.x = Speed * 0.5f ;
+		bodyEuler.z = CurrentHelicopter.curvRoll.Evaluate (MissionManager.TotFrames * 0.025f * CurrentHelicopter.RollAdjust.x) * CurrentHelicopter.RollAdjust.y ;
 		
 		//Yaw
 		if (EnemyInSight == null)
@@ -187,15 +187,15 @@ public class HelicopterController : GameUnit
 			// 0..360 before LerpAngle.
 			float lerpYTo = LTR * 2 - 1 ;
 			if (lerpYTo < 0) lerpYTo += 360 ;
-			cehsEuler.y = Mathf.LerpAngle (cehsEuler.y,lerpYTo,deltaTime) ;
+			bodyEuler.y = Mathf.LerpAngle (bodyEuler.y,lerpYTo,deltaTime) ;
 		}
 		else
 		{
 			// Turn rate is capped at 50 degrees per second by clamping the side error to ±5.
-			cehsEuler.y += Mathf.Clamp (deltaZ,-5,5) * deltaTime * 10 ;
+			bodyEuler.y += Mathf.Clamp (deltaZ,-5,5) * deltaTime * 10 ;
 		}
 		
-		CurrentHelicopter.MainBody.localEulerAngles = cehsEuler ;
+		CurrentHelicopter.MainBody.localEulerAngles = bodyEuler ;
 		
 		//Height
 		Vector3 MainBodyLocalPos = CurrentHelicopter.MainBody.localPosition ;

@@ -57,7 +57,7 @@ public class Missile : MonoBehaviour
         // Jitters the head each step to give a shaky look.
         Head.transform.localPosition = new Vector3(1, 1, 1) * Random.Range(-1f, 1f) * 1;
 
-        var prevInRangePos = transform.position;
+        var missilePos = transform.position;
 
         foreach (var oppUnit in OpponentMovingUnits)
         {
@@ -66,7 +66,7 @@ public class Missile : MonoBehaviour
             // Units within 30 units count as hit. Soldiers are hit at a random spot near their
             // feet. Vehicles and helicopters are raycast from 100 units behind them along the
             // flight line, so the blast lands on their mesh surface.
-            if ((prevInRangePos - oppUnit.tranMiddle.position).sqrMagnitude < 30 * 30)
+            if ((missilePos - oppUnit.tranMiddle.position).sqrMagnitude < 30 * 30)
             {
                 if (oppUnit.MyDbUnitData.UnitType == MissionManager.UnitType.Soldier)
                 {

@@ -95,14 +95,14 @@ public class SingleSoldier : MonoBehaviour {
 	{
 		if (!IsAlive) return ;
 		
-		AnimatorStateInfo mASI = MyAnimator.GetCurrentAnimatorStateInfo (0) ;
+		AnimatorStateInfo stateInfo = MyAnimator.GetCurrentAnimatorStateInfo (0) ;
 		// For 60 fixed ticks after a jump, walk, idle and new jumps are held back so the jump
 		// animation can play.
 		if (JumpingTimer > 60)
 		{
 			if (MySoldierController.Speed > 10)
 			{
-				if (!mASI.IsName ("Walking"))
+				if (!stateInfo.IsName ("Walking"))
 				{
 					// A random start time keeps squad members from walking in lockstep.
 					MyAnimator.Play ("Walking",0,Random.Range (0,1f)) ;
@@ -110,7 +110,7 @@ public class SingleSoldier : MonoBehaviour {
 			}
 			else if (MySoldierController.Speed <= 0.1f)
 			{
-				if (!mASI.IsName ("Stand Idle"))
+				if (!stateInfo.IsName ("Stand Idle"))
 				{
 					MyAnimator.SetTrigger ("StandIdle2") ;
 				}

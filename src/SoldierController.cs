@@ -265,8 +265,8 @@ public class SoldierController : GameUnit
 				{
 					if (Random.Range (0,3) == 0)
 					{
-						Vector3 heliToOppos = (oppUnit.tranMiddle.position - launchPos).normalized ;
-						Ray impactRay = new Ray (oppUnit.tranMiddle.position - heliToOppos * 100,heliToOppos) ;
+						Vector3 launchToOppos = (oppUnit.tranMiddle.position - launchPos).normalized ;
+						Ray impactRay = new Ray (oppUnit.tranMiddle.position - launchToOppos * 100,launchToOppos) ;
 						RaycastHit impactHit ;
 						if (Physics.Raycast (impactRay,out impactHit,200))
 						{

@@ -147,7 +147,7 @@ public class VehicleController : GameUnit {
 
 		float fixedDT = Time.fixedDeltaTime;
 
-		int blockedWayLine = FullyCheckBlocked();
+		int freeWayLine = FullyCheckBlocked();
 
 		EnemyInSight = FindMovingUnit(MyDbUnitData.Target);
 		float degreeToEnemy = 0f;
@@ -161,8 +161,8 @@ public class VehicleController : GameUnit {
 				// The y of the cross product is |toEnemy| times the sine of the horizontal angle,
 				// with its sign giving the side. The value grows with distance, so the < 10 window
 				// is a narrower angle for far targets.
-				Vector3 dirToHead = Vector3.Cross(this.CurrentVehicle.Head.forward, EnemyInSight.tranMiddle.position - this.CurrentVehicle.Head.position);
-				degreeToEnemy = dirToHead.y;
+				Vector3 crossToEnemy = Vector3.Cross(this.CurrentVehicle.Head.forward, EnemyInSight.tranMiddle.position - this.CurrentVehicle.Head.position);
+				degreeToEnemy = crossToEnemy.y;
 
 				if (Mathf.Abs(degreeToEnemy) < 10f)
 				{
@@ -172,8 +172,8 @@ public class VehicleController : GameUnit {
 
 			else if (MyDbUnitData.WeaponType == MissionManager.WeaponType.Rocket)
 			{
-				Vector3 dirToHead = Vector3.Cross(this.CurrentVehicle.Head.forward, EnemyInSight.tranMiddle.position - this.CurrentVehicle.Head.position);
-				degreeToEnemy = dirToHead.y;
+				Vector3 crossToEnemy = Vector3.Cross(this.CurrentVehicle.Head.forward, EnemyInSight.tranMiddle.position - this.CurrentVehicle.Head.position);
+				degreeToEnemy = crossToEnemy.y;
 
 				if (Mathf.Abs(degreeToEnemy) < 10f)
 				{
@@ -183,8 +183,8 @@ public class VehicleController : GameUnit {
 
 			else if (MyDbUnitData.WeaponType == MissionManager.WeaponType.MiniCannon)
 			{
-				Vector3 dirToHead = Vector3.Cross(this.CurrentVehicle.Head.forward, EnemyInSight.tranMiddle.position - this.CurrentVehicle.Head.position);
-				degreeToEnemy = dirToHead.y;
+				Vector3 crossToEnemy = Vector3.Cross(this.CurrentVehicle.Head.forward, EnemyInSight.tranMiddle.position - this.CurrentVehicle.Head.position);
+				degreeToEnemy = crossToEnemy.y;
 
 				if (Mathf.Abs(degreeToEnemy) < 10f)
 				{
@@ -204,8 +204,8 @@ public class VehicleController : GameUnit {
 
 			else if (MyDbUnitData.WeaponType == MissionManager.WeaponType.Artillery)
 			{
-				Vector3 dirToHead = Vector3.Cross(this.CurrentVehicle.Head.forward, EnemyInSight.tranMiddle.position - this.CurrentVehicle.Head.position);
-				degreeToEnemy = dirToHead.y;
+				Vector3 crossToEnemy = Vector3.Cross(this.CurrentVehicle.Head.forward, EnemyInSight.tranMiddle.position - this.CurrentVehicle.Head.position);
+				degreeToEnemy = crossToEnemy.y;
 
 				if (Mathf.Abs(degreeToEnemy) < 10f)
 				{
@@ -298,7 +298,7 @@ public class VehicleController : GameUnit {
 				{
 					// The lane is only switched when FullyCheckBlocked found a free one; otherwise
 					// the unit stops on its current lane.
-					MyWayLine = blockedWayLine;
+					MyWayLine = freeWayLine;
 				}
 
 				// Within 40 units of the lane's z, the unit steers to face along x in its travel

@@ -143,7 +143,7 @@ public class WidgetMissionAction : MenuWidget
             }
 
             // Check that the card is not on bottom cards now!
-            bool foundHere = true;
+            bool notInHand = true;
             for (int j = 0; j < BottomCards.Length; j++)
             {
                 // Slots not yet dealt have no MyDbUnit and are skipped, so during the first deal
@@ -151,10 +151,10 @@ public class WidgetMissionAction : MenuWidget
                 if (BottomCards[j].MyDbUnit != null &&
                     BottomCards[j].MyDbUnit.UID == RandomDeck[BottomCardNo])
                 {
-                    foundHere = false;
+                    notInHand = false;
                 }
             }
-            if (foundHere == true)
+            if (notInHand == true)
             {
                 NextCard.Initialize(RandomDeck[BottomCardNo], CardMain.Type.MissionActionNext, -1);
                 break;
@@ -237,12 +237,12 @@ public class WidgetMissionAction : MenuWidget
     void Update()
     {
         base.Update();
-        // Despite its name this is remaining frames. Example: 4000 frames left gives 4000/2400 = 1
-        // minute and (1600)/40 = 40 seconds, shown 01:40.
-        var remainSec = MissionManager.MaxFrames - MissionManager.TotFrames;
-        var remainMin = (remainSec / 2400);
-        var remainSec2 = (remainSec % 2400) / 40;
-        lblTimer.text = string.Format("{0:00}:{1:00}", remainMin, remainSec2);
+        // Example: 4000 frames left gives 4000/2400 = 1 minute and (1600)/40 = 40 seconds, shown
+        // 01:40.
+        var remainFrames = MissionManager.MaxFrames - MissionManager.TotFrames;
+        var remainMin = (remainFrames / 2400);
+        var remainSec = (remainFrames % 2400) / 40;
+        lblTimer.text = string.Format("{0:00}:{1:00}", remainMin, remainSec);
         
         prgScore.fillAmount = (MissionManager.MissionScore / (float)CommonDB.MaxScore);
         // The score is stored a hundred times larger than shown.
