@@ -74,7 +74,7 @@ public class AIManager : MonoBehaviour
 		}
 		ZenrilorDebug.Log (string.Format ("AI Difficulty : {0}", AIDiff));
 
-		int UserTroph = (int)GameManager.Client.trophy;
+		int UserTroph = GameManager.Client.trophy;
 		// Picks the first tier whose trophy threshold is above the player's; past every threshold
 		// the last tier is used.
 		int DiffIdx = CommonDB.AIDiffLevels.Length - 1;
@@ -133,9 +133,9 @@ public class AIManager : MonoBehaviour
 			TotFrames++;
 			//noscore time at last minutes
 			if (TotFrames > MissionManager.MaxFrames - 2400) {
-				MissionScore = Mathf.Min (MissionScore + 2 * AIDiff, (float)CommonDB.MaxScore);
+				MissionScore = Mathf.Min (MissionScore + 2 * AIDiff, CommonDB.MaxScore);
 			} else {
-				MissionScore = Mathf.Min (MissionScore + 1 * AIDiff, (float)CommonDB.MaxScore);
+				MissionScore = Mathf.Min (MissionScore + 1 * AIDiff, CommonDB.MaxScore);
 			}
 
 			//spawning

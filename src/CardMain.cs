@@ -330,7 +330,7 @@ public class CardMain : MonoBehaviour
             // A drag can start only while the mission score covers the cost. An upward move of
             // more than 10% of screen height turns the press into a moving card. IsPressed is then
             // cleared so the drag starts only once.
-            if (IsPressed && (int)MissionManager.MissionScore >= MyDbUnit.CardCost)
+            if (IsPressed && MissionManager.MissionScore >= MyDbUnit.CardCost)
             {
                 var diff = Input.mousePosition - InitPos;
                 if (diff.y > Screen.height * 0.1f)
@@ -345,7 +345,7 @@ public class CardMain : MonoBehaviour
             // is 0.75 full.
             iconFillFront.fillAmount = 1 - Mathf.Clamp01(MissionManager.MissionScore / (float)MyDbUnit.CardCost);
 
-            if ((int)MissionManager.MissionScore >= MyDbUnit.CardCost)
+            if (MissionManager.MissionScore >= MyDbUnit.CardCost)
             {
                 if (!fadingHollow.gameObject.activeInHierarchy)
                 {
@@ -365,7 +365,7 @@ public class CardMain : MonoBehaviour
 
         // Shows the upgrade glow on store cards that already hold enough parts for the next level;
         // an empty placeholder (uid -1) has no unit.
-        if (UID != -1 && MyClUnit.Level < 18 && MyType == Type.CardStore && (int)MyClUnit.Parts >= CommonDB.LevelToParts(MyClUnit.Level + 1))
+        if (UID != -1 && MyClUnit.Level < 18 && MyType == Type.CardStore && MyClUnit.Parts >= CommonDB.LevelToParts(MyClUnit.Level + 1))
         {
             if (!objUpgradeHollow.activeInHierarchy) objUpgradeHollow.SetActive(true);
         }

@@ -104,7 +104,7 @@ public class GameUnit : MonoBehaviour
             MyRankIcon = Instantiate(GUIManager.Me.SampleHealthAndRank.gameObject, GUIManager.Me.SampleHealthAndRank.transform.parent).GetComponent<GUIHealthAndRank>();
             MyRankIcon.transform.localScale = new Vector3(1f, 1f, 1f);
             // The starting flag is white because every unit begins in peace.
-            MyRankIcon.Initialize(this, (int)MyClUnitData.Level);
+            MyRankIcon.Initialize(this, MyClUnitData.Level);
             MyRankIcon.IconStat.spriteName = "icon Flag White";
             MyRankIcon.prgHealth.value = 0;
 

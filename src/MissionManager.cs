@@ -342,9 +342,9 @@ public class MissionManager : MonoBehaviour {
             if (TotFrames > MaxFrames) {
                 if (OppLineCross == PlayerLineCross) {
                     FinishMission(Mission_ENDREASON.TimeUp);
-                } else if (OppLineCross < (int)PlayerLineCross) {
+                } else if (OppLineCross < PlayerLineCross) {
                     FinishMission(Mission_ENDREASON.PlayerWon);
-                } else if (OppLineCross > (int)PlayerLineCross) {
+                } else if (OppLineCross > PlayerLineCross) {
                     FinishMission(Mission_ENDREASON.OpponentWon);
                 }
             }
@@ -352,9 +352,9 @@ public class MissionManager : MonoBehaviour {
             // In the last 2400 frames (60 s) the score grows by 2 per frame instead of 1, capped
             // at MaxScore.
             if (TotFrames > MaxFrames - 2400) { //Last 60 Seconds
-                MissionScore = (SafeInt)Mathf.Min(MissionScore + 2, CommonDB.MaxScore);
+                MissionScore = Mathf.Min(MissionScore + 2, CommonDB.MaxScore);
             } else {
-                MissionScore = (SafeInt)Mathf.Min(MissionScore + 1, CommonDB.MaxScore);
+                MissionScore = Mathf.Min(MissionScore + 1, CommonDB.MaxScore);
             }
 
             if (OppLineCross <= 0) {
@@ -414,7 +414,7 @@ public class MissionManager : MonoBehaviour {
         // Spawns at the arrow's x and the lane's z, keeping the sample's own height.
         GameObject go = GameObject.Instantiate(sample,
             new Vector3(spawnArrowPos.x, sample.transform.position.y,
-            Me.WayLines[wayLine].position.z), rotation) as GameObject;
+            Me.WayLines[wayLine].position.z), rotation);
 
         switch (unitData.UnitType) {
             case UnitType.Soldier: go.GetComponent<SoldierController>().Initialize(startFrame, unitData, myTeam, wayLine); break;

@@ -178,8 +178,8 @@ public class WidgetMissionAction : MenuWidget
         lblOppTrophy.text = string.Format("{0:N0}", GameManager.Opponent.trophy);
 
         // ---   
-        PlayerLineCrossOld = (int)MissionManager.PlayerLineCross;      
-        OppLineCrossOld = (int)MissionManager.OppLineCross;
+        PlayerLineCrossOld = MissionManager.PlayerLineCross;      
+        OppLineCrossOld = MissionManager.OppLineCross;
         var mainPlayerBlood = EffPlayerHealth.main;
         var mainOppBlood = EffOppHealth.main;
         mainPlayerBlood.startColor = HealthColors[PlayerLineCrossOld - 1];
@@ -317,16 +317,16 @@ public class WidgetMissionAction : MenuWidget
         {
             EffPlayerBlood.gameObject.SetActive(true);
             var main = EffPlayerHealth.main;
-            main.startColor = HealthColors[Mathf.Max(0, (int)MissionManager.PlayerLineCross - 1)];
-            PlayerLineCrossOld = (int)MissionManager.PlayerLineCross;
+            main.startColor = HealthColors[Mathf.Max(0, MissionManager.PlayerLineCross - 1)];
+            PlayerLineCrossOld = MissionManager.PlayerLineCross;
         }
 
         if (MissionManager.OppLineCross < OppLineCrossOld)
         {
             EffOppBlood.gameObject.SetActive(true);
             var main = EffOppHealth.main;
-            main.startColor = HealthColors[Mathf.Max(0, (int)MissionManager.OppLineCross - 1)];
-            OppLineCrossOld = (int)MissionManager.OppLineCross;
+            main.startColor = HealthColors[Mathf.Max(0, MissionManager.OppLineCross - 1)];
+            OppLineCrossOld = MissionManager.OppLineCross;
         }
 
         if (UpdateOnSecond)

@@ -80,7 +80,7 @@ public class WidgetMissionEnding : MenuWidget
         var Result = (MissionManager.Mission_ENDREASON)int.Parse(widgetData[0]);
         // A null chest means no free chest slot, shown as a full chest.
         PacketManager.MissionOnlineFinished(Result, out MissionPrize, out MissionTrophy, out MissionChest);
-        MissionManager.MissionTrophy = (SafeInt)MissionTrophy;
+        MissionManager.MissionTrophy = MissionTrophy;
         if (MissionChest == null)
         {
             iconChest.spriteName = "icon Chest Full";
@@ -283,10 +283,10 @@ public class WidgetMissionEnding : MenuWidget
 
             // Stars reflect opponent line crosses: one or more removes the third, three or more
             // the second as well.
-            if ((int)MissionManager.OppLineCross >= 1)
+            if (MissionManager.OppLineCross >= 1)
             {
                 Stars[2].gameObject.SetActive(false);
-                if ((int)MissionManager.OppLineCross >= 3)
+                if (MissionManager.OppLineCross >= 3)
                 {
                     Stars[1].gameObject.SetActive(false);
                 }
@@ -338,7 +338,7 @@ public class WidgetMissionEnding : MenuWidget
     // ================================================================================
     void ShowAD()
     {
-        AndroidPlugin.RequestPermission(AndroidPlugin.AndroidPermission.READ_PHONE_STATE, (System.Action<bool>)((bool approved) =>
+        AndroidPlugin.RequestPermission(AndroidPlugin.AndroidPermission.READ_PHONE_STATE, (bool approved) =>
         {
             if (approved)
             {
@@ -347,7 +347,7 @@ public class WidgetMissionEnding : MenuWidget
             {
                 GUIManager.ShowToast(GameDic.tr(Dic.permission_denied), 1f);
             }
-        }));
+        });
     }
     // ================================================================================
 }
