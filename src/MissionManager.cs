@@ -169,8 +169,7 @@ public class MissionManager : MonoBehaviour {
 
         //Mission helpers
         foreach (Transform wayLine in Me.WayLines) {
-            MeshRenderer mr = wayLine.GetComponent<MeshRenderer>();
-            mr.enabled = false;
+            wayLine.GetComponent<MeshRenderer>().enabled = false;
         }
     }
 

@@ -64,8 +64,7 @@ public class WidgetLoadMission : MenuWidget
         {
             // widgetData[0] selects the level type; for "AI" widgetData[1] must be an integer
             // mission number. Other values load nothing.
-            var levelType = widgetData[0];
-            switch (levelType)
+            switch (widgetData[0])
             {
                 case "MainBase":
                 {
