@@ -4,8 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Drives an AI mission on a fixed-step clock. TotFrames counts FixedUpdate ticks, at 40 per second
-/// judging by the 120 = 3 s note.
+/// Drives an AI mission on a fixed-step clock. TotFrames counts FixedUpdate ticks, 40 per second.
 /// </summary>
 public class MissionManager : MonoBehaviour {
     public static MissionManager Me;
@@ -295,7 +294,7 @@ public class MissionManager : MonoBehaviour {
         if (BonusLine > 0) {
             BonusLine = -UnityEngine.Random.Range(1, 4);
 
-            // Spawns 150 units above the pose, presumably to fall in. A negative BonusLine maps to
+            // Spawns 150 units above the pose, to fall in. A negative BonusLine maps to
             // index 0-2.
             BonusObject bonus = Instantiate(SampleBonusObject, Me.BonusPosesLeft[(-BonusLine) - 1].position + new Vector3(0, 150, 0), SampleBonusObject.transform.rotation);
             bonus.Initialize();

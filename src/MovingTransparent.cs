@@ -1,8 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The class name differs from the file name.
-/// </summary>
 public class MovingTransparent : MonoBehaviour
 {
     // Use this for initialization

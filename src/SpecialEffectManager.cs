@@ -144,7 +144,7 @@ public class SpecialEffectManager : MonoBehaviour
     public static void LaunchMissile(float attack, List<GameUnit> oppUnits, Vector3 position, Quaternion rotation)
     {
         // The speed argument is 500 for rockets, 1000 for tank shots and 200 for artillery; only
-        // artillery passes mode 1 and a real radius, the others pass -1.
+        // artillery passes gravity 1 and a real radius, the others pass -1.
         Missile missile = Instantiate(Me.SampleRocket, position, rotation);
         missile.Launch(attack, oppUnits, 500, 0, -1);
     }
