@@ -4,8 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Drives an AI mission on a fixed-step clock. TotFrames counts FixedUpdate ticks, at 40 per second
-/// judging by the 120 = 3 s note.
+/// Drives an AI mission on a fixed-step clock. TotFrames counts FixedUpdate ticks, 40 per second.
 /// </summary>
 public class MissionManager : MonoBehaviour {
     public static MissionManager Me;
@@ -16,7 +15,7 @@ public class MissionManager : MonoBehaviour {
     internal Transform OppArrow;
 
     private GameSettings.SettingState Graphics;
-    private Coroutine lastStartCoroutin;
+    private Coroutine lastStartCoroutine;
 
     #region Misson & Card Params
     //Mission Settings
@@ -169,8 +168,7 @@ public class MissionManager : MonoBehaviour {
 
         //Mission helpers
         foreach (Transform wayLine in Me.WayLines) {
-            MeshRenderer mr = wayLine.GetComponent<MeshRenderer>();
-            mr.enabled = false;
+            wayLine.GetComponent<MeshRenderer>().enabled = false;
         }
     }
 
@@ -190,8 +188,8 @@ public class MissionManager : MonoBehaviour {
 
         // Stops a start sequence left over from a previous run so it cannot switch modes during
         // this one.
-        if (Me.lastStartCoroutin != null) {
-            Me.StopCoroutine(Me.lastStartCoroutin);
+        if (Me.lastStartCoroutine != null) {
+            Me.StopCoroutine(Me.lastStartCoroutine);
         }
 
         GameManager.GameMode = Game_MODE.MissionStarting;
@@ -292,11 +290,11 @@ public class MissionManager : MonoBehaviour {
     /// <summary>
     /// Alternates sides on each call and picks a random lane 1-3. Range(1,4) excludes 4.
     /// </summary>
-    public void InstanciateBonusObject() {
+    public void InstantiateBonusObject() {
         if (BonusLine > 0) {
             BonusLine = -UnityEngine.Random.Range(1, 4);
 
-            // Spawns 150 units above the pose, presumably to fall in. A negative BonusLine maps to
+            // Spawns 150 units above the pose, to fall in. A negative BonusLine maps to
             // index 0-2.
             BonusObject bonus = Instantiate(SampleBonusObject, Me.BonusPosesLeft[(-BonusLine) - 1].position + new Vector3(0, 150, 0), SampleBonusObject.transform.rotation);
             bonus.Initialize();
@@ -342,9 +340,9 @@ public class MissionManager : MonoBehaviour {
             if (TotFrames > MaxFrames) {
                 if (OppLineCross == PlayerLineCross) {
                     FinishMission(Mission_ENDREASON.TimeUp);
-                } else if (OppLineCross < (int)PlayerLineCross) {
+                } else if (OppLineCross < PlayerLineCross) {
                     FinishMission(Mission_ENDREASON.PlayerWon);
-                } else if (OppLineCross > (int)PlayerLineCross) {
+                } else if (OppLineCross > PlayerLineCross) {
                     FinishMission(Mission_ENDREASON.OpponentWon);
                 }
             }
@@ -352,9 +350,9 @@ public class MissionManager : MonoBehaviour {
             // In the last 2400 frames (60 s) the score grows by 2 per frame instead of 1, capped
             // at MaxScore.
             if (TotFrames > MaxFrames - 2400) { //Last 60 Seconds
-                MissionScore = (SafeInt)Mathf.Min(MissionScore + 2, CommonDB.MaxScore);
+                MissionScore = Mathf.Min(MissionScore + 2, CommonDB.MaxScore);
             } else {
-                MissionScore = (SafeInt)Mathf.Min(MissionScore + 1, CommonDB.MaxScore);
+                MissionScore = Mathf.Min(MissionScore + 1, CommonDB.MaxScore);
             }
 
             if (OppLineCross <= 0) {
@@ -366,12 +364,12 @@ public class MissionManager : MonoBehaviour {
 
             // A bonus appears every 600 frames (15 s).
             if (TotFrames % 600 == 0) {
-                InstanciateBonusObject();
+                InstantiateBonusObject();
             }
         } else if (GameManager.GameMode == Game_MODE.MissionStarting) {
             // Both flags are cleared so the start coroutine runs once per mission.
             if (PlayerReady && OpponentReady) {
-                Me.lastStartCoroutin = Me.StartCoroutine(Me.StartingCoroutine());
+                Me.lastStartCoroutine = Me.StartCoroutine(Me.StartingCoroutine());
                 PlayerReady = false;
                 OpponentReady = false;
             }
@@ -414,7 +412,7 @@ public class MissionManager : MonoBehaviour {
         // Spawns at the arrow's x and the lane's z, keeping the sample's own height.
         GameObject go = GameObject.Instantiate(sample,
             new Vector3(spawnArrowPos.x, sample.transform.position.y,
-            Me.WayLines[wayLine].position.z), rotation) as GameObject;
+            Me.WayLines[wayLine].position.z), rotation);
 
         switch (unitData.UnitType) {
             case UnitType.Soldier: go.GetComponent<SoldierController>().Initialize(startFrame, unitData, myTeam, wayLine); break;

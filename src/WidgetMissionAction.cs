@@ -130,7 +130,7 @@ public class WidgetMissionAction : MenuWidget
     // ================================================================================
     public void ShowNextCard(int oldCardSlot)
     {
-        BottomCards[oldCardSlot].Initailize(RandomDeck[BottomCardNo], CardMain.Type.MissionAction, oldCardSlot);
+        BottomCards[oldCardSlot].Initialize(RandomDeck[BottomCardNo], CardMain.Type.MissionAction, oldCardSlot);
         // At most eight steps, one full lap of the deck; if every card were in the hand the
         // preview would stay unchanged.
         for (int i = 0; i < RandomDeck.Length; i++)
@@ -143,7 +143,7 @@ public class WidgetMissionAction : MenuWidget
             }
 
             // Check that the card is not on bottom cards now!
-            bool foundHere = true;
+            bool notInHand = true;
             for (int j = 0; j < BottomCards.Length; j++)
             {
                 // Slots not yet dealt have no MyDbUnit and are skipped, so during the first deal
@@ -151,12 +151,12 @@ public class WidgetMissionAction : MenuWidget
                 if (BottomCards[j].MyDbUnit != null &&
                     BottomCards[j].MyDbUnit.UID == RandomDeck[BottomCardNo])
                 {
-                    foundHere = false;
+                    notInHand = false;
                 }
             }
-            if (foundHere == true)
+            if (notInHand == true)
             {
-                NextCard.Initailize(RandomDeck[BottomCardNo], CardMain.Type.MissionActionNext, -1);
+                NextCard.Initialize(RandomDeck[BottomCardNo], CardMain.Type.MissionActionNext, -1);
                 break;
             }
         }
@@ -178,8 +178,8 @@ public class WidgetMissionAction : MenuWidget
         lblOppTrophy.text = string.Format("{0:N0}", GameManager.Opponent.trophy);
 
         // ---   
-        PlayerLineCrossOld = (int)MissionManager.PlayerLineCross;      
-        OppLineCrossOld = (int)MissionManager.OppLineCross;
+        PlayerLineCrossOld = MissionManager.PlayerLineCross;      
+        OppLineCrossOld = MissionManager.OppLineCross;
         var mainPlayerBlood = EffPlayerHealth.main;
         var mainOppBlood = EffOppHealth.main;
         mainPlayerBlood.startColor = HealthColors[PlayerLineCrossOld - 1];
@@ -237,12 +237,12 @@ public class WidgetMissionAction : MenuWidget
     void Update()
     {
         base.Update();
-        // Despite its name this is remaining frames. Example: 4000 frames left gives 4000/2400 = 1
-        // minute and (1600)/40 = 40 seconds, shown 01:40.
-        var remainSec = MissionManager.MaxFrames - MissionManager.TotFrames;
-        var remainMin = (remainSec / 2400);
-        var remainSec2 = (remainSec % 2400) / 40;
-        lblTimer.text = string.Format("{0:00}:{1:00}", remainMin, remainSec2);
+        // Example: 4000 frames left gives 4000/2400 = 1 minute and (1600)/40 = 40 seconds, shown
+        // 01:40.
+        var remainFrames = MissionManager.MaxFrames - MissionManager.TotFrames;
+        var remainMin = (remainFrames / 2400);
+        var remainSec = (remainFrames % 2400) / 40;
+        lblTimer.text = string.Format("{0:00}:{1:00}", remainMin, remainSec);
         
         prgScore.fillAmount = (MissionManager.MissionScore / (float)CommonDB.MaxScore);
         // The score is stored a hundred times larger than shown.
@@ -317,16 +317,16 @@ public class WidgetMissionAction : MenuWidget
         {
             EffPlayerBlood.gameObject.SetActive(true);
             var main = EffPlayerHealth.main;
-            main.startColor = HealthColors[Mathf.Max(0, (int)MissionManager.PlayerLineCross - 1)];
-            PlayerLineCrossOld = (int)MissionManager.PlayerLineCross;
+            main.startColor = HealthColors[Mathf.Max(0, MissionManager.PlayerLineCross - 1)];
+            PlayerLineCrossOld = MissionManager.PlayerLineCross;
         }
 
         if (MissionManager.OppLineCross < OppLineCrossOld)
         {
             EffOppBlood.gameObject.SetActive(true);
             var main = EffOppHealth.main;
-            main.startColor = HealthColors[Mathf.Max(0, (int)MissionManager.OppLineCross - 1)];
-            OppLineCrossOld = (int)MissionManager.OppLineCross;
+            main.startColor = HealthColors[Mathf.Max(0, MissionManager.OppLineCross - 1)];
+            OppLineCrossOld = MissionManager.OppLineCross;
         }
 
         if (UpdateOnSecond)
